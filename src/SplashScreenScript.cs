@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using DG.Tweening;
+
+public class SplashScreenScript : MonoBehaviour
+{
+    [SerializeField]
+    public AudioSource _sfxPlayer;
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    public void LoadMainMenu()
+    {
+        // Loads the menu scene only after the fade tween finishes.
+        Fader.Instance.FadeToBlack().OnComplete(()=>SceneManager.LoadScene("p_demo_menu"));
+    }
+
+    public void PlaySound()
+    {
+        _sfxPlayer.Play();
+    }
+}

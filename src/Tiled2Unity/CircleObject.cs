@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Tiled2Unity
+{
+    /// <summary>
+    /// Adds nothing to TmxObject; the type alone marks the shape.
+    /// </summary>
+    public class CircleObject : TmxObject
+    {
+    }
+}
