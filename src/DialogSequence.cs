@@ -4,6 +4,8 @@ using System.IO;
 using System.Xml.Serialization;
 using UnityEngine;
 
+public delegate void DialogSequenceEndDelegate();
+
 [XmlRoot("DialogSequence")]
 public class DialogSequence
 {

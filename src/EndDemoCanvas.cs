@@ -4,7 +4,6 @@ using TMPro;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
-using MenuTransition;
 using DG.Tweening;
 
 public class EndDemoCanvas : CanvasBase

@@ -684,7 +684,7 @@ public class KaraokeCanvas : DisplayBase
                 if (immediate)
                     go.Hide();
                 else
-                    go.FadeOut().SetDelay(id * .05f).OnComplete(() =>
+                    go.FadeOut(duration).SetDelay(id * .05f).OnComplete(() =>
                     {
                     });
                 ++id;
@@ -710,7 +710,7 @@ public class KaraokeCanvas : DisplayBase
                 if (immediate)
                     go.Hide();
                 else
-                    go.FadeOut().SetDelay(id * .05f).OnComplete(() =>
+                    go.FadeOut(duration).SetDelay(id * .05f).OnComplete(() =>
                     {
                     });
                 ++id;

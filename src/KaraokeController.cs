@@ -684,7 +684,7 @@ public class KaraokeController : MonoBehaviour
             var note = CurrentKData.GetCurrentSequence().Notes[i].ToString();
             // A note is missed once the clock passes its start plus half a note, it was never hit,
             // it is not already flagged as missed, and it is not a space.
-            if (ElapsedTime > CurrentKData.GetCurrentSequence().GetNoteStartTime(i) + KaraokeReader.MaximumNoteDuration * 0.5f
+            if (ElapsedTime > CurrentKData.GetCurrentSequence().GetNoteStartTime(i, true) + KaraokeReader.MaximumNoteDuration * 0.5f
                 && !CurrentKData.GetCurrentSequence().HasHitNote(i) && !CurrentKData.GetCurrentSequence().NoteMissed.Get(i)
                 && IsValidNote(note))
             {
@@ -784,7 +784,7 @@ public class KaraokeController : MonoBehaviour
                 Unpause();
             }
 
-            var noteStart = sequenceToUse.GetNoteStartTime(noteId);
+            var noteStart = sequenceToUse.GetNoteStartTime(noteId, true);
             var absoluteNoteId = CurrentKData.GetAbsoluteNoteId(sequenceToUse, noteId);
             sequenceToUse.SetHitNote(noteId, true);
             // Positive when the key is pressed early; the instrument sound is then delayed by the
@@ -825,7 +825,7 @@ public class KaraokeController : MonoBehaviour
             var notePosition = _kCanvas.GetNotePosition(noteId, absoluteNoteId);
             _comboCounter.IncreaseComboCount(noteId, absoluteNoteId, closenessVal, notePosition);
 
-            _kCanvas.EmphasiseNote(noteId);
+            _kCanvas.EmphasiseNote(absoluteNoteId, true);
 
             if (HasInstrumentDelay)
             {
@@ -840,7 +840,7 @@ public class KaraokeController : MonoBehaviour
         else if (!isCorrectHit)
         {
             _kScorer.WrongHits++;
-            _kCanvas.EmphasiseFail();
+            _kCanvas.EmphasiseFail(false);
             // Wrong hits reach the combo counter with note id -1 from the input code and a zero
             // position.
             _comboCounter.FailNote(noteId, 0, Vector3.zero);

@@ -95,7 +95,7 @@ public class KaraokeTutorial : MonoBehaviour
         _kController.OnLeaderSequenceCompleted += OnLeaderSequenceCompleted;
 
         _kController.Initialize(_displayBase, _songFile, _promptFile);
-        _kController.KCanvas.BeginGame(_kController.CurrentKData);
+        _kController.KCanvas.BeginGame(_kController.CurrentKData, 0, null);
         
         // The dialog starts one second after the game canvas begins; input stays off until a
         // segment enables it.

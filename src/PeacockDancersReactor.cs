@@ -183,7 +183,7 @@ public class PeacockDancersReactor : MonoBehaviour
 
     private void OnHitNote(int noteId, int absoluteNoteId, KaraokeComboCounter.Grade oldGrade, KaraokeComboCounter.Grade newGrade, DisplayBase.Closeness closeness, Vector3 notePosition)
     {
-        if (newGrade == KaraokeComboCounter.Grade.Excellent && closeness == DisplayBase.Closeness.BULLSEYE)
+        if (newGrade == KaraokeComboCounter.Grade.Excellent && closeness == DisplayBase.Closeness.Excellent)
             ActivatePeacocks();
 
         if (_activated)

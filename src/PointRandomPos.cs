@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using BansheeGz.BGSpline.Curve;
-using KaraokeReader;
+using static KaraokeReader;
 
 public class PointRandomPos : PointLayoutBase {
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using BansheeGz.BGSpline.Curve;
 using BansheeGz.BGSpline.Components;
-using KaraokeReader;
+using static KaraokeReader;
 
 public class PointZigZag : PointLayoutBase {
 	[SerializeField] private bool _expanding;

@@ -152,7 +152,7 @@ public class RandotDisplayNote : MonoBehaviour {
 
 		float scale = 12.0f;
 
-		if (grade == DisplayBase.Closeness.Miss) {
+		if (grade == DisplayBase.Closeness.Excellent) {
 			scale = 12.0f;
 		}
 		else if (grade == DisplayBase.Closeness.Great) {
@@ -165,7 +165,7 @@ public class RandotDisplayNote : MonoBehaviour {
 		// Scales relative to the current scale, not the stored original.
 		transform.DOScale(scale * transform.localScale, 0.6f);
 
-		if (grade == DisplayBase.Closeness.Miss) {
+		if (grade == DisplayBase.Closeness.Excellent) {
 			EffectPool.Instance.Spawn(EffectPool.EffectType.NoteExcellentEffect,
 				transform.position, Quaternion.identity, 1.5f);
 		}

@@ -16,7 +16,7 @@ public static class TransformTools
     /// Position and rotation are kept in world space but scale in local space, and RestoreTransform
     /// writes each back in the same space. Storing again overwrites the earlier entry.
     /// </summary>
-    public static void StoreTransform(Transform transform)
+    public static void StoreTransform(this Transform transform)
     {
         TransformData data = new TransformData();
         data._position = transform.position;
@@ -49,7 +49,7 @@ public static class TransformTools
         }
     }
     
-    public static TransformData GetStoredTransformData(Transform transform)
+    public static TransformData GetStoredTransformData(this Transform transform)
     {
         if (_savedTransforms.ContainsKey(transform))
         {

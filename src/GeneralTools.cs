@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class GeneralTools
+{
+    public static void OpenLink(string url)
+    {
+        Application.OpenURL(url);
+    }
+}

@@ -1,0 +1,22 @@
+// Stand-in for Unity UI Extensions' line graphic (UnityEngine.UI.Extensions.UILineRenderer).
+namespace UnityEngine.UI.Extensions
+{
+    // A UI Graphic drawn as a line through Points; keeps its points and thickness.
+    public class UILineRenderer : MaskableGraphic
+    {
+        [SerializeField] private Vector2[] m_points = new Vector2[0];
+        [SerializeField] private float lineThickness = 2f;
+
+        public Vector2[] Points
+        {
+            get { return m_points; }
+            set { m_points = value; SetVerticesDirty(); }
+        }
+
+        public float LineThickness
+        {
+            get { return lineThickness; }
+            set { lineThickness = value; SetVerticesDirty(); }
+        }
+    }
+}

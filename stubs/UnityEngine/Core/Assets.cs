@@ -1,0 +1,34 @@
+// Stand-in for the Unity engine's simple assets (UnityEngine.TextAsset, Sprite, Texture, Texture2D): placeholders that keep their data.
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        private readonly string m_Text;
+
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { m_Text = text ?? ""; }
+
+        public string text => m_Text;
+        public byte[] bytes => Encoding.UTF8.GetBytes(m_Text);
+        public override string ToString() => m_Text;
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D() { }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+    }
+
+    public sealed class Sprite : Object
+    {
+        public Sprite() { }
+    }
+}

@@ -1,0 +1,535 @@
+// Stand-in for the Unity engine's player loop: the host API (Step, Reset, scenes, prefab files) and the frame order.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static class Engine
+    {
+        internal static readonly List<GameObject> s_Objects = new List<GameObject>();
+        internal static readonly List<Component> s_Components = new List<Component>();
+        internal static int AssetDepth;
+        internal static bool InEndOfFrame;
+        internal static Scene s_ActiveScene;
+        internal static double s_LevelLoadTime;
+
+        private static int s_DeferDepth;
+        private static readonly Dictionary<GameObject, bool> s_Deferred = new Dictionary<GameObject, bool>();
+        private static readonly List<Component> s_StartQueue = new List<Component>();
+        private static readonly List<KeyValuePair<Object, double>> s_PendingDestroy = new List<KeyValuePair<Object, double>>();
+        private static readonly List<KeyValuePair<string, Action>> s_Scenes = new List<KeyValuePair<string, Action>>();
+        private static string s_PendingScene;
+        private static bool s_Resetting;
+        private static string s_DataPath;
+
+        // Raised at the end of Reset, for other parts' static state.
+        internal static event Action Resetting;
+
+        // ================= host API =================
+
+        // Set by Application.Quit; the host reads (and may clear) it.
+        public static bool QuitRequested { get; set; }
+
+        // Exceptions thrown by messages and coroutines: logged as Unity does and kept here for the host.
+        public static List<Exception> Exceptions { get; } = new List<Exception>();
+
+        // Application.dataPath: the repo's src folder (the one that holds Game.csproj), unless the host sets another.
+        public static string DataPath
+        {
+            get => s_DataPath ??= FindDataPath();
+            set => s_DataPath = value;
+        }
+
+        private static string FindDataPath()
+        {
+            foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+                for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
+                    if (File.Exists(Path.Combine(d.FullName, "src", "Game.csproj"))) return Path.Combine(d.FullName, "src");
+            return Path.Combine(Directory.GetCurrentDirectory(), "src");
+        }
+
+        public static void RegisterScene(string name, Action build)
+        {
+            for (int i = 0; i < s_Scenes.Count; i++)
+                if (s_Scenes[i].Key == name) { s_Scenes[i] = new KeyValuePair<string, Action>(name, build); return; }
+            s_Scenes.Add(new KeyValuePair<string, Action>(name, build));
+        }
+
+        // Loads a scene at once (the host's first scene); scripts' SceneManager.LoadScene waits for the end of the frame.
+        public static void LoadScene(string name) => DoLoadScene(name);
+
+        // Runs host code that builds objects; their Awake/OnEnable wait until it returns, as in a scene load.
+        public static void Build(Action build)
+        {
+            s_DeferDepth++;
+            try { build(); }
+            finally
+            {
+                s_DeferDepth--;
+                if (s_DeferDepth == 0) FlushDeferred();
+            }
+        }
+
+        // A prefab file as an asset (outside the scene); a relative path is taken under Application.dataPath, ".prefab" optional.
+        public static GameObject LoadPrefabFile(string path)
+        {
+            string full = path;
+            if (!Path.IsPathRooted(full)) full = Path.Combine(DataPath, path);
+            if (!File.Exists(full) && File.Exists(full + ".prefab")) full += ".prefab";
+            return PrefabLoader.LoadAsset(Path.GetFullPath(full));
+        }
+
+        // Sends OnApplicationPause(paused) to the scripts that have it.
+        public static void SetApplicationPaused(bool paused)
+        {
+            foreach (Component c in s_Components.ToArray())
+                if (!c.m_Destroyed && c.m_Live && c.MessagesSet.OnApplicationPause != null)
+                    Messages.Call(c, c.MessagesSet.OnApplicationPause, new object[] { paused });
+        }
+
+        // One frame of that length.
+        public static void Step(float seconds)
+        {
+            if (seconds < 0f || float.IsNaN(seconds)) seconds = 0f;
+            Time.s_FrameCount++;
+            Time.s_UnscaledDeltaTime = seconds;
+            Time.s_UnscaledTime += seconds;
+            Time.s_Realtime += seconds;
+            float dt = seconds * Time.timeScale;
+            Time.s_DeltaTime = dt;
+            Time.s_Time += dt;
+
+            RunStarts();
+            while (Time.s_FixedTime + Time.fixedDeltaTime <= Time.s_Time + 1e-7)
+            {
+                float fdt = Time.fixedDeltaTime;
+                Time.s_FixedTime += fdt;
+                Time.s_InFixedStep = true;
+                try
+                {
+                    Tick(2);
+                    try { Physics2D.Step(fdt); }
+                    catch (Exception e) { ReportException(e); }
+                }
+                finally { Time.s_InFixedStep = false; }
+            }
+            RunStarts();
+            Tick(0);
+            Coroutines.RunFrame();
+            Tick(1);
+
+            InEndOfFrame = true;
+            try
+            {
+                Coroutines.RunEndOfFrame();
+                ProcessDestroys();
+            }
+            finally { InEndOfFrame = false; }
+            if (s_PendingScene != null)
+            {
+                string scene = s_PendingScene;
+                s_PendingScene = null;
+                DoLoadScene(scene);
+            }
+            Compact();
+            Input.EndFrame();
+        }
+
+        // Empties the world for the next test; registered scenes stay.
+        public static void Reset()
+        {
+            s_Resetting = true;
+            try
+            {
+                foreach (GameObject go in s_Objects)
+                {
+                    go.m_Destroyed = true;
+                    foreach (Component c in go.m_Components) { c.m_Destroyed = true; c.m_Live = false; }
+                }
+                s_Objects.Clear();
+                s_Components.Clear();
+                s_StartQueue.Clear();
+                s_Deferred.Clear();
+                s_PendingDestroy.Clear();
+                foreach (Coroutine co in Coroutines.s_All) co.m_Done = true;
+                Coroutines.Clear();
+                s_PendingScene = null;
+                s_DeferDepth = 0;
+                AssetDepth = 0;
+                InEndOfFrame = false;
+                Time.Reset();
+                Input.Reset();
+                PlayerPrefs.DeleteAll();
+                Random.InitState(0);
+                Resources.ClearCache();
+                QuitRequested = false;
+                s_ActiveScene = default;
+                s_LevelLoadTime = 0;
+                Exceptions.Clear();
+            }
+            finally { s_Resetting = false; }
+            Resetting?.Invoke();
+        }
+
+        // ================= internals =================
+
+        internal static void ReportException(Exception e)
+        {
+            Exceptions.Add(e);
+            Debug.LogException(e);
+        }
+
+        internal static void Register(GameObject go)
+        {
+            go.m_Registered = true;
+            s_Objects.Add(go);
+            foreach (Component c in go.m_Components) s_Components.Add(c);
+        }
+
+        internal static void RegisterComponent(Component c) => s_Components.Add(c);
+
+        internal static Component CreateComponentInstance(Type type)
+        {
+            try { return (Component)Activator.CreateInstance(type, true); }
+            catch (MissingMethodException) { return (Component)RuntimeHelpers.GetUninitializedObject(type); }
+            catch (TargetInvocationException e) { throw e.InnerException ?? e; }
+        }
+
+        // Brings messages up to date after an object's active state, parent or components changed:
+        // Awake and OnEnable for what became active, OnDisable (and the end of coroutines) for what did not.
+        internal static void Refresh(GameObject go, bool recurse = true)
+        {
+            if (ReferenceEquals(go, null) || go.m_IsAsset || !go.m_Registered || go.m_Destroyed || s_Resetting) return;
+            if (s_DeferDepth > 0)
+            {
+                s_Deferred.TryGetValue(go, out bool r);
+                s_Deferred[go] = r || recurse;
+                return;
+            }
+            RefreshNode(go, recurse);
+        }
+
+        private static void RefreshNode(GameObject go, bool recurse)
+        {
+            if (go.m_Destroyed) return;
+            Component[] comps = go.m_Components.ToArray();
+            if (go.activeInHierarchy)
+            {
+                foreach (Component c in comps)
+                {
+                    if (c.m_Destroyed) continue;
+                    if (!go.activeInHierarchy) break;
+                    Activate(c);
+                }
+            }
+            else
+            {
+                foreach (Component c in comps)
+                {
+                    if (c.m_Live)
+                    {
+                        c.m_Live = false;
+                        Messages.Call(c, c.MessagesSet.OnDisable);
+                    }
+                    if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
+                }
+            }
+            if (!recurse) return;
+            foreach (Transform child in go.m_Transform.m_Children.ToArray())
+                RefreshNode(child.m_GameObject, true);
+        }
+
+        // Awake (once), then OnEnable if enabled, for a component of an active object.
+        private static void Activate(Component c)
+        {
+            GameObject go = c.m_GameObject;
+            if (c.m_Destroyed || !go.activeInHierarchy) return;
+            if (!c.m_Awoken)
+            {
+                c.m_Awoken = true;
+                c.m_InAwake = true;
+                try { Messages.Call(c, c.MessagesSet.Awake); }
+                finally { c.m_InAwake = false; }
+            }
+            if (!c.m_Destroyed && !c.m_Live && !c.m_InAwake && c.IsEnabledForMessages && go.activeInHierarchy)
+            {
+                c.m_Live = true;
+                Messages.Call(c, c.MessagesSet.OnEnable);
+                QueueStart(c);
+            }
+        }
+
+        // A component just added.
+        internal static void ActivateComponent(Component c)
+        {
+            GameObject go = c.m_GameObject;
+            if (ReferenceEquals(go, null) || go.m_IsAsset || !go.m_Registered || c.m_Destroyed || s_Resetting) return;
+            if (s_DeferDepth > 0) { Refresh(go, false); return; }
+            Activate(c);
+        }
+
+        internal static void RefreshComponent(Component c)
+        {
+            GameObject go = c.m_GameObject;
+            if (ReferenceEquals(go, null) || go.m_IsAsset || !go.m_Registered || c.m_Destroyed || s_Resetting) return;
+            if (s_DeferDepth > 0) { Refresh(go, false); return; }
+            if (!c.m_Awoken || c.m_InAwake) { Activate(c); return; }
+            bool shouldBeLive = c.IsEnabledForMessages && go.activeInHierarchy;
+            if (shouldBeLive && !c.m_Live)
+            {
+                c.m_Live = true;
+                Messages.Call(c, c.MessagesSet.OnEnable);
+                QueueStart(c);
+            }
+            else if (!shouldBeLive && c.m_Live)
+            {
+                c.m_Live = false;
+                Messages.Call(c, c.MessagesSet.OnDisable);
+            }
+        }
+
+        private static void FlushDeferred()
+        {
+            if (s_Deferred.Count == 0) return;
+            var pending = new Dictionary<GameObject, bool>(s_Deferred);
+            s_Deferred.Clear();
+            foreach (GameObject go in s_Objects.ToArray())
+                if (pending.TryGetValue(go, out bool recurse)) RefreshNode(go, recurse);
+        }
+
+        private static void QueueStart(Component c)
+        {
+            if (c.m_Started || c.m_StartQueued) return;
+            c.m_StartQueued = true;
+            s_StartQueue.Add(c);
+        }
+
+        private static void RunStarts()
+        {
+            while (s_StartQueue.Count > 0)
+            {
+                Component[] batch = s_StartQueue.ToArray();
+                s_StartQueue.Clear();
+                foreach (Component c in batch)
+                {
+                    c.m_StartQueued = false;
+                    if (c.m_Destroyed || !c.m_Live || c.m_Started) continue;
+                    c.m_Started = true;
+                    Messages.Call(c, c.MessagesSet.Start);
+                }
+            }
+        }
+
+        // 0 = Update, 1 = LateUpdate, 2 = FixedUpdate; only started components that are live.
+        private static void Tick(int which)
+        {
+            Component[] snapshot = s_Components.ToArray();
+            foreach (Component c in snapshot)
+            {
+                if (!c.m_Live || !c.m_Started || c.m_Destroyed) continue;
+                MessageSet set = c.MessagesSet;
+                MethodInfo m = which == 0 ? set.Update : which == 1 ? set.LateUpdate : set.FixedUpdate;
+                if (m != null) Messages.Call(c, m);
+            }
+        }
+
+        internal static void ScheduleDestroy(Object obj, float t)
+        {
+            double due = t <= 0f ? double.NegativeInfinity : Time.s_Time + t;
+            s_PendingDestroy.Add(new KeyValuePair<Object, double>(obj, due));
+        }
+
+        private static void ProcessDestroys()
+        {
+            for (int guard = 0; guard < 1000 && s_PendingDestroy.Count > 0; guard++)
+            {
+                var due = new List<Object>();
+                for (int i = 0; i < s_PendingDestroy.Count; i++)
+                {
+                    if (s_PendingDestroy[i].Value <= Time.s_Time + 1e-7)
+                    {
+                        due.Add(s_PendingDestroy[i].Key);
+                        s_PendingDestroy.RemoveAt(i);
+                        i--;
+                    }
+                }
+                if (due.Count == 0) break;
+                foreach (Object o in due) DestroyNow(o, true);
+            }
+        }
+
+        internal static void DestroyNow(Object obj, bool sendMessages)
+        {
+            if (ReferenceEquals(obj, null) || obj.m_Destroyed) return;
+            switch (obj)
+            {
+                case GameObject go:
+                    DestroyGameObject(go, sendMessages);
+                    break;
+                case Transform t:
+                    Debug.LogError("Can't destroy Transform component of '" + t.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
+                    break;
+                case Component c:
+                    DestroyComponent(c, sendMessages);
+                    break;
+                default:
+                    obj.m_Destroyed = true;
+                    break;
+            }
+        }
+
+        private static void CollectTree(Transform t, List<GameObject> list)
+        {
+            list.Add(t.m_GameObject);
+            foreach (Transform child in t.m_Children) CollectTree(child, list);
+        }
+
+        private static void DestroyGameObject(GameObject go, bool sendMessages)
+        {
+            var tree = new List<GameObject>();
+            CollectTree(go.m_Transform, tree);
+            bool messages = sendMessages && go.m_Registered && !go.m_IsAsset && !s_Resetting;
+            if (messages)
+            {
+                foreach (GameObject node in tree)
+                    foreach (Component c in node.m_Components.ToArray())
+                        if (c.m_Live && !c.m_Destroyed)
+                        {
+                            c.m_Live = false;
+                            Messages.Call(c, c.MessagesSet.OnDisable);
+                        }
+                foreach (GameObject node in tree)
+                    foreach (Component c in node.m_Components.ToArray())
+                        if (c.m_Awoken && !c.m_Destroyed)
+                        {
+                            c.m_Awoken = false;
+                            Messages.Call(c, c.MessagesSet.OnDestroy);
+                        }
+            }
+            if (go.m_Transform.m_Parent != null)
+            {
+                go.m_Transform.m_Parent.m_Children.Remove(go.m_Transform);
+                go.m_Transform.m_Parent = null;
+            }
+            foreach (GameObject node in tree)
+            {
+                node.m_Destroyed = true;
+                foreach (Component c in node.m_Components)
+                {
+                    c.m_Destroyed = true;
+                    c.m_Live = false;
+                    if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
+                }
+            }
+        }
+
+        private static void DestroyComponent(Component c, bool sendMessages)
+        {
+            GameObject go = c.m_GameObject;
+            if (sendMessages && go != null && go.m_Registered && !go.m_IsAsset && !s_Resetting)
+            {
+                if (c.m_Live)
+                {
+                    c.m_Live = false;
+                    Messages.Call(c, c.MessagesSet.OnDisable);
+                }
+                if (c.m_Awoken && !c.m_Destroyed)
+                {
+                    c.m_Awoken = false;
+                    Messages.Call(c, c.MessagesSet.OnDestroy);
+                }
+            }
+            if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
+            go?.m_Components.Remove(c);
+            c.m_Destroyed = true;
+            c.m_Live = false;
+        }
+
+        private static void Compact()
+        {
+            s_Objects.RemoveAll(o => o.m_Destroyed);
+            s_Components.RemoveAll(c => c.m_Destroyed);
+            Coroutines.Compact();
+        }
+
+        // ---- scenes ----
+        internal static void RequestScene(string name) => s_PendingScene = name;
+
+        internal static string SceneNameAt(int index) => index >= 0 && index < s_Scenes.Count ? s_Scenes[index].Key : null;
+
+        private static void DoLoadScene(string name)
+        {
+            int index = s_Scenes.FindIndex(e => e.Key == name);
+            if (index < 0)
+            {
+                Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+                return;
+            }
+            foreach (GameObject go in s_Objects.ToArray())
+                if (!go.m_Destroyed && go.m_Transform.m_Parent == null && !go.m_DontDestroy) DestroyNow(go, true);
+            for (int i = s_PendingDestroy.Count - 1; i >= 0; i--)
+                if (s_PendingDestroy[i].Key.m_Destroyed) s_PendingDestroy.RemoveAt(i);
+            s_ActiveScene = new Scene(name, index);
+            s_LevelLoadTime = Time.s_Time;
+            Build(s_Scenes[index].Value);
+        }
+
+        // ---- finding ----
+        internal static IEnumerable<GameObject> SceneGameObjects()
+        {
+            for (int i = 0; i < s_Objects.Count; i++)
+                if (!s_Objects[i].m_Destroyed) yield return s_Objects[i];
+        }
+
+        private static bool IsActive(Component c) => c.m_Live || c.m_GameObject.activeInHierarchy;
+
+        internal static IEnumerable<Object> EnumerateSceneObjects(Type type)
+        {
+            if (type == typeof(GameObject))
+            {
+                for (int i = 0; i < s_Objects.Count; i++)
+                {
+                    GameObject go = s_Objects[i];
+                    if (!go.m_Destroyed && go.activeInHierarchy) yield return go;
+                }
+                yield break;
+            }
+            for (int i = 0; i < s_Components.Count; i++)
+            {
+                Component c = s_Components[i];
+                if (!c.m_Destroyed && type.IsInstanceOfType(c) && IsActive(c)) yield return c;
+            }
+        }
+
+        internal static GameObject FindGameObject(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            if (name.IndexOf('/') < 0)
+            {
+                for (int i = 0; i < s_Objects.Count; i++)
+                {
+                    GameObject go = s_Objects[i];
+                    if (!go.m_Destroyed && go.name == name && go.activeInHierarchy) return go;
+                }
+                return null;
+            }
+            bool rooted = name.StartsWith("/");
+            string trimmed = name.Trim('/');
+            int slash = trimmed.IndexOf('/');
+            string first = slash < 0 ? trimmed : trimmed.Substring(0, slash);
+            string rest = slash < 0 ? "" : trimmed.Substring(slash + 1);
+            for (int i = 0; i < s_Objects.Count; i++)
+            {
+                GameObject go = s_Objects[i];
+                if (go.m_Destroyed || go.name != first || (rooted && go.m_Transform.m_Parent != null)) continue;
+                Transform t = rest.Length == 0 ? go.m_Transform : go.m_Transform.Find(rest);
+                if (t != null && t.m_GameObject.activeInHierarchy) return t.m_GameObject;
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,38 @@
+// Stand-in for the Unity engine's script base (UnityEngine.MonoBehaviour): coroutines and print.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class MonoBehaviour : Behaviour
+    {
+        [NotCopied] internal List<Coroutine> m_Coroutines;
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null) return null;
+            if (m_GameObject == null || !m_GameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return Coroutines.Start(this, routine);
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null) Coroutines.Stop(routine);
+        }
+
+        public void StopCoroutine(IEnumerator routine)
+        {
+            if (routine == null || m_Coroutines == null) return;
+            foreach (Coroutine c in m_Coroutines.ToArray())
+                if (c.m_Routine == routine) Coroutines.Stop(c);
+        }
+
+        public void StopAllCoroutines() => Coroutines.StopAll(this);
+
+        public static void print(object message) => Debug.Log(message);
+    }
+}

@@ -1,0 +1,113 @@
+// Stand-in for the Unity engine's base object (UnityEngine.Object): identity, null semantics, Instantiate, Destroy, Find.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    // Marks engine bookkeeping fields that Instantiate must not copy.
+    [AttributeUsage(AttributeTargets.Field)]
+    internal sealed class NotCopiedAttribute : Attribute { }
+
+    public class Object
+    {
+        private static int s_NextId;
+
+        [NotCopied] internal int m_InstanceId = ++s_NextId;
+        [NotCopied] internal bool m_Destroyed;
+        [NotCopied] private string m_Name = "";
+
+        public string name
+        {
+            get => GetName();
+            set => SetName(value);
+        }
+
+        internal virtual string GetName() => m_Name;
+        internal virtual void SetName(string value) => m_Name = value ?? "";
+
+        public int GetInstanceID() => m_InstanceId;
+
+        public override string ToString() => (m_Destroyed ? "null" : name) + " (" + GetType().FullName + ")";
+        public override bool Equals(object other) => ReferenceEquals(this, other) || (other == null && m_Destroyed);
+        public override int GetHashCode() => m_InstanceId;
+
+        public static bool operator ==(Object x, Object y)
+        {
+            bool xNull = ReferenceEquals(x, null) || x.m_Destroyed;
+            bool yNull = ReferenceEquals(y, null) || y.m_Destroyed;
+            if (xNull || yNull) return xNull && yNull;
+            return ReferenceEquals(x, y);
+        }
+
+        public static bool operator !=(Object x, Object y) => !(x == y);
+
+        public static implicit operator bool(Object exists) => !ReferenceEquals(exists, null) && !exists.m_Destroyed;
+
+        internal Object ShallowClone()
+        {
+            var copy = (Object)MemberwiseClone();
+            copy.m_InstanceId = ++s_NextId;
+            copy.m_Destroyed = false;
+            return copy;
+        }
+
+        // ---- Instantiate ----
+        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, null, null);
+        public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, null, null);
+        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, null, true, position, rotation);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Instantiate(original, parent, true, position, rotation);
+
+        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, false, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, false, null, null);
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Instantiate(original, parent, worldPositionStays, null, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Instantiate(original, null, true, position, rotation);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, true, position, rotation);
+
+        // ---- Destroy ----
+        public static void Destroy(Object obj) => Destroy(obj, 0f);
+
+        public static void Destroy(Object obj, float t)
+        {
+            if (obj == null) return;
+            Engine.ScheduleDestroy(obj, t);
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            if (obj == null) return;
+            Engine.DestroyNow(obj, true);
+        }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go == null) return;
+            go.transform.root.gameObject.m_DontDestroy = true;
+        }
+
+        // ---- Find ----
+        // Objects on active GameObjects of the scene (not assets); disabled components are included, as in Unity.
+        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+
+        public static Object FindObjectOfType(Type type)
+        {
+            foreach (Object o in Engine.EnumerateSceneObjects(type)) return o;
+            return null;
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var list = new List<T>();
+            foreach (Object o in Engine.EnumerateSceneObjects(typeof(T))) list.Add((T)o);
+            return list.ToArray();
+        }
+
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            var list = new List<Object>();
+            foreach (Object o in Engine.EnumerateSceneObjects(type)) list.Add(o);
+            return list.ToArray();
+        }
+    }
+}

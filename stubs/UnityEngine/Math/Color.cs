@@ -1,0 +1,117 @@
+// Stand-in for the Unity engine's colour types (UnityEngine.Color, UnityEngine.Color32).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Color : IEquatable<Color>
+    {
+        public float r;
+        public float g;
+        public float b;
+        public float a;
+
+        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1f; }
+
+        public static Color red => new Color(1f, 0f, 0f, 1f);
+        public static Color green => new Color(0f, 1f, 0f, 1f);
+        public static Color blue => new Color(0f, 0f, 1f, 1f);
+        public static Color white => new Color(1f, 1f, 1f, 1f);
+        public static Color black => new Color(0f, 0f, 0f, 1f);
+        public static Color yellow => new Color(1f, 0.921568632f, 0.0156862754f, 1f);
+        public static Color cyan => new Color(0f, 1f, 1f, 1f);
+        public static Color magenta => new Color(1f, 0f, 1f, 1f);
+        public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
+        public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
+        public static Color clear => new Color(0f, 0f, 0f, 0f);
+
+        public static Color Lerp(Color a, Color b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+        }
+
+        public static Color HSVToRGB(float H, float S, float V) => HSVToRGB(H, S, V, true);
+
+        public static Color HSVToRGB(float H, float S, float V, bool hdr)
+        {
+            Color c = new Color(V, V, V, 1f);
+            if (S == 0f) return Clip(c, hdr);
+            if (V == 0f) return new Color(0f, 0f, 0f, 1f);
+            float h6 = H * 6f;
+            int sector = (int)Math.Floor(h6);
+            float f = h6 - sector;
+            float p = V * (1f - S);
+            float q = V * (1f - S * f);
+            float t = V * (1f - S * (1f - f));
+            switch (((sector % 6) + 6) % 6)
+            {
+                case 0: c = new Color(V, t, p, 1f); break;
+                case 1: c = new Color(q, V, p, 1f); break;
+                case 2: c = new Color(p, V, t, 1f); break;
+                case 3: c = new Color(p, q, V, 1f); break;
+                case 4: c = new Color(t, p, V, 1f); break;
+                default: c = new Color(V, p, q, 1f); break;
+            }
+            return Clip(c, hdr);
+        }
+
+        private static Color Clip(Color c, bool hdr) =>
+            hdr ? c : new Color(Mathf.Clamp01(c.r), Mathf.Clamp01(c.g), Mathf.Clamp01(c.b), c.a);
+
+        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
+        {
+            float max = Math.Max(rgbColor.r, Math.Max(rgbColor.g, rgbColor.b));
+            float min = Math.Min(rgbColor.r, Math.Min(rgbColor.g, rgbColor.b));
+            float d = max - min;
+            V = max;
+            S = max > 0f ? d / max : 0f;
+            if (d <= 0f) { H = 0f; return; }
+            float h;
+            if (max == rgbColor.r) h = (rgbColor.g - rgbColor.b) / d;
+            else if (max == rgbColor.g) h = 2f + (rgbColor.b - rgbColor.r) / d;
+            else h = 4f + (rgbColor.r - rgbColor.g) / d;
+            h /= 6f;
+            if (h < 0f) h += 1f;
+            H = h;
+        }
+
+        public static Color operator +(Color a, Color b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
+        public static Color operator -(Color a, Color b) => new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
+        public static Color operator *(Color a, Color b) => new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
+        public static Color operator *(Color a, float f) => new Color(a.r * f, a.g * f, a.b * f, a.a * f);
+        public static Color operator *(float f, Color a) => new Color(a.r * f, a.g * f, a.b * f, a.a * f);
+        public static Color operator /(Color a, float f) => new Color(a.r / f, a.g / f, a.b / f, a.a / f);
+        public static bool operator ==(Color a, Color b) =>
+            Math.Abs(a.r - b.r) < 1e-5f && Math.Abs(a.g - b.g) < 1e-5f && Math.Abs(a.b - b.b) < 1e-5f && Math.Abs(a.a - b.a) < 1e-5f;
+        public static bool operator !=(Color a, Color b) => !(a == b);
+
+        public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
+        public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
+
+        public bool Equals(Color other) => r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);
+        public override bool Equals(object other) => other is Color c && Equals(c);
+        public override int GetHashCode() => r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+    }
+
+    [Serializable]
+    public struct Color32
+    {
+        public byte r;
+        public byte g;
+        public byte b;
+        public byte a;
+
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+        private static byte ToByte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
+
+        public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+        public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r, g, b, a);
+    }
+}

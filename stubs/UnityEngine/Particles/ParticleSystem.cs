@@ -1,0 +1,217 @@
+// Stand-in for the Unity engine's particle system (UnityEngine.ParticleSystem): no particles are simulated, only how long the system plays and stays alive.
+namespace UnityEngine
+{
+    public enum ParticleSystemCurveMode
+    {
+        Constant = 0,
+        Curve = 1,
+        TwoCurves = 2,
+        TwoConstants = 3
+    }
+
+    public enum ParticleSystemGradientMode
+    {
+        Color = 0,
+        Gradient = 1,
+        TwoColors = 2,
+        TwoGradients = 3,
+        RandomColor = 4
+    }
+
+    public sealed class ParticleSystem : Component
+    {
+        // Settings (the main module writes here).
+        private float _duration = 5f;
+        private bool _loop = true;
+        private bool _playOnAwake = true;
+        private MinMaxCurve _startLifetime = new MinMaxCurve(5f);
+        private MinMaxCurve _startSpeed = new MinMaxCurve(5f);
+        private MinMaxGradient _startColor = new MinMaxGradient(Color.white);
+        private float _simulationSpeed = 1f;
+
+        // State, on the system's own clock (scaled game time times simulationSpeed).
+        private float _clock;
+        private bool _emitting;
+        private bool _paused;
+        private bool _stopped = true;
+        private float _playStart;
+        private float _aliveUntil;
+
+        public struct MinMaxCurve
+        {
+            private ParticleSystemCurveMode m_Mode;
+            private float m_ConstantMin;
+            private float m_ConstantMax;
+
+            public MinMaxCurve(float constant)
+            {
+                m_Mode = ParticleSystemCurveMode.Constant;
+                m_ConstantMin = 0f;
+                m_ConstantMax = constant;
+            }
+
+            public MinMaxCurve(float min, float max)
+            {
+                m_Mode = ParticleSystemCurveMode.TwoConstants;
+                m_ConstantMin = min;
+                m_ConstantMax = max;
+            }
+
+            public ParticleSystemCurveMode mode { get => m_Mode; set => m_Mode = value; }
+            // As in Unity, the single constant and the upper constant are the same value.
+            public float constant { get => m_ConstantMax; set => m_ConstantMax = value; }
+            public float constantMin { get => m_ConstantMin; set => m_ConstantMin = value; }
+            public float constantMax { get => m_ConstantMax; set => m_ConstantMax = value; }
+
+            internal float Longest => m_Mode == ParticleSystemCurveMode.TwoConstants ? Mathf.Max(m_ConstantMin, m_ConstantMax) : m_ConstantMax;
+
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+        }
+
+        public struct MinMaxGradient
+        {
+            private ParticleSystemGradientMode m_Mode;
+            private Color m_ColorMin;
+            private Color m_ColorMax;
+
+            public MinMaxGradient(Color color)
+            {
+                m_Mode = ParticleSystemGradientMode.Color;
+                m_ColorMin = color;
+                m_ColorMax = color;
+            }
+
+            public MinMaxGradient(Color min, Color max)
+            {
+                m_Mode = ParticleSystemGradientMode.TwoColors;
+                m_ColorMin = min;
+                m_ColorMax = max;
+            }
+
+            public ParticleSystemGradientMode mode { get => m_Mode; set => m_Mode = value; }
+            public Color color { get => m_ColorMax; set => m_ColorMax = value; }
+            public Color colorMin { get => m_ColorMin; set => m_ColorMin = value; }
+            public Color colorMax { get => m_ColorMax; set => m_ColorMax = value; }
+
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+        }
+
+        // A view of the system's settings: setting a property writes into the system, as in Unity.
+        public struct MainModule
+        {
+            private readonly ParticleSystem m_System;
+
+            internal MainModule(ParticleSystem system) { m_System = system; }
+
+            public float duration { get => m_System._duration; set => m_System._duration = Mathf.Max(0.05f, value); }
+            public bool loop { get => m_System._loop; set => m_System._loop = value; }
+            public bool playOnAwake { get => m_System._playOnAwake; set => m_System._playOnAwake = value; }
+            public MinMaxCurve startLifetime { get => m_System._startLifetime; set => m_System._startLifetime = value; }
+            public MinMaxCurve startSpeed { get => m_System._startSpeed; set => m_System._startSpeed = value; }
+            public MinMaxGradient startColor { get => m_System._startColor; set => m_System._startColor = value; }
+            public float simulationSpeed { get => m_System._simulationSpeed; set => m_System._simulationSpeed = value; }
+        }
+
+        public MainModule main => new MainModule(this);
+
+        public bool isPlaying => !_paused && !_stopped && (_emitting || _clock < _aliveUntil);
+
+        public bool IsAlive() => IsAlive(true);
+
+        public bool IsAlive(bool withChildren)
+        {
+            foreach (ParticleSystem ps in Systems(withChildren))
+            {
+                if (ps._emitting || ps._clock < ps._aliveUntil) return true;
+            }
+            return false;
+        }
+
+        public void Play() => Play(true);
+
+        public void Play(bool withChildren)
+        {
+            foreach (ParticleSystem ps in Systems(withChildren)) ps.PlayOne();
+        }
+
+        public void Stop() => Stop(true);
+
+        // Emission stops; particles already out live on until their lifetime ends.
+        public void Stop(bool withChildren)
+        {
+            foreach (ParticleSystem ps in Systems(withChildren))
+            {
+                ps._emitting = false;
+                ps._paused = false;
+                ps._stopped = true;
+            }
+        }
+
+        public void Pause() => Pause(true);
+
+        public void Pause(bool withChildren)
+        {
+            foreach (ParticleSystem ps in Systems(withChildren)) ps._paused = true;
+        }
+
+        public void Clear() => Clear(true);
+
+        public void Clear(bool withChildren)
+        {
+            foreach (ParticleSystem ps in Systems(withChildren)) ps._aliveUntil = ps._clock;
+        }
+
+        public void Emit(int count)
+        {
+            if (count > 0) _aliveUntil = Mathf.Max(_aliveUntil, _clock + _startLifetime.Longest);
+        }
+
+        private void PlayOne()
+        {
+            if (_paused && !_stopped)
+            {
+                _paused = false;
+                return;
+            }
+            _paused = false;
+            _stopped = false;
+            _emitting = true;
+            _playStart = _clock;
+            _aliveUntil = Mathf.Max(_aliveUntil, _clock + _startLifetime.Longest);
+        }
+
+        private ParticleSystem[] Systems(bool withChildren)
+        {
+            if (!withChildren || gameObject == null) return new[] { this };
+            return GetComponentsInChildren<ParticleSystem>(true);
+        }
+
+        private void OnEnable()
+        {
+            if (_playOnAwake) PlayOne();
+        }
+
+        // A deactivated system loses its particles.
+        private void OnDisable()
+        {
+            _emitting = false;
+            _paused = false;
+            _stopped = true;
+            _aliveUntil = _clock;
+        }
+
+        private void Update()
+        {
+            if (_paused) return;
+            _clock += Time.deltaTime * _simulationSpeed;
+            if (!_emitting) return;
+            float emitEnd = _loop ? _clock : Mathf.Min(_clock, _playStart + _duration);
+            _aliveUntil = Mathf.Max(_aliveUntil, emitEnd + _startLifetime.Longest);
+            if (!_loop && _clock >= _playStart + _duration) _emitting = false;
+        }
+    }
+
+    public sealed class ParticleSystemRenderer : Renderer
+    {
+    }
+}

@@ -1,0 +1,97 @@
+// Stand-in for the Unity engine's line renderer (UnityEngine.LineRenderer): keeps points, widths and colours.
+namespace UnityEngine
+{
+    public class LineRenderer : Renderer
+    {
+        private Vector3[] _positions = new Vector3[0];
+        private float _startWidth = 1f;
+        private float _endWidth = 1f;
+        private float _widthMultiplier = 1f;
+        private Gradient _colorGradient = new Gradient();
+        private bool _useWorldSpace = true;
+
+        public int positionCount
+        {
+            get => _positions.Length;
+            set
+            {
+                var resized = new Vector3[Mathf.Max(0, value)];
+                System.Array.Copy(_positions, resized, Mathf.Min(_positions.Length, resized.Length));
+                _positions = resized;
+            }
+        }
+
+        public void SetPosition(int index, Vector3 position)
+        {
+            if (index < 0 || index >= _positions.Length)
+            {
+                Debug.LogError("LineRenderer.SetPosition index out of bounds!");
+                return;
+            }
+            _positions[index] = position;
+        }
+
+        public Vector3 GetPosition(int index)
+        {
+            if (index < 0 || index >= _positions.Length)
+            {
+                Debug.LogError("LineRenderer.GetPosition index out of bounds!");
+                return Vector3.zero;
+            }
+            return _positions[index];
+        }
+
+        // Copies up to positionCount points; the count itself is not changed.
+        public void SetPositions(Vector3[] positions)
+        {
+            if (positions == null) return;
+            System.Array.Copy(positions, _positions, Mathf.Min(positions.Length, _positions.Length));
+        }
+
+        public int GetPositions(Vector3[] positions)
+        {
+            if (positions == null) return 0;
+            int count = Mathf.Min(positions.Length, _positions.Length);
+            System.Array.Copy(_positions, positions, count);
+            return count;
+        }
+
+        public float startWidth { get => _startWidth; set => _startWidth = value; }
+        public float endWidth { get => _endWidth; set => _endWidth = value; }
+        public float widthMultiplier { get => _widthMultiplier; set => _widthMultiplier = value; }
+        public bool useWorldSpace { get => _useWorldSpace; set => _useWorldSpace = value; }
+
+        // A copy each way, as in Unity: change the copy and assign it back.
+        public Gradient colorGradient
+        {
+            get => Copy(_colorGradient);
+            set => _colorGradient = value == null ? new Gradient() : Copy(value);
+        }
+
+        public Color startColor
+        {
+            get => _colorGradient.Evaluate(0f);
+            set => SetEnds(value, endColor);
+        }
+
+        public Color endColor
+        {
+            get => _colorGradient.Evaluate(1f);
+            set => SetEnds(startColor, value);
+        }
+
+        private void SetEnds(Color start, Color end)
+        {
+            _colorGradient.SetKeys(
+                new[] { new GradientColorKey(start, 0f), new GradientColorKey(end, 1f) },
+                new[] { new GradientAlphaKey(start.a, 0f), new GradientAlphaKey(end.a, 1f) });
+        }
+
+        private static Gradient Copy(Gradient source)
+        {
+            var copy = new Gradient();
+            copy.SetKeys(source.colorKeys, source.alphaKeys);
+            return copy;
+        }
+    }
+}

@@ -1,0 +1,40 @@
+// Stand-in for the Unity engine's UI image (UnityEngine.UI.Image); plain: keeps its sprite and fill amount.
+namespace UnityEngine.UI
+{
+    public class Image : MaskableGraphic
+    {
+        [SerializeField] private Sprite m_Sprite;
+        [SerializeField] private bool m_PreserveAspect;
+        [SerializeField] private float m_FillAmount = 1f;
+
+        public Sprite sprite
+        {
+            get { return m_Sprite; }
+            set
+            {
+                if (m_Sprite == value) return;
+                m_Sprite = value;
+                SetAllDirty();
+            }
+        }
+
+        public bool preserveAspect
+        {
+            get { return m_PreserveAspect; }
+            set { m_PreserveAspect = value; SetVerticesDirty(); }
+        }
+
+        // Kept between 0 and 1, as Unity's is.
+        public float fillAmount
+        {
+            get { return m_FillAmount; }
+            set
+            {
+                float v = Mathf.Clamp01(value);
+                if (v == m_FillAmount) return;
+                m_FillAmount = v;
+                SetVerticesDirty();
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the Unity engine's scroll view (UnityEngine.UI.ScrollRect); plain: keeps its content.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public class ScrollRect : UIBehaviour
+    {
+        [SerializeField] private RectTransform m_Content;
+
+        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+    }
+}
