@@ -49,11 +49,18 @@ namespace Example
             SceneManager.LoadScene(scene);
             var player = new KeyPlayer(actions);
             var time = 0f;
+            string loaded = null;
             while (time < seconds && !Engine.QuitRequested)
             {
                 player.Apply(time);
                 Engine.Step(FrameTime);
                 time += FrameTime;
+                // The engine tells which scene is loaded; the log shows each change.
+                if (SceneManager.GetActiveScene().name != loaded)
+                {
+                    loaded = SceneManager.GetActiveScene().name;
+                    Debug.Log("[Host] Scene loaded: " + loaded);
+                }
             }
         }
 

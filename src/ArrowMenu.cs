@@ -126,8 +126,7 @@ public class ArrowMenu : CanvasBase
         if (itemIndex < 0 || itemIndex >= _menuItems.Length) return;
 
         _currentMenuItem = itemIndex;
-        // The immediate argument is not forwarded, so this tweens unless _tweenIndicator is off.
-        UpdateIndicator(false);
+        UpdateIndicator(immediate);
     }
 
     /// <summary>

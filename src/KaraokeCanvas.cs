@@ -483,7 +483,7 @@ public class KaraokeCanvas : DisplayBase
                         float holderWidth = Mathf.Min(_maximumHolderWidth,
                             karaokeSequence.GetTotalNoteDuration() * _noteSeparationDistance);
                         // Clamped to 1 so the leader indicator stops at the holder's right edge.
-                        newPos.x = (Mathf.Min(1, (elapsedTime - karaokeSequence.StartTime) /
+                        newPos.x = (Mathf.Min(1, (elapsedTime - karaokeSequence.LeaderNoteTimes[0]) /
                                                  karaokeSequence.GetTotalNoteDuration())) * holderWidth;
 
                         if (currentJump >= 0)

@@ -180,6 +180,7 @@ public class KaraokeController : MonoBehaviour
     {
         _gameStarted = true;
         _onEndCalled = false;
+        _hasPlayedLastBar = false;
         _elapsedTime = 0;
         _audioSource.time = _elapsedTime;
         _leaderSource.time = _elapsedTime;

@@ -105,10 +105,8 @@ public class KaraokeReader
 
         public override string ToString()
         {
-            // Writes the player times, not the leader times, so reading the line back shifts every
-            // note later by TimeBetweeenCorrespondingNote.
             return StartTime.ToString("0.000") + "," +
-                string.Join("|", PlayerNoteTimes.Select(f => f.ToString("0.000")).ToArray()) + "," + 
+                string.Join("|", LeaderNoteTimes.Select(f => f.ToString("0.000")).ToArray()) + "," + 
                 TimeBetweeenCorrespondingNote.ToString("0.000") + "," +
                 Notes;
         }

@@ -345,7 +345,7 @@ public class KaraokeTutorial : MonoBehaviour
 
     private void PauseGameplay()
     {
-        _kController.Pause();
+        _kController.Pause(false);
         _karaokeInput.Enabled = false;
     }
 

@@ -34,7 +34,7 @@ public class NotesRecorder : MonoBehaviour
         var s = string.Empty;
         foreach (var data in _allSequences)
         {
-            // Lines are saved in the reader's format but with player times in the times field.
+            // Lines are saved in the reader's format.
             s += data.ToString();
             s += "\n";
         }

@@ -63,12 +63,12 @@ public class PointRandomPos : PointLayoutBase {
 		rdn.Hide();
 
 		outNote = rdn;
-		notes[noteIndex] = rdn;
+		notes[globalNoteId] = rdn;
 
 		// The first note has nothing before it to join, so it gets no curve.
 		if (noteIndex > 0) {
 			GameObject curveGob = GenerateCurve(
-				notes[noteIndex - 1].transform.position, notes[noteIndex].transform.position);
+				notes[globalNoteId - 1].transform.position, notes[globalNoteId].transform.position);
 
 			outCurve = curveGob.GetComponent<BGCurve>();
 		}

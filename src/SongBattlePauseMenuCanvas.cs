@@ -54,7 +54,7 @@ public class SongBattlePauseMenuCanvas : CanvasBase
     {
         Fader.Instance.FadeToBlack(1f).OnComplete(() =>
         {
-            SceneManager.LoadScene(Scenes.DemoMainScene);
+            SceneManager.LoadScene(Scenes.DemoMenu);
             Time.timeScale = 1f;
         }).SetUpdate(true);
     }

@@ -108,6 +108,7 @@ public class WaterDetector : MonoBehaviour
                         var startSpeed = main.startSpeed;
                         startSpeed.constantMin = 0.65f * lifeTimeMult;
                         startSpeed.constantMax = 1.1f * lifeTimeMult;
+                        main.startSpeed = startSpeed;
                         main.startLifetime = 0.9f * size;
 
                         particles.GetComponent<ParticleSystem>().Play();

@@ -8,6 +8,8 @@ namespace Example
     {
         public static void Build()
         {
+            MainCamera(new Vector3(0, 0, -10));
+            Set(Add<DialogLoader>("DialogLoader"), "_dialogFile", "dialog/dialog_demo");
         }
     }
 }

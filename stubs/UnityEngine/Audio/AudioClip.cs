@@ -24,7 +24,10 @@ namespace UnityEngine
             return clip;
         }
 
-        // For the Resources loader: takes the format and length from a WAV file's header; false if it is not one.
+        // Called by the Resources loader with the clip's file.
+        internal void LoadFromFile(string path) => ReadWavHeader(System.IO.File.ReadAllBytes(path));
+
+        // Takes the format and length from a WAV file's header; false if it is not one.
         internal bool ReadWavHeader(byte[] data)
         {
             if (data == null || data.Length < 12) return false;

@@ -120,7 +120,19 @@ namespace UnityEngine
         private static void CopyFields(object src, object dst, Dictionary<object, object> map)
         {
             foreach (FieldInfo f in FieldsOf(src.GetType()))
+            {
+                // Unity serializes no dictionaries, sets, queues or stacks: the copy keeps the one its
+                // constructor made rather than sharing the original's.
+                if (IsUnserializedCollection(f.FieldType) && f.GetValue(dst) != null) continue;
                 f.SetValue(dst, CopyValue(f.GetValue(src), map));
+            }
+        }
+
+        private static bool IsUnserializedCollection(Type t)
+        {
+            if (!t.IsGenericType) return false;
+            Type d = t.GetGenericTypeDefinition();
+            return d == typeof(Dictionary<,>) || d == typeof(HashSet<>) || d == typeof(Queue<>) || d == typeof(Stack<>);
         }
 
         private static bool IsPlainStruct(Type t)
