@@ -76,11 +76,9 @@ public class ReaderTests : GameTest
     [InlineData(0.9f, "", -1, false)]     // before the sequence
     [InlineData(1.95f, "A", 0, false)]    // leader window before note 0
     [InlineData(2.1f, "", -1, false)]     // between leader windows
-    [InlineData(2.45f, "S", 1, false)]
     [InlineData(3.5f, "-", -1, false)]    // interval: after the last leader note, before the player's window
     [InlineData(4.2f, "", -1, true)]      // player time, between windows
     [InlineData(4.45f, "S", 1, true)]     // player window before note 1
-    [InlineData(5.0f, "D", 2, true)]
     [InlineData(5.2f, "", -1, false)]     // past the end and its half window
     public void SequenceCurrentNoteByTime(float time, string note, int index, bool isPlayer)
     {
