@@ -25,7 +25,6 @@ namespace BansheeGz.BGSpline.Curve
         public BGCurvePoint AddPoint(BGCurvePoint point)
         {
             if (point == null) return null;
-            point.curve = this;
             PointList.Add(point);
             version++;
             return point;
@@ -51,8 +50,6 @@ namespace BansheeGz.BGSpline.Curve
             BezierIndependant
         }
 
-        internal BGCurve curve;
-        internal ControlTypeEnum controlType;
         internal Vector3 positionLocal;
         internal Vector3 controlFirstLocal;   // handle before the point, relative to it
         internal Vector3 controlSecondLocal;  // handle after the point, relative to it
@@ -63,8 +60,6 @@ namespace BansheeGz.BGSpline.Curve
         public BGCurvePoint(BGCurve curve, Vector3 position, ControlTypeEnum controlType, Vector3 controlFirst, Vector3 controlSecond,
             bool useWorldCoordinates = false)
         {
-            this.curve = curve;
-            this.controlType = controlType;
             if (useWorldCoordinates && curve != null)
             {
                 positionLocal = curve.ToLocal(position);

@@ -12,7 +12,7 @@ namespace DG.Tweening.Core
 
 namespace DG.Tweening
 {
-    public enum ScrambleMode { None, All, Uppercase, Lowercase, Numerals, Custom }
+    public enum ScrambleMode { None }
 
     public static class DOTween
     {
@@ -35,15 +35,6 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
             => Value(null, duration, () => getter(), v => setter(v), endValue, Lerp.Int);
-
-        public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration)
-            => Value(null, duration, () => getter(), v => setter(v), endValue, Lerp.Vec2);
-
-        public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
-            => Value(null, duration, () => getter(), v => setter(v), endValue, Lerp.Vec3);
-
-        public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
-            => Value(null, duration, () => getter(), v => setter(v), endValue, Lerp.Colour);
 
         public static Tweener To(DOGetter<string> getter, DOSetter<string> setter, string endValue, float duration)
         {
@@ -174,7 +165,5 @@ namespace DG.Tweening
         internal static Vector2 Vec2(Vector2 a, Vector2 b, float t) => new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
         internal static Vector3 Vec3(Vector3 a, Vector3 b, float t)
             => new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-        internal static Color Colour(Color a, Color b, float t)
-            => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
     }
 }

@@ -13,8 +13,6 @@ namespace DG.Tweening
         string start;
 
         internal bool richText;
-        internal ScrambleMode scrambleMode = ScrambleMode.None;
-        internal string scrambleChars;
 
         internal StringTweener(float duration, Func<string> get, Action<string> set, string end)
         {
@@ -55,46 +53,20 @@ namespace DG.Tweening
                 sb.Append(part);
             }
 
-            if (scrambleMode != ScrambleMode.None)
+            // What is left of the old text after the revealed part, shrinking as the tween runs.
+            List<string> startParts = Split(start, richText);
+            int startLetters = CountLetters(startParts);
+            int keep = (int)Math.Round((startLetters - shown) * (1.0 - easedProgress));
+            int index = 0;
+            foreach (string part in startParts)
             {
-                string pool = ScramblePool();
-                for (int i = shown; i < endLetters && pool.Length > 0; i++)
-                {
-                    sb.Append(pool[UnityEngine.Random.Range(0, pool.Length)]);
-                }
-            }
-            else
-            {
-                // What is left of the old text after the revealed part, shrinking as the tween runs.
-                List<string> startParts = Split(start, richText);
-                int startLetters = CountLetters(startParts);
-                int keep = (int)Math.Round((startLetters - shown) * (1.0 - easedProgress));
-                int index = 0;
-                foreach (string part in startParts)
-                {
-                    if (keep <= 0) break;
-                    if (part.Length > 1 && part[0] == '<') continue;
-                    if (index++ < shown) continue;
-                    sb.Append(part);
-                    keep--;
-                }
+                if (keep <= 0) break;
+                if (part.Length > 1 && part[0] == '<') continue;
+                if (index++ < shown) continue;
+                sb.Append(part);
+                keep--;
             }
             set(sb.ToString());
-        }
-
-        string ScramblePool()
-        {
-            const string upper = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-            const string lower = "abcdefghijklmnopqrstuvwxyz";
-            const string digits = "0123456789";
-            switch (scrambleMode)
-            {
-                case ScrambleMode.Uppercase: return upper;
-                case ScrambleMode.Lowercase: return lower;
-                case ScrambleMode.Numerals: return digits;
-                case ScrambleMode.Custom: return string.IsNullOrEmpty(scrambleChars) ? upper + lower + digits : scrambleChars;
-                default: return upper + lower + digits;
-            }
         }
 
         // Letters one by one; with rich text, each whole <tag> is one part that takes no time to show.

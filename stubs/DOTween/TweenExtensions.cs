@@ -11,11 +11,6 @@ namespace DG.Tweening
             else DOTween.Remove(t);
         }
 
-        public static void Complete(this Tween t)
-        {
-            Complete(t, false);
-        }
-
         // Jumps to the end values and fires OnComplete (nested tweens' too); withCallbacks: also a
         // Sequence's inserted callbacks not yet reached.
         public static void Complete(this Tween t, bool withCallbacks)

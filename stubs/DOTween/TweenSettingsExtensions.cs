@@ -40,8 +40,6 @@ namespace DG.Tweening
             if (t is StringTweener s)
             {
                 s.richText = richTextEnabled;
-                s.scrambleMode = scrambleMode;
-                s.scrambleChars = scrambleChars;
             }
             return t;
         }

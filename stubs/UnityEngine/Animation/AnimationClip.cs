@@ -31,16 +31,6 @@ namespace UnityEngine
         public float length { get => _length; set => _length = Mathf.Max(0f, value); }
         public bool isLooping { get => _isLooping; set => _isLooping = value; }
 
-        public AnimationEvent[] events
-        {
-            get => (AnimationEvent[])_events.Clone();
-            set
-            {
-                _events = value == null ? new AnimationEvent[0] : (AnimationEvent[])value.Clone();
-                SortEvents();
-            }
-        }
-
         public void AddEvent(AnimationEvent evt)
         {
             if (evt == null) return;

@@ -34,8 +34,6 @@ namespace UnityEngine
             }
         }
 
-        public float speed { get => _speed; set => _speed = value; }
-
         public void SetTrigger(string name)
         {
             Param(name).boolValue = true;
@@ -69,8 +67,6 @@ namespace UnityEngine
         public bool GetBool(string name) => Param(name).boolValue;
 
         public void SetFloat(string name, float value) => Param(name).floatValue = value;
-
-        public float GetFloat(string name) => Param(name).floatValue;
 
         public void SetInteger(string name, int value) => Param(name).intValue = value;
 

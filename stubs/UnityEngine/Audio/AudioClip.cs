@@ -4,7 +4,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         private int _samples;
-        private int _channels = 1;
         private int _frequency = 44100;
 
         // A blank clip, as the Resources loader makes.
@@ -13,9 +12,6 @@ namespace UnityEngine
         }
 
         public float length => _frequency > 0 ? _samples / (float)_frequency : 0f;
-        public int samples => _samples;
-        public int channels => _channels;
-        public int frequency => _frequency;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
@@ -61,7 +57,6 @@ namespace UnityEngine
         internal void SetFormat(int lengthSamples, int channels, int frequency)
         {
             _samples = Mathf.Max(0, lengthSamples);
-            _channels = Mathf.Max(1, channels);
             _frequency = Mathf.Max(1, frequency);
         }
     }

@@ -7,7 +7,6 @@ namespace UnityEngine
         private float _volume = 1f;
         private float _pitch = 1f;
         private bool _loop;
-        private bool _mute;
         private bool _playOnAwake = true;
         private float _time;
         private bool _playing;
@@ -16,9 +15,7 @@ namespace UnityEngine
 
         public AudioClip clip { get => _clip; set => _clip = value; }
         public float volume { get => _volume; set => _volume = Mathf.Clamp01(value); }
-        public float pitch { get => _pitch; set => _pitch = value; }
         public bool loop { get => _loop; set => _loop = value; }
-        public bool mute { get => _mute; set => _mute = value; }
         public bool playOnAwake { get => _playOnAwake; set => _playOnAwake = value; }
 
         // Seconds into the clip; a start position can be set before Play.
@@ -37,12 +34,6 @@ namespace UnityEngine
             _playing = true;
             _paused = false;
             _delay = 0;
-        }
-
-        public void PlayDelayed(float delay)
-        {
-            Play();
-            if (_playing) _delay = Mathf.Max(0f, delay);
         }
 
         // The start is given on the AudioSettings.dspTime clock.

@@ -18,7 +18,6 @@ namespace UnityEngine
     public class WaitForSecondsRealtime
     {
         public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
     }
 
     public sealed class Coroutine : YieldInstruction

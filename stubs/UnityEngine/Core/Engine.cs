@@ -15,7 +15,6 @@ namespace UnityEngine
         internal static int AssetDepth;
         internal static bool InEndOfFrame;
         internal static Scene s_ActiveScene;
-        internal static double s_LevelLoadTime;
 
         private static int s_DeferDepth;
         private static readonly Dictionary<GameObject, bool> s_Deferred = new Dictionary<GameObject, bool>();
@@ -59,9 +58,6 @@ namespace UnityEngine
             s_Scenes.Add(new KeyValuePair<string, Action>(name, build));
         }
 
-        // Loads a scene at once (the host's first scene); scripts' SceneManager.LoadScene waits for the end of the frame.
-        public static void LoadScene(string name) => DoLoadScene(name);
-
         // Runs host code that builds objects; their Awake/OnEnable wait until it returns, as in a scene load.
         public static void Build(Action build)
         {
@@ -81,14 +77,6 @@ namespace UnityEngine
             if (!Path.IsPathRooted(full)) full = Path.Combine(DataPath, path);
             if (!File.Exists(full) && File.Exists(full + ".prefab")) full += ".prefab";
             return PrefabLoader.LoadAsset(Path.GetFullPath(full));
-        }
-
-        // Sends OnApplicationPause(paused) to the scripts that have it.
-        public static void SetApplicationPaused(bool paused)
-        {
-            foreach (Component c in s_Components.ToArray())
-                if (!c.m_Destroyed && c.m_Live && c.MessagesSet.OnApplicationPause != null)
-                    Messages.Call(c, c.MessagesSet.OnApplicationPause, new object[] { paused });
         }
 
         // One frame of that length.
@@ -168,7 +156,6 @@ namespace UnityEngine
                 Resources.ClearCache();
                 QuitRequested = false;
                 s_ActiveScene = default;
-                s_LevelLoadTime = 0;
                 Exceptions.Clear();
             }
             finally { s_Resetting = false; }
@@ -459,8 +446,6 @@ namespace UnityEngine
         // ---- scenes ----
         internal static void RequestScene(string name) => s_PendingScene = name;
 
-        internal static string SceneNameAt(int index) => index >= 0 && index < s_Scenes.Count ? s_Scenes[index].Key : null;
-
         private static void DoLoadScene(string name)
         {
             int index = s_Scenes.FindIndex(e => e.Key == name);
@@ -474,15 +459,7 @@ namespace UnityEngine
             for (int i = s_PendingDestroy.Count - 1; i >= 0; i--)
                 if (s_PendingDestroy[i].Key.m_Destroyed) s_PendingDestroy.RemoveAt(i);
             s_ActiveScene = new Scene(name, index);
-            s_LevelLoadTime = Time.s_Time;
             Build(s_Scenes[index].Value);
-        }
-
-        // ---- finding ----
-        internal static IEnumerable<GameObject> SceneGameObjects()
-        {
-            for (int i = 0; i < s_Objects.Count; i++)
-                if (!s_Objects[i].m_Destroyed) yield return s_Objects[i];
         }
 
         private static bool IsActive(Component c) => c.m_Live || c.m_GameObject.activeInHierarchy;

@@ -7,9 +7,6 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
         Return = 13,
         Pause = 19,
         Escape = 27,
@@ -18,21 +15,10 @@ namespace UnityEngine
         Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
         A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
         N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
-        Delete = 127,
-        KeypadEnter = 271,
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,
-        LeftArrow = 276,
-        RightShift = 303,
-        LeftShift = 304,
-        RightControl = 305,
-        LeftControl = 306,
-        RightAlt = 307,
-        LeftAlt = 308,
-        Mouse0 = 323,
-        Mouse1 = 324,
-        Mouse2 = 325
+        LeftArrow = 276
     }
 
     public static class Input
@@ -106,7 +92,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
 
-        public static bool anyKey => s_Held.Count > 0 || s_MouseHeld[0] || s_MouseHeld[1] || s_MouseHeld[2];
         public static bool anyKeyDown => s_Down.Count > 0 || s_MouseDown[0] || s_MouseDown[1] || s_MouseDown[2];
         public static string inputString => s_Chars.ToString();
 
@@ -139,7 +124,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool GetMouseButton(int button) => button >= 0 && button < s_MouseHeld.Length && s_MouseHeld[button];
         public static bool GetMouseButtonDown(int button) => button >= 0 && button < s_MouseDown.Length && s_MouseDown[button];
         public static bool GetMouseButtonUp(int button) => button >= 0 && button < s_MouseUp.Length && s_MouseUp[button];
     }

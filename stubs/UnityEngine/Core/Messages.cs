@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     internal sealed class MessageSet
     {
-        public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationPause;
+        public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy;
     }
 
     internal static class Messages
@@ -31,7 +31,6 @@ namespace UnityEngine
                     LateUpdate = Find(type, "LateUpdate", 0),
                     OnDisable = Find(type, "OnDisable", 0),
                     OnDestroy = Find(type, "OnDestroy", 0),
-                    OnApplicationPause = Find(type, "OnApplicationPause", 1),
                 };
                 s_Sets[type] = set;
             }

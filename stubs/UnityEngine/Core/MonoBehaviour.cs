@@ -19,20 +19,6 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) Coroutines.Stop(routine);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            if (routine == null || m_Coroutines == null) return;
-            foreach (Coroutine c in m_Coroutines.ToArray())
-                if (c.m_Routine == routine) Coroutines.Stop(c);
-        }
-
-        public void StopAllCoroutines() => Coroutines.StopAll(this);
-
         public static void print(object message) => Debug.Log(message);
     }
 }

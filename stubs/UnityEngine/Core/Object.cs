@@ -25,8 +25,6 @@ namespace UnityEngine
         internal virtual string GetName() => m_Name;
         internal virtual void SetName(string value) => m_Name = value ?? "";
 
-        public int GetInstanceID() => m_InstanceId;
-
         public override string ToString() => (m_Destroyed ? "null" : name) + " (" + GetType().FullName + ")";
         public override bool Equals(object other) => ReferenceEquals(this, other) || (other == null && m_Destroyed);
         public override int GetHashCode() => m_InstanceId;
@@ -51,16 +49,8 @@ namespace UnityEngine
             return copy;
         }
 
-        // ---- Instantiate ----
-        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Instantiate(original, parent, true, position, rotation);
-
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, false, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Instantiate(original, parent, worldPositionStays, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Instantiate(original, null, true, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, true, position, rotation);
 
@@ -71,12 +61,6 @@ namespace UnityEngine
         {
             if (obj == null) return;
             Engine.ScheduleDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj == null) return;
-            Engine.DestroyNow(obj, true);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -100,13 +84,6 @@ namespace UnityEngine
         {
             var list = new List<T>();
             foreach (Object o in Engine.EnumerateSceneObjects(typeof(T))) list.Add((T)o);
-            return list.ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            var list = new List<Object>();
-            foreach (Object o in Engine.EnumerateSceneObjects(type)) list.Add(o);
             return list.ToArray();
         }
     }

@@ -58,8 +58,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             var result = new List<Object>();

@@ -19,9 +19,6 @@ namespace UnityEngine
         public static float time => (float)(s_InFixedStep ? s_FixedTime : s_Time);
         public static float unscaledTime => (float)s_UnscaledTime;
         public static float realtimeSinceStartup => (float)s_Realtime;
-        public static float fixedTime => (float)s_FixedTime;
-        public static float timeSinceLevelLoad => (float)(s_Time - Engine.s_LevelLoadTime);
-        public static int frameCount => s_FrameCount;
 
         public static float fixedDeltaTime
         {

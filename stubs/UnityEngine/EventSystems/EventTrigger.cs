@@ -13,13 +13,8 @@ namespace UnityEngine.EventSystems
         PointerUp = 3,
         PointerClick = 4,
         Drag = 5,
-        Drop = 6,
-        Scroll = 7,
-        UpdateSelected = 8,
         Select = 9,
         Deselect = 10,
-        Move = 11,
-        InitializePotentialDrag = 12,
         BeginDrag = 13,
         EndDrag = 14,
         Submit = 15,
@@ -43,16 +38,6 @@ namespace UnityEngine.EventSystems
         }
 
         [SerializeField] private List<Entry> m_Delegates;
-
-        public List<Entry> triggers
-        {
-            get
-            {
-                if (m_Delegates == null) m_Delegates = new List<Entry>();
-                return m_Delegates;
-            }
-            set { m_Delegates = value; }
-        }
 
         private void Execute(EventTriggerType id, BaseEventData eventData)
         {

@@ -5,17 +5,7 @@ namespace UnityEngine
     {
         Constant = 0,
         Curve = 1,
-        TwoCurves = 2,
         TwoConstants = 3
-    }
-
-    public enum ParticleSystemGradientMode
-    {
-        Color = 0,
-        Gradient = 1,
-        TwoColors = 2,
-        TwoGradients = 3,
-        RandomColor = 4
     }
 
     public sealed class ParticleSystem : Component
@@ -26,7 +16,6 @@ namespace UnityEngine
         private bool _playOnAwake = true;
         private MinMaxCurve _startLifetime = new MinMaxCurve(5f);
         private MinMaxCurve _startSpeed = new MinMaxCurve(5f);
-        private MinMaxGradient _startColor = new MinMaxGradient(Color.white);
         private float _simulationSpeed = 1f;
 
         // State, on the system's own clock (scaled game time times simulationSpeed).
@@ -50,14 +39,6 @@ namespace UnityEngine
                 m_ConstantMax = constant;
             }
 
-            public MinMaxCurve(float min, float max)
-            {
-                m_Mode = ParticleSystemCurveMode.TwoConstants;
-                m_ConstantMin = min;
-                m_ConstantMax = max;
-            }
-
-            public ParticleSystemCurveMode mode { get => m_Mode; set => m_Mode = value; }
             // As in Unity, the single constant and the upper constant are the same value.
             public float constant { get => m_ConstantMax; set => m_ConstantMax = value; }
             public float constantMin { get => m_ConstantMin; set => m_ConstantMin = value; }
@@ -66,34 +47,6 @@ namespace UnityEngine
             internal float Longest => m_Mode == ParticleSystemCurveMode.TwoConstants ? Mathf.Max(m_ConstantMin, m_ConstantMax) : m_ConstantMax;
 
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
-        }
-
-        public struct MinMaxGradient
-        {
-            private ParticleSystemGradientMode m_Mode;
-            private Color m_ColorMin;
-            private Color m_ColorMax;
-
-            public MinMaxGradient(Color color)
-            {
-                m_Mode = ParticleSystemGradientMode.Color;
-                m_ColorMin = color;
-                m_ColorMax = color;
-            }
-
-            public MinMaxGradient(Color min, Color max)
-            {
-                m_Mode = ParticleSystemGradientMode.TwoColors;
-                m_ColorMin = min;
-                m_ColorMax = max;
-            }
-
-            public ParticleSystemGradientMode mode { get => m_Mode; set => m_Mode = value; }
-            public Color color { get => m_ColorMax; set => m_ColorMax = value; }
-            public Color colorMin { get => m_ColorMin; set => m_ColorMin = value; }
-            public Color colorMax { get => m_ColorMax; set => m_ColorMax = value; }
-
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
 
         // A view of the system's settings: setting a property writes into the system, as in Unity.
@@ -105,11 +58,8 @@ namespace UnityEngine
 
             public float duration { get => m_System._duration; set => m_System._duration = Mathf.Max(0.05f, value); }
             public bool loop { get => m_System._loop; set => m_System._loop = value; }
-            public bool playOnAwake { get => m_System._playOnAwake; set => m_System._playOnAwake = value; }
             public MinMaxCurve startLifetime { get => m_System._startLifetime; set => m_System._startLifetime = value; }
             public MinMaxCurve startSpeed { get => m_System._startSpeed; set => m_System._startSpeed = value; }
-            public MinMaxGradient startColor { get => m_System._startColor; set => m_System._startColor = value; }
-            public float simulationSpeed { get => m_System._simulationSpeed; set => m_System._simulationSpeed = value; }
         }
 
         public MainModule main => new MainModule(this);

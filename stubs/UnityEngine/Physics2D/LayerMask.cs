@@ -8,8 +8,6 @@ namespace UnityEngine
 
         private int m_Mask;
 
-        public int value { get => m_Mask; set => m_Mask = value; }
-
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
 
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
@@ -35,12 +33,6 @@ namespace UnityEngine
                 if (LayerNames[i] == layerName) return i;
             }
             return -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= LayerNames.Length) return "";
-            return LayerNames[layer];
         }
 
         public static int GetMask(params string[] layerNames)

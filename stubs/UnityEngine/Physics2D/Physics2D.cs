@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         // Two shapes closer than this count as touching, so a body resting on the ground keeps its contact.
         private const float ContactSlop = 0.01f;
@@ -18,9 +17,6 @@ namespace UnityEngine
         private static Vector2 _gravity = new Vector2(0f, -9.81f);
         private static bool _queriesHitTriggers = true;
         private static Dictionary<Pair, Contact> _contacts = new Dictionary<Pair, Contact>(new PairComparer());
-
-        public static Vector2 gravity { get => _gravity; set => _gravity = value; }
-        public static bool queriesHitTriggers { get => _queriesHitTriggers; set => _queriesHitTriggers = value; }
 
         static Physics2D()
         {

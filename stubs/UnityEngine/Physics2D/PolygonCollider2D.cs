@@ -9,12 +9,6 @@ namespace UnityEngine
             new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f)
         };
 
-        public Vector2[] points
-        {
-            get => (Vector2[])_points.Clone();
-            set => _points = value == null ? new Vector2[0] : (Vector2[])value.Clone();
-        }
-
         // Bounds cover every point; the shape inside is not tested.
         internal override void GetLocalRect(out Vector2 min, out Vector2 max)
         {

@@ -10,7 +10,6 @@ namespace UnityEngine
     public enum RigidbodyType2D
     {
         Dynamic = 0,
-        Kinematic = 1,
         Static = 2
     }
 
@@ -20,7 +19,6 @@ namespace UnityEngine
         None = 0,
         FreezePositionX = 1,
         FreezePositionY = 2,
-        FreezeRotation = 4,
         FreezePosition = 3,
         FreezeAll = 7
     }
@@ -43,12 +41,6 @@ namespace UnityEngine
         public float mass { get => _mass; set => _mass = value > 0f ? value : 0.0001f; }
         public float drag { get => _drag; set => _drag = Mathf.Max(0f, value); }
         public bool simulated { get => _simulated; set => _simulated = value; }
-        public RigidbodyType2D bodyType { get => _bodyType; set => _bodyType = value; }
-        public bool isKinematic
-        {
-            get => _bodyType == RigidbodyType2D.Kinematic;
-            set => _bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
-        }
         public RigidbodyConstraints2D constraints { get => _constraints; set => _constraints = value; }
 
         public Vector2 position

@@ -39,16 +39,9 @@ namespace UnityEngine
         public float aspect { get => _aspect; set => _aspect = value; }
         public Color backgroundColor { get => _backgroundColor; set => _backgroundColor = value; }
 
-        // Screen and world coordinates are the same here.
-        public Vector3 ScreenToWorldPoint(Vector3 position) => position;
-        public Vector3 WorldToScreenPoint(Vector3 position) => position;
-
-        public void ResetAspect() => _aspect = DefaultAspect;
-
         // Nothing is rendered, so the matrices and sort settings have nothing to reset.
         public void ResetCullingMatrix() { }
         public void ResetProjectionMatrix() { }
         public void ResetTransparencySortSettings() { }
-        public void ResetWorldToCameraMatrix() { }
     }
 }

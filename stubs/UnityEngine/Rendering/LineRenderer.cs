@@ -8,7 +8,6 @@ namespace UnityEngine
         private float _endWidth = 1f;
         private float _widthMultiplier = 1f;
         private Gradient _colorGradient = new Gradient();
-        private bool _useWorldSpace = true;
 
         public int positionCount
         {
@@ -41,50 +40,15 @@ namespace UnityEngine
             return _positions[index];
         }
 
-        // Copies up to positionCount points; the count itself is not changed.
-        public void SetPositions(Vector3[] positions)
-        {
-            if (positions == null) return;
-            System.Array.Copy(positions, _positions, Mathf.Min(positions.Length, _positions.Length));
-        }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            if (positions == null) return 0;
-            int count = Mathf.Min(positions.Length, _positions.Length);
-            System.Array.Copy(_positions, positions, count);
-            return count;
-        }
-
         public float startWidth { get => _startWidth; set => _startWidth = value; }
         public float endWidth { get => _endWidth; set => _endWidth = value; }
         public float widthMultiplier { get => _widthMultiplier; set => _widthMultiplier = value; }
-        public bool useWorldSpace { get => _useWorldSpace; set => _useWorldSpace = value; }
 
         // A copy each way, as in Unity: change the copy and assign it back.
         public Gradient colorGradient
         {
             get => Copy(_colorGradient);
             set => _colorGradient = value == null ? new Gradient() : Copy(value);
-        }
-
-        public Color startColor
-        {
-            get => _colorGradient.Evaluate(0f);
-            set => SetEnds(value, endColor);
-        }
-
-        public Color endColor
-        {
-            get => _colorGradient.Evaluate(1f);
-            set => SetEnds(startColor, value);
-        }
-
-        private void SetEnds(Color start, Color end)
-        {
-            _colorGradient.SetKeys(
-                new[] { new GradientColorKey(start, 0f), new GradientColorKey(end, 1f) },
-                new[] { new GradientAlphaKey(start.a, 0f), new GradientAlphaKey(end.a, 1f) });
         }
 
         private static Gradient Copy(Gradient source)

@@ -26,10 +26,6 @@ namespace UnityEngine
 
         public int renderQueue { get => _renderQueue; set => _renderQueue = value; }
 
-        public void SetFloat(string name, float value) => _floats[name] = value;
-
-        public float GetFloat(string name) => _floats.TryGetValue(name, out float v) ? v : 0f;
-
         public void SetColor(string name, Color value) => _colors[name] = value;
 
         // The main colour starts white, as a sprite shader's tint does.
@@ -44,10 +40,6 @@ namespace UnityEngine
     {
         private Dictionary<string, float> _floats = new Dictionary<string, float>();
         private Dictionary<string, Color> _colors = new Dictionary<string, Color>();
-
-        public void SetFloat(string name, float value) => _floats[name] = value;
-
-        public float GetFloat(string name) => _floats.TryGetValue(name, out float v) ? v : 0f;
 
         public void SetColor(string name, Color value) => _colors[name] = value;
 

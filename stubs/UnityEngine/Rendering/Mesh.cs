@@ -24,6 +24,5 @@ namespace UnityEngine
         private Mesh _mesh;
 
         public Mesh mesh { get => _mesh; set => _mesh = value; }
-        public Mesh sharedMesh { get => _mesh; set => _mesh = value; }
     }
 }

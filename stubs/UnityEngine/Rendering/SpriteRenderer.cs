@@ -6,12 +6,10 @@ namespace UnityEngine
         private Sprite _sprite;
         private Color _color = Color.white;
         private bool _flipX;
-        private bool _flipY;
 
         public Sprite sprite { get => _sprite; set => _sprite = value; }
         public Color color { get => _color; set => _color = value; }
         public bool flipX { get => _flipX; set => _flipX = value; }
-        public bool flipY { get => _flipY; set => _flipY = value; }
 
         // Placeholder sprites have no pixels, so every sprite is one unit square, placed by the transform.
         internal override Bounds GetWorldBounds()

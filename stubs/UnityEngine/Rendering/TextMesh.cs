@@ -5,10 +5,8 @@ namespace UnityEngine
     {
         private string _text = "";
         private Color _color = Color.white;
-        private int _fontSize;
 
         public string text { get => _text; set => _text = value; }
         public Color color { get => _color; set => _color = value; }
-        public int fontSize { get => _fontSize; set => _fontSize = value; }
     }
 }

@@ -4,7 +4,6 @@ namespace UnityEngine
     public enum RenderMode
     {
         ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
         WorldSpace = 2
     }
 
@@ -15,12 +14,10 @@ namespace UnityEngine
         [SerializeField] private Camera m_Camera;
         [SerializeField] private int m_SortingOrder;
         [SerializeField] private string m_SortingLayerName = "Default";
-        [SerializeField] private bool m_OverrideSorting;
 
         public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
         public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
         public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
-        public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private bool m_RaycastTarget = true;
-        [SerializeField] private Material m_Material;
 
         // Set when the look changed since it was last drawn; nothing draws here, so it only records it.
         internal bool verticesDirty;
@@ -29,17 +28,6 @@ namespace UnityEngine.UI
         {
             get { return m_RaycastTarget; }
             set { m_RaycastTarget = value; }
-        }
-
-        public virtual Material material
-        {
-            get { return m_Material; }
-            set
-            {
-                if (m_Material == value) return;
-                m_Material = value;
-                SetMaterialDirty();
-            }
         }
 
         public RectTransform rectTransform

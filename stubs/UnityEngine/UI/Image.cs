@@ -4,7 +4,6 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private bool m_PreserveAspect;
         [SerializeField] private float m_FillAmount = 1f;
 
         public Sprite sprite
@@ -16,12 +15,6 @@ namespace UnityEngine.UI
                 m_Sprite = value;
                 SetAllDirty();
             }
-        }
-
-        public bool preserveAspect
-        {
-            get { return m_PreserveAspect; }
-            set { m_PreserveAspect = value; SetVerticesDirty(); }
         }
 
         // Kept between 0 and 1, as Unity's is.

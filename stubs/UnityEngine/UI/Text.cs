@@ -4,7 +4,6 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] private string m_Text = string.Empty;
-        [SerializeField] private int m_FontSize = 14;
 
         public virtual string text
         {
@@ -14,17 +13,6 @@ namespace UnityEngine.UI
                 string v = value ?? string.Empty;
                 if (v == m_Text) return;
                 m_Text = v;
-                SetVerticesDirty();
-            }
-        }
-
-        public int fontSize
-        {
-            get { return m_FontSize; }
-            set
-            {
-                if (value == m_FontSize) return;
-                m_FontSize = value;
                 SetVerticesDirty();
             }
         }

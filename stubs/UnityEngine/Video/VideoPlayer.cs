@@ -7,15 +7,6 @@ namespace UnityEngine.Video
         Url = 1
     }
 
-    public enum VideoRenderMode
-    {
-        CameraFarPlane = 0,
-        CameraNearPlane = 1,
-        RenderTexture = 2,
-        MaterialOverride = 3,
-        APIOnly = 4
-    }
-
     public sealed class VideoClip : Object
     {
         private double _length;
@@ -40,7 +31,6 @@ namespace UnityEngine.Video
         private VideoSource _source = VideoSource.VideoClip;
         private VideoClip _clip;
         private string _url = "";
-        private VideoRenderMode _renderMode = VideoRenderMode.CameraFarPlane;
         private Camera _targetCamera;
         private float _targetCameraAlpha = 1f;
         private bool _isLooping;
@@ -54,13 +44,8 @@ namespace UnityEngine.Video
         public VideoSource source { get => _source; set { _source = value; Unprepare(); } }
         public VideoClip clip { get => _clip; set { _clip = value; Unprepare(); } }
         public string url { get => _url; set { _url = value ?? ""; Unprepare(); } }
-        public VideoRenderMode renderMode { get => _renderMode; set => _renderMode = value; }
         public Camera targetCamera { get => _targetCamera; set => _targetCamera = value; }
         public float targetCameraAlpha { get => _targetCameraAlpha; set => _targetCameraAlpha = Mathf.Clamp01(value); }
-        public bool isLooping { get => _isLooping; set => _isLooping = value; }
-
-        public bool isPrepared => _prepared;
-        public bool isPlaying => _playing;
 
         public double time
         {
@@ -105,15 +90,6 @@ namespace UnityEngine.Video
         {
             _playing = false;
             _playWhenPrepared = false;
-        }
-
-        public void Stop()
-        {
-            _playing = false;
-            _playWhenPrepared = false;
-            _preparing = false;
-            _prepared = false;
-            _time = 0.0;
         }
 
         private bool HasContent => _source == VideoSource.VideoClip ? _clip != null : !string.IsNullOrEmpty(_url);
