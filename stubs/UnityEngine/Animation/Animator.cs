@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's animator (UnityEngine.Animator): keeps its parameters and plays a controller's clip of the same name as a trigger, bool or Play call, sending the clip's events.
+// Stand-in for the Unity engine's animator (UnityEngine.Animator): keeps its parameters and plays a controller's clip of the same name as a trigger, bool or Play call, sending the clip's events (each written to the log).
 using System;
 using System.Collections.Generic;
 
@@ -152,6 +152,7 @@ namespace UnityEngine
                 bool due = (evt.time > from || (includeStart && evt.time >= from)) && evt.time <= to;
                 if (!due) continue;
                 object arg = EventArgument(evt);
+                Debug.Log("[Animator] " + clip.name + " event " + evt.functionName);
                 gameObject.SendMessage(evt.functionName, arg, SendMessageOptions.DontRequireReceiver);
                 if (!ReferenceEquals(_clip, clip) || _clipFresh || this == null) return false;
             }
