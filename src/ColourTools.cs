@@ -104,6 +104,19 @@ public static class ColourTools
         return new Color(HexByte(hex, 0), HexByte(hex, 2), HexByte(hex, 4), HexByte(hex, 6));
     }
 
+    /// <summary>
+    /// The reverse of HexToColor: opaque black is "000000FF".
+    /// </summary>
+    public static string ColorToHex(Color colour)
+    {
+        return ToHexByte(colour.r) + ToHexByte(colour.g) + ToHexByte(colour.b) + ToHexByte(colour.a);
+    }
+
+    private static string ToHexByte(float channel)
+    {
+        return Mathf.RoundToInt(Mathf.Clamp01(channel) * 255f).ToString("X2");
+    }
+
     private static float HexByte(string hex, int start)
     {
         return int.Parse(hex.Substring(start, 2), NumberStyles.HexNumber) / 255f;

@@ -55,7 +55,7 @@ public class Fader : MonoBehaviour
     /// </summary>
     public Tween FadeToColor(Color colour, float duration = 1f, bool fadeSound = false)
     {
-        PlayerPrefs.SetString(PlayerPrefStrings.PrevFadeColour, ToHex(colour));
+        PlayerPrefs.SetString(PlayerPrefStrings.PrevFadeColour, ColourTools.ColorToHex(colour));
 
         if (fadeSound)
         {
@@ -122,18 +122,5 @@ public class Fader : MonoBehaviour
         {
             DOTween.To(() => source.volume, value => source.volume = value, volume, duration).SetTarget(source);
         }
-    }
-
-    /// <summary>
-    /// RRGGBBAA, the form ColourTools.HexToColor reads; e.g. opaque black is "000000FF".
-    /// </summary>
-    private static string ToHex(Color colour)
-    {
-        return ToHexByte(colour.r) + ToHexByte(colour.g) + ToHexByte(colour.b) + ToHexByte(colour.a);
-    }
-
-    private static string ToHexByte(float channel)
-    {
-        return Mathf.RoundToInt(Mathf.Clamp01(channel) * 255f).ToString("X2");
     }
 }

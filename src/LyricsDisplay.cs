@@ -84,12 +84,6 @@ public class LyricsDisplay : MonoBehaviour
             return sentence;
         }
 
-        return "<color=#" + ToHex(_sungColour) + ">" + sentence.Substring(0, sungLength) + "</color>" + sentence.Substring(sungLength);
-    }
-
-    private static string ToHex(Color colour)
-    {
-        return Mathf.RoundToInt(colour.r * 255f).ToString("X2") + Mathf.RoundToInt(colour.g * 255f).ToString("X2") +
-               Mathf.RoundToInt(colour.b * 255f).ToString("X2") + Mathf.RoundToInt(colour.a * 255f).ToString("X2");
+        return "<color=#" + ColourTools.ColorToHex(_sungColour) + ">" + sentence.Substring(0, sungLength) + "</color>" + sentence.Substring(sungLength);
     }
 }
