@@ -1,7 +1,6 @@
 // What the scene builders share: objects, prefabs from src/Prefabs, and the inspector's part of
 // setting a script's serialized fields.
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -60,23 +59,8 @@ namespace Example
         /// </summary>
         public static T Set<T>(T target, string member, object value) where T : class
         {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-                var field = type.GetField(member, flags);
-                if (field != null)
-                {
-                    field.SetValue(target, value);
-                    return target;
-                }
-                var property = type.GetProperty(member, flags);
-                if (property != null && property.CanWrite)
-                {
-                    property.SetValue(target, value);
-                    return target;
-                }
-            }
-            throw new MissingMemberException(target.GetType().Name, member);
+            Engine.SetMember(target, member, value);
+            return target;
         }
     }
 }

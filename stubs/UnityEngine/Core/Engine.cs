@@ -79,6 +79,12 @@ namespace UnityEngine
             return PrefabLoader.LoadAsset(Path.GetFullPath(full));
         }
 
+        // Sets a script's serialized field or property (any visibility, inherited), as the inspector does.
+        public static void SetMember(object target, string name, object value)
+        {
+            if (!PrefabLoader.SetValue(target, name, value)) throw new MissingMemberException(target.GetType().Name, name);
+        }
+
         // One frame of that length.
         public static void Step(float seconds)
         {

@@ -230,6 +230,15 @@ namespace UnityEngine
             else if (((PropertyInfo)m).SetMethod != null) ((PropertyInfo)m).SetValue(target, value);
         }
 
+        // The host's part of the inspector: sets a field or property found as a prefab attribute is; false when there is none.
+        internal static bool SetValue(object target, string name, object value)
+        {
+            MemberInfo member = FindMember(target.GetType(), name);
+            if (member == null) return false;
+            SetMemberValue(target, member, value);
+            return true;
+        }
+
         private static void SetMember(object target, string name, string value, Context ctx)
         {
             MemberInfo member = FindMember(target.GetType(), name);
