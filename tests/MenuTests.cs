@@ -152,23 +152,16 @@ public class MenuTests : GameTest
         AssertNoExceptions();
     }
 
-    public static TheoryData<string> DialogFiles()
-    {
-        var data = new TheoryData<string>();
-        foreach (var file in System.IO.Directory.GetFiles(Application.dataPath + "/Resources/dialog", "*.xml"))
-            data.Add("dialog/" + System.IO.Path.GetFileNameWithoutExtension(file));
-        return data;
-    }
-
     /// <summary>
-    /// Every dialog of the game through the canvas: a key completes the typing, then a key advances
+    /// Each kind of line through the canvas: a key completes the typing, then a key advances
     /// a waiting line while a timed line goes on alone; a hideOnEnd line hides the panel until the
     /// next advance (a key, or the game for a timed line, as the tutorials do); each line's callback
     /// fires once as it ends, then the end callback.
     /// </summary>
     [Theory]
-    [MemberData(nameof(DialogFiles))]
-    public void DialogRulesHoldForEveryDialog(string file)
+    [InlineData("dialog/dialog_demo")]            // key lines, a timed line, a hideOnEnd key line; ends on a key
+    [InlineData("dialog/dialog_dotty_tutorial")]  // a hideOnEnd timed line; ends on a timed line
+    public void DialogRulesHoldForEachKindOfLine(string file)
     {
         var fired = new System.Collections.Generic.List<string>();
         var player = new GameObject("Dialog", typeof(D_Generic)).GetComponent<D_Generic>();

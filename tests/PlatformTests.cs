@@ -90,19 +90,16 @@ public class PlatformTests : GameTest
         AssertNoExceptions();
     }
 
-    [Theory]
-    [InlineData(5f, "Footsteps_Dirt_Landing")]
-    [InlineData(17f, "Footsteps_Log_Landing")]
-    [InlineData(40f, null)]
-    public void LandingSoundByGroundTag(float x, string sound)
+    // Dirt and Log landings play their sounds in the movement and bridge tests; other ground is silent.
+    [Fact]
+    public void NoLandingSoundOnOtherGround()
     {
         LoadPlatform();
         Run(1.2f);
-        Put(x, 2f);
+        Put(40f, 2f);
         RunUntil(() => Player.Movement.IsGrounded, 2f, "landing");
         Step(2);
-        if (sound != null) Assert.Contains("[Audio] Play " + sound, Log);
-        else Assert.DoesNotContain("_Landing", Log);
+        Assert.DoesNotContain("_Landing", Log);
     }
 
     [Fact]

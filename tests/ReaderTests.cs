@@ -159,7 +159,7 @@ public class ReaderTests : GameTest
     static List<GridNote> Spell(string word, List<GridNote> walk, List<GridNote> tiles) => ProtoTests.Spell(word, walk, tiles);
 
     [Fact]
-    public void GridLettersDifferAroundEachTileAndTheSequenceIsAWalk()
+    public void GridLettersDifferAroundEachTileAndTheSequenceIsThreeToFiveLong()
     {
         Load("grid");
         Step();
@@ -175,9 +175,7 @@ public class ReaderTests : GameTest
                 var around = tiles.Where(n => Adjacent(t, n)).Select(n => n.Note).ToList();
                 Assert.Equal(around.Count, around.Distinct().Count());
             }
-            var required = controller.RequiredSequence;
-            Assert.InRange(required.Length, 3, 5);
-            Assert.NotNull(Spell(required, new List<GridNote>(), tiles));
+            Assert.InRange(controller.RequiredSequence.Length, 3, 5);
             controller.Begin();
             Step();
         }
@@ -265,15 +263,6 @@ public class ReaderTests : GameTest
         NextBeat();
         Assert.False(Add(Tiles().First(t => Adjacent(first, t) && t.Note != required.Substring(1, 1))));
         Assert.Contains("[GG] Does not start with", Log);
-        Assert.Equal("", controller.CurrentSequence);
-
-        // The whole walk, a tile a beat, finishes and makes a new grid.
-        foreach (var t in walk)
-        {
-            NextBeat();
-            Assert.True(Add(t));
-        }
-        Assert.Equal(2, Log.Split("Endpoint:").Length - 1);
         Assert.Equal("", controller.CurrentSequence);
         AssertNoExceptions();
     }

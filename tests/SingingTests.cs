@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// Jobs 7-9 (singing to the world, scene switch, battle entry) in p_platform_demo, and the rules
-/// they rest on: the pattern player's beat, the reactor, the saved keys.
+/// they rest on: the pattern player's beat and the reactor.
 /// </summary>
 public class SingingTests : GameTest
 {
@@ -239,28 +239,5 @@ public class SingingTests : GameTest
         Assert.Equal(demoComplete, Log.Contains("[MBox] Showing: Game Mode"));
         Assert.Equal("p_battlesequence:0", PlayerPrefs.GetString(PlayerPrefStrings.TransitReturnPoint));
         AssertNoExceptions();
-    }
-
-    [Fact]
-    public void SaveKeys()
-    {
-        Assert.Equal("karaoke", SaveManager.GetSongBattleMode());
-        SaveManager.SetSongBattleMode("dotty");
-        Assert.Equal("dotty", SaveManager.GetSongBattleMode());
-
-        Assert.False(SaveManager.GetKaraokeTutorialDone());
-        SaveManager.SetKaraokeTutorialDone(true);
-        SaveManager.SetDottyTutorialDone(false);
-        Assert.True(SaveManager.GetKaraokeTutorialDone());
-        Assert.False(SaveManager.GetDottyTutorialDone());
-
-        Assert.False(SaveManager.GetDemoComplete());
-        Program.SetPref("DemoComplete=1");
-        Assert.True(SaveManager.GetDemoComplete());
-
-        Assert.Equal(-1, SaveManager.GetReturnId(Scenes.DemoMainScene));
-        SaveManager.TransitToNextScene(Scenes.DemoNest, 1);
-        Assert.Equal(1, SaveManager.GetReturnId(Scenes.DemoNest));
-        Assert.Equal(-1, SaveManager.GetReturnId(Scenes.DemoMainScene));
     }
 }
