@@ -381,16 +381,13 @@ public class PlatformTests : GameTest
             Run(0.1f);
             shown.Add(tile.enabled);
         }
-        float start = Named("AnimatedTile").GetComponent<TileAnimator>().StartTime;
-        Assert.Contains(true, shown);
-        Assert.Contains(false, shown);
-        Assert.InRange(shown.Count(s => s), 5, 6);
+        // Sampled at 0.18, 0.28, ... s of its 1 s cycle: shown from 0.25 s to 0.75 s, then again.
+        Assert.Equal(new[] { false, true, true, true, true, true, false, false, false, false, false, true }, shown);
 
         var block = new MaterialPropertyBlock();
         Named("FadedTile").GetComponent<MeshRenderer>().GetPropertyBlock(block);
         Assert.Equal(0.5f, block.GetColor("_Color").a);
 
         Assert.Contains("Error: ImportBehaviour based on 'Tiled2Unity/platform_demo.tiled2unity.xml' left in scene", Log);
-        Assert.Equal(0.25f, start);
     }
 }

@@ -119,15 +119,14 @@ public class SingingTests : GameTest
         Step(3);
     }
 
-    // Sings each key in its own slot of the pattern, starting at slot `first`, `late` seconds
-    // after the slot's window opens (the beat is 0.25 s after that).
-    void SingInSlots(PatternPlayer beat, string keys, int first, float late)
+    // Sings each key in its own slot of the pattern, from the first slot, `late` seconds after the
+    // slot's window opens (the beat is 0.25 s after that).
+    void SingInSlots(PatternPlayer beat, string keys, float late)
     {
-        RunUntil(() => beat.CurrentNoteId == (first + beat.NoteCount - 1) % beat.NoteCount, 5f, "the slot before the first");
+        RunUntil(() => beat.CurrentNoteId == beat.NoteCount - 1, 5f, "the slot before the first");
         for (var i = 0; i < keys.Length; i++)
         {
-            var slot = (first + i) % beat.NoteCount;
-            RunUntil(() => beat.CurrentNoteId == slot, 5f, "slot " + slot);
+            RunUntil(() => beat.CurrentNoteId == i, 5f, "slot " + i);
             Run(late - Program.FrameTime);
             Tap((KeyCode)System.Enum.Parse(typeof(KeyCode), keys[i].ToString()));
         }
@@ -140,15 +139,18 @@ public class SingingTests : GameTest
     }
 
     [Theory]
-    [InlineData("ASD", 0, 0.2f, true)]   // on the beat, in order
-    [InlineData("ASD", 0, 0.6f, false)]  // each note 0.35 s late
-    [InlineData("ADS", 0, 0.2f, false)]  // out of order
-    public void ReactorAcceptsOnlyThePatternOnTheBeatInOrder(string keys, int first, float late, bool accepted)
+    [InlineData("ASD", 0.2f, "012", true)]   // on the beat, in order
+    [InlineData("ASD", 0.6f, "", false)]     // each note 0.35 s late
+    [InlineData("ADS", 0.2f, "0", false)]    // out of order: only the first note
+    public void ReactorAcceptsOnlyThePatternOnTheBeatInOrder(string keys, float late, string acceptedIds, bool accepted)
     {
         LoadAtNestHollow();
         WalkTo(68f);
         var vines = GameObject.Find("Vines");
-        SingInSlots(vines.GetComponent<PatternPlayer>(), keys, first, late);
+        var ids = "";
+        vines.GetComponent<PlayerNoteReactor>().OnNoteAccepted += (key, noteId, singer) => ids += noteId;
+        SingInSlots(vines.GetComponent<PatternPlayer>(), keys, late);
+        Assert.Equal(acceptedIds, ids);
         Assert.Equal(!accepted, vines.activeSelf);
         AssertNoExceptions();
     }
@@ -173,7 +175,7 @@ public class SingingTests : GameTest
         Run(0.25f);
         Assert.Equal("NoteOff", markers.NoteDisplays[1].sprite.name);
 
-        SingInSlots(beat, "ASD", 0, 0.2f);
+        SingInSlots(beat, "ASD", 0.2f);
         Assert.False(vines.activeSelf);
 
         // Past the activation zone the bubble and the locked platform are unlocked; Z X C then
