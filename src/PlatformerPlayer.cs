@@ -23,4 +23,12 @@ public class PlatformerPlayer : MonoBehaviour {
 	{
 		get { return _noteInventory; }
 	}
+
+	private void Awake()
+	{
+		// The water's floater starts and ends the float; movement and animation read it as InWater.
+		Floatable floatable = GetComponent<Floatable>();
+		floatable.OnStartFloat += () => _movement.InWater = true;
+		floatable.OnEndFloat += () => _movement.InWater = false;
+	}
 }

@@ -65,10 +65,14 @@ public class BattleTests : GameTest
         TapAt(4.5f, KeyCode.A);          // Excellent, with its effect from the pool
         var effects = GameObject.Find("NoteExcellentEffect").transform;
         Assert.Contains(Enumerable.Range(0, effects.childCount), i => effects.GetChild(i).gameObject.activeSelf);
+        var gradeImage = GameObject.Find("NoteCloseness").GetComponent<Image>();
+        Assert.Equal("excellent", gradeImage.sprite.name);
         TapAt(5.06f, KeyCode.S);         // Great
         TapAt(5.62f, KeyCode.D);         // Good
+        Assert.Equal("good", gradeImage.sprite.name);
         TapAt(5.85f, KeyCode.C);         // wrong key; then S (6.0) is missed
         RunToSongTime(5.9f);
+        Assert.Equal("miss", gradeImage.sprite.name);
         var lyrics = Find<LyricsDisplay>().GetComponentInChildren<TextMeshProUGUI>().text;
         Assert.StartsWith("<color=#", lyrics);
         Assert.Contains("Sing peacock sing", lyrics.Replace("</color>", "").Substring(lyrics.IndexOf('>') + 1));
@@ -98,6 +102,7 @@ public class BattleTests : GameTest
         LoadBattle("dotty");
         var traveller = GameObject.Find("Traveller").transform;
         TapAt(NoteTimes[0], NoteKeys[0]);
+        Assert.Equal("success", UnityEngine.Object.FindObjectsOfType<RandotDisplayNote>().Single(d => d.IsHit).GetComponent<SpriteRenderer>().sprite.name);
         RunToSongTime(4.6f);
         var onFirstCurve = traveller.position;
         RunToSongTime(4.8f);

@@ -199,7 +199,16 @@ public class PlatformTests : GameTest
         float lifeTimeMult = splash.main.startSpeed.constantMax / 1.1f;
         Assert.True(lifeTimeMult > 3f && lifeTimeMult != 5f / 1.1f, "start speed follows the fall speed");
         Assert.Equal(0.65f * lifeTimeMult, splash.main.startSpeed.constantMin, 3);
+        // The player floats: InWater mutes the landing and steps, sets the animator's InWater
+        // and lets it jump from the water.
+        Assert.True(Player.Movement.InWater);
+        var landings = Log.Split("Footsteps_Dirt_Landing").Length;
         Run(0.5f);
+        Assert.Equal(landings, Log.Split("Footsteps_Dirt_Landing").Length);
+        Assert.True(Player.GetComponent<Animator>().GetBool("InWater"));
+        Tap(KeyCode.Space);
+        Step(2);
+        Assert.True(Body.velocity.y > 4f, "jumps from the water");
         var lines = Object.FindObjectsOfType<LineRenderer>();
         Assert.Contains(lines, l => Mathf.Abs(l.GetPosition(0).y + 0.6f) > 0.01f);
         AssertNoExceptions();
@@ -388,6 +397,11 @@ public class PlatformTests : GameTest
         Named("FadedTile").GetComponent<MeshRenderer>().GetPropertyBlock(block);
         Assert.Equal(0.5f, block.GetColor("_Color").a);
 
-        Assert.Contains("Error: ImportBehaviour based on 'Tiled2Unity/platform_demo.tiled2unity.xml' left in scene", Log);
+        // A map import left in a scene reports itself every frame; no scene holds one.
+        Assert.Null(Find<ImportBehaviour>());
+        var badImport = Named("TileMap").AddComponent<ImportBehaviour>();
+        badImport.Tiled2UnityXmlPath = "Tiled2Unity/platform_demo.tiled2unity.xml";
+        Step(2);
+        Assert.Equal(2, Log.Split("Error: ImportBehaviour based on 'Tiled2Unity/platform_demo.tiled2unity.xml' left in scene").Length - 1);
     }
 }

@@ -126,7 +126,7 @@ public class ProtoTests : GameTest
     }
 
     [Fact]
-    public void SelectorListsSongsAndLoadsBattleWithPickedBeatMap()
+    public void SelectorListsSongsAndLoadsTheRhythmSceneWithThePickedBeatMap()
     {
         Load("selector");
         Step();
@@ -134,18 +134,21 @@ public class ProtoTests : GameTest
         var songs = Resources.LoadAll<TextAsset>("songs").Select(t => t.name).Where(n => n.StartsWith("song_"));
         Assert.Equal(songs.OrderBy(s => s), buttons.Select(b => b.SongName).OrderBy(s => s));
 
-        // Click a song that is not the default (the last listed), then Go.
-        var picked = buttons.OrderBy(b => b.SongName).First();
+        // Click a song whose notes differ from the rhythm scene's default, then Go.
+        var picked = buttons.Single(b => b.SongName == "song_peadance_dotty_tutorial");
         Click(picked.transform.position);
         Assert.Equal(Color.yellow, picked.MainButton.image.color);
         Assert.All(buttons.Where(b => b != picked), b => Assert.Equal(Color.white, b.MainButton.image.color));
         AssertNoExceptions();
 
         Click(GameObject.Find("GoButton").transform.position);
-        Assert.Equal(Scenes.SongBattle, SceneManager.GetActiveScene().name);
-        Assert.Equal("songs/" + picked.SongName, PlayerPrefs.GetString(Constants.Save_BeatMapToLoad));
-        Assert.Equal("songs/" + picked.SongName.Replace("song_", "prompt_"), PlayerPrefs.GetString(Constants.Save_PreBeatsToLoad));
-        Assert.Equal(1, PlayerPrefs.GetInt(Constants.Save_CameFromMenu));
+        Assert.Equal("rhythm", SceneManager.GetActiveScene().name);
+        Tap(KeyCode.Return);
+        var notes = Find<KaraokeController>().CurrentKData.Sequences.Select(s => s.Notes);
+        Assert.Equal(new[] { "ASD", "ZXC", "ASZX", "DCSA" }, notes);
+        Assert.Contains("[KC] Scheduled for 6.5 from now", Log);
+        Assert.Equal(0, PlayerPrefs.GetInt(Constants.Save_CameFromMenu));
+        AssertNoExceptions();
     }
 
     void Click(Vector3 position)
@@ -160,7 +163,10 @@ public class ProtoTests : GameTest
     [Fact]
     public void RecorderWritesSequencesThatReadBack()
     {
+        // A recording the user made is put aside and given back afterwards.
         var file = Path.Combine(Application.dataPath, "Resources", "songs", "recorded_notes.txt");
+        var userCopy = File.Exists(file) ? File.ReadAllBytes(file) : null;
+        File.Delete(file);
         try
         {
             Load("recorder");
@@ -201,7 +207,8 @@ public class ProtoTests : GameTest
         }
         finally
         {
-            File.Delete(file);
+            if (userCopy != null) File.WriteAllBytes(file, userCopy);
+            else File.Delete(file);
         }
     }
 }

@@ -139,9 +139,9 @@ public class SingingTests : GameTest
     }
 
     [Theory]
-    [InlineData("ASD", 0.2f, "012", true)]   // on the beat, in order
-    [InlineData("ASD", 0.6f, "", false)]     // each note 0.35 s late
-    [InlineData("ADS", 0.2f, "0", false)]    // out of order: only the first note
+    [InlineData("ADS", 0.2f, "012", true)]   // on the beat, in order
+    [InlineData("ADS", 0.6f, "", false)]     // each note 0.35 s late
+    [InlineData("ASD", 0.2f, "0", false)]    // out of order: only the first note
     public void ReactorAcceptsOnlyThePatternOnTheBeatInOrder(string keys, float late, string acceptedIds, bool accepted)
     {
         LoadAtNestHollow();
@@ -165,17 +165,18 @@ public class SingingTests : GameTest
         var markers = Named<BlinkOnNote>("VinesMarkers");
         var notes = Player.NoteInventory.NoteDisplays;
 
-        // The markers blink with the beat, and the hint zone lends them to the player's notes.
+        // The markers blink with the beat, and the hint zone lends them to the player's notes. The
+        // pattern is the cricket's hint, A - D - S.
         RunUntil(() => beat.CurrentNoteId == 0, 5f, "note A");
-        RunUntil(() => beat.CurrentNoteId == 1, 5f, "note S");
+        RunUntil(() => beat.CurrentNoteId == 1, 5f, "note D");
         Run(0.25f);
-        Assert.Equal("NoteOn", markers.NoteDisplays[1].sprite.name);
+        Assert.Equal("NoteOn", markers.NoteDisplays[2].sprite.name);
         Assert.Equal("NoteOff", markers.NoteDisplays[0].sprite.name);
         for (var i = 0; i < notes.Length; i++) Assert.Same(markers.NoteDisplays[i].sprite, notes[i].sprite);
         Run(0.25f);
-        Assert.Equal("NoteOff", markers.NoteDisplays[1].sprite.name);
+        Assert.Equal("NoteOff", markers.NoteDisplays[2].sprite.name);
 
-        SingInSlots(beat, "ASD", 0.2f);
+        SingInSlots(beat, "ADS", 0.2f);
         Assert.False(vines.activeSelf);
 
         // Past the activation zone the bubble and the locked platform are unlocked; Z X C then
@@ -205,6 +206,13 @@ public class SingingTests : GameTest
         Assert.Equal("p_platform_demo_nest:1", PlayerPrefs.GetString(PlayerPrefStrings.TransitReturnPoint));
         var nestReturn = Object.FindObjectOfType<SwitchSceneOnTrigger>().ReturnPoint.transform.position;
         Assert.Equal(nestReturn.x, Player.transform.position.x, 1);
+        // A jump in the nest puffs dust from the nest's own effect pool.
+        RunUntil(() => Player.Movement.CanMove, 3f, "the walk-out");
+        Tap(KeyCode.Space);
+        Assert.Same(Object.FindObjectOfType<EffectPool>(), EffectPool.Instance);
+        Assert.Contains(Object.FindObjectsOfType<Animator>(), a => a.name.StartsWith("Dust"));
+        Step(2);
+        RunUntil(() => Player.Movement.IsGrounded, 3f, "the landing");
 
         Input.Press(KeyCode.RightArrow);
         RunUntil(() => SceneManager.GetActiveScene().name == Scenes.DemoMainScene, 5f, "back in the jungle");

@@ -48,23 +48,13 @@ public class TutorialTests : GameTest
         RunUntil(() => Playing("songs/song_peadance_tutorial"), 20, "the karaoke tutorial song");
     }
 
-    /// <summary>
-    /// Line 4 ("Now two phrases in a row") waits for a key before parts 3 and 4.
-    /// </summary>
-    void AnswerLineFour()
-    {
-        RunUntil(() => Controller.ElapsedTime > 15.5f, 20, "part 2 over");
-        Run(1f);
-        Tap(KeyCode.Return);
-    }
-
     [Fact]
     public void KaraokeTutorial_CleanRunSavesItDoneAndTheBattleFollowsWithItsLastBar()
     {
         StartKaraokeTutorial();
         PlayPart(0, KaraokeParts[0]);
         PlayPart(1, KaraokeParts[1]);
-        AnswerLineFour();
+        // Line 4 ("Ready?") goes on by itself, with no key, before part 3.
         PlayPart(2, KaraokeParts[2]);
         PlayPart(3, KaraokeParts[3]);
         Assert.Equal(0, PlayerPrefs.GetInt(PlayerPrefStrings.KaraokeTutorialDone, 0));
@@ -87,12 +77,7 @@ public class TutorialTests : GameTest
     public void KaraokeTutorial_AMistakeShowsTryAgainAndRewindsItsPart(int part, bool wrongKey, float leaderStart)
     {
         StartKaraokeTutorial();
-        for (var p = 0; p < part; p++)
-        {
-            if (p == 2) AnswerLineFour();
-            PlayPart(p, KaraokeParts[p]);
-        }
-        if (part == 2) AnswerLineFour();
+        for (var p = 0; p < part; p++) PlayPart(p, KaraokeParts[p]);
         if (wrongKey) PlayPart(part, KaraokeParts[part], KeyCode.A);
         else PlayPart(part, KaraokeParts[part].Take(KaraokeParts[part].Length - 1).ToArray());
 
@@ -104,11 +89,6 @@ public class TutorialTests : GameTest
         Assert.Equal(0, PlayerPrefs.GetInt(PlayerPrefStrings.KaraokeTutorialDone, 0));
 
         Tap(KeyCode.Return);
-        if (part == 2)
-        {
-            Run(1.5f);
-            Tap(KeyCode.Return);
-        }
         // The part's leader notes play again, and the clock runs on from there.
         RunUntil(() => Controller.GameStarted && Controller.ElapsedTime < leaderStart + 0.5f, 10, "the rewind");
         Assert.Contains("Going back to part " + (part + 1), Log);

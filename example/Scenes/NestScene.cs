@@ -11,6 +11,7 @@ namespace Example
         public static void Build()
         {
             var camera = MainCamera(new Vector3(0, 0, -10));
+            Spawn("EffectPool", Vector3.zero);
 
             var ground = Obj("Ground", null, typeof(BoxCollider2D));
             ground.transform.position = new Vector3(0, -3, 0);

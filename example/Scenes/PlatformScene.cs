@@ -9,7 +9,6 @@
 // - Left of the start (walk left): jump pad -4, fan -9, pond -17..-11, moving platform -26..-20 at y = 1.5,
 //   "LockedPlatform" (MoveToAndFro, locked: CannotActivateYet, for the singing part's activation zone)
 //   from -34 to -28 at y = 2.5, rope bridge -46..-38, exit door -53, tile map parts and parallax background.
-// - "BadImport" (Tiled2Unity ImportBehaviour) logs an error every frame, as a bad map import does.
 using Tiled2Unity;
 using TMPro;
 using UnityEngine;
@@ -234,8 +233,8 @@ namespace Example
             background.AddComponent<SpriteRenderer>();
             background.AddComponent<ParallaxBackground>();
 
-            // Tiled map parts: an animated tile shown from 0.25 to 0.75 of each second, a tile at half
-            // opacity, and an import left in the scene.
+            // Tiled map parts: an animated tile shown from 0.25 to 0.75 of each second, and a tile at
+            // half opacity.
             var map = At("TileMap", -50f, 6f);
             var animated = At("AnimatedTile", -50f, 6f, map.transform);
             animated.AddComponent<MeshRenderer>();
@@ -248,8 +247,6 @@ namespace Example
             faded.AddComponent<MeshRenderer>();
             faded.AddComponent<GPUInstancing>().Opacity = 0.5f;
             faded.SetActive(true);
-            var badImport = At("BadImport", -51f, 6f, map.transform).AddComponent<ImportBehaviour>();
-            badImport.Tiled2UnityXmlPath = "Tiled2Unity/platform_demo.tiled2unity.xml";
         }
     }
 }

@@ -38,7 +38,7 @@ namespace Example
             vinesZone.transform.position = new Vector3(70f, g + 1.5f);
             var vinesZoneBox = Trigger(vinesZone, 8f, 3f);
             var vinesBeat = vines.AddComponent<PatternPlayer>();
-            Set(vinesBeat, "_pattern", "ASD");
+            Set(vinesBeat, "_pattern", "ADS");
             Set(vinesBeat, "_beatInterval", 1f);
             Set(vinesBeat, "_hitWindow", 0.25f);
             var vinesReactor = vines.AddComponent<PlayerNoteReactor>();

@@ -22,13 +22,14 @@ namespace Example
             Set(selector, "_songScrollRect", scroll.GetComponent<ScrollRect>());
             Set(selector, "_songButtonPrefab", Prefab("SongButton"));
 
-            // The Go button above the list; its persistent call is GotoScene("p_battlesequence").
+            // The Go button above the list; its persistent call is GotoScene("rhythm"), the prototype
+            // scene whose karaoke controller reads the pick.
             var go = Obj("GoButton", canvas.transform, typeof(RectTransform), typeof(Image), typeof(BoxCollider2D), typeof(Button));
             ((RectTransform)go.transform).sizeDelta = new Vector2(200, 80);
             go.GetComponent<BoxCollider2D>().size = new Vector2(200, 80);
             go.transform.localPosition = new Vector3(0, 100, 0);
             Add<Text>("Text", go.transform).text = "Go";
-            go.GetComponent<Button>().onClick.AddListener(() => selector.GotoScene(Scenes.SongBattle));
+            go.GetComponent<Button>().onClick.AddListener(() => selector.GotoScene("rhythm"));
         }
     }
 }
