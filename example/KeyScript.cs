@@ -1,9 +1,11 @@
 // Key scripts for the host: one action a line, "<seconds> tap|down|up <Key>", "<seconds> mouse <x> <y>",
-// "<seconds> click down|up"; '#' starts a comment.
+// "<seconds> click down|up", "<seconds> screen"; '#' starts a comment.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Example
 {
@@ -80,10 +82,32 @@ namespace Example
                         if (action.Args[0] == "down") Input.PressMouse(0);
                         else Input.ReleaseMouse(0);
                         break;
+                    case "screen":
+                        foreach (var go in GameObject.FindObjectsOfType<GameObject>())
+                            if (go.transform.parent == null) PrintScreen(go.transform, go.name, null);
+                        break;
                     default:
                         throw new FormatException("unknown key script action " + action.Verb);
                 }
             }
+        }
+
+        /// <summary>
+        /// Logs the visible UI texts and images with a sprite under the active object t, in hierarchy
+        /// order: those whose nearest canvas at or above is enabled, or that have none (world texts).
+        /// </summary>
+        static void PrintScreen(Transform t, string path, Canvas canvas)
+        {
+            canvas = t.GetComponent<Canvas>() ?? canvas;
+            if (canvas == null || canvas.enabled)
+                foreach (var graphic in t.GetComponents<Graphic>())
+                {
+                    var text = graphic is Text ui ? ui.text : (graphic as TMP_Text)?.text;
+                    if (!string.IsNullOrEmpty(text)) Debug.Log("[Screen] " + path + ": " + text);
+                    else if (graphic is Image image && image.sprite != null) Debug.Log("[Screen] " + path + ": image " + image.sprite.name);
+                }
+            foreach (Transform child in t)
+                if (child.gameObject.activeSelf) PrintScreen(child, path + "/" + child.name, canvas);
         }
 
         static KeyCode Key(string name)
