@@ -94,12 +94,12 @@ namespace Example
 
         /// <summary>
         /// Logs the visible UI texts and images with a sprite under the active object t, in hierarchy
-        /// order: those whose nearest canvas at or above is enabled, or that have none (world texts).
+        /// order: those whose nearest canvas at or above is enabled.
         /// </summary>
         static void PrintScreen(Transform t, string path, Canvas canvas)
         {
             canvas = t.GetComponent<Canvas>() ?? canvas;
-            if (canvas == null || canvas.enabled)
+            if (canvas != null && canvas.enabled)
                 foreach (var graphic in t.GetComponents<Graphic>())
                 {
                     var text = graphic is Text ui ? ui.text : (graphic as TMP_Text)?.text;
