@@ -45,7 +45,7 @@ public abstract class GameTest : IDisposable
 
     protected void Run(float seconds)
     {
-        Step(Mathf.CeilToInt(seconds / Program.FrameTime));
+        Step((int)Math.Ceiling(seconds / Program.FrameTime));
     }
 
     protected void Tap(KeyCode key)

@@ -209,8 +209,9 @@ public class PlatformTests : GameTest
         Tap(KeyCode.Space);
         Step(2);
         Assert.True(Body.velocity.y > 4f, "jumps from the water");
-        var lines = Object.FindObjectsOfType<LineRenderer>();
-        Assert.Contains(lines, l => Mathf.Abs(l.GetPosition(0).y + 0.6f) > 0.01f);
+        // The surface points (even vertices of the water mesh) move off their rest height.
+        var surface = Object.FindObjectsOfType<MeshFilter>().Where(f => f.mesh != null).SelectMany(f => f.mesh.vertices.Where((v, i) => i % 2 == 0));
+        Assert.Contains(surface, v => Mathf.Abs(v.y + 0.6f) > 0.01f);
         AssertNoExceptions();
     }
 

@@ -11,7 +11,7 @@ namespace TMPro
         public virtual string text
         {
             get { return m_text; }
-            set { m_text = value; SetVerticesDirty(); }
+            set { m_text = value; }
         }
 
         // Pushes changed colours/vertices to the mesh; there is no mesh here.

@@ -10,13 +10,13 @@ namespace UnityEngine.UI.Extensions
         public Vector2[] Points
         {
             get { return m_points; }
-            set { m_points = value; SetVerticesDirty(); }
+            set { m_points = value; }
         }
 
         public float LineThickness
         {
             get { return lineThickness; }
-            set { lineThickness = value; SetVerticesDirty(); }
+            set { lineThickness = value; }
         }
     }
 }

@@ -7,10 +7,6 @@ namespace UnityEngine
     {
         public float time;
         public string functionName = "";
-        public string stringParameter = "";
-        public float floatParameter;
-        public int intParameter;
-        public Object objectReferenceParameter;
 
         public AnimationEvent()
         {

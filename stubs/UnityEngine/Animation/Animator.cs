@@ -70,8 +70,6 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) => Param(name).intValue = value;
 
-        public int GetInteger(string name) => Param(name).intValue;
-
         public void Play(string stateName)
         {
             AnimationClip clip = FindClip(stateName);
@@ -151,22 +149,11 @@ namespace UnityEngine
             {
                 bool due = (evt.time > from || (includeStart && evt.time >= from)) && evt.time <= to;
                 if (!due) continue;
-                object arg = EventArgument(evt);
                 Debug.Log("[Animator] " + clip.name + " event " + evt.functionName);
-                gameObject.SendMessage(evt.functionName, arg, SendMessageOptions.DontRequireReceiver);
+                gameObject.SendMessage(evt.functionName, null, SendMessageOptions.DontRequireReceiver);
                 if (!ReferenceEquals(_clip, clip) || _clipFresh || this == null) return false;
             }
             return true;
-        }
-
-        // Unity passes the parameter the receiving method asks for; here the one that was filled in.
-        private static object EventArgument(AnimationEvent evt)
-        {
-            if (!string.IsNullOrEmpty(evt.stringParameter)) return evt.stringParameter;
-            if (evt.objectReferenceParameter != null) return evt.objectReferenceParameter;
-            if (evt.floatParameter != 0f) return evt.floatParameter;
-            if (evt.intParameter != 0) return evt.intParameter;
-            return null;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's coroutines (UnityEngine.Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame, WaitForSecondsRealtime).
+// Stand-in for the Unity engine's coroutines (UnityEngine.Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,14 +15,9 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public class WaitForSecondsRealtime
-    {
-        public float waitTime { get; set; }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
-        internal enum Wait { NextFrame, Seconds, Realtime, EndOfFrame, Child }
+        internal enum Wait { NextFrame, Seconds, EndOfFrame, Child }
 
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Routine;
@@ -72,10 +67,6 @@ namespace UnityEngine
                 case WaitForSeconds w:
                     co.m_Wait = Coroutine.Wait.Seconds;
                     co.m_ResumeTime = Time.s_Time + w.m_Seconds;
-                    break;
-                case WaitForSecondsRealtime r:
-                    co.m_Wait = Coroutine.Wait.Realtime;
-                    co.m_ResumeTime = Time.s_Realtime + r.waitTime;
                     break;
                 case WaitForEndOfFrame _:
                     co.m_Wait = Coroutine.Wait.EndOfFrame;
@@ -143,7 +134,6 @@ namespace UnityEngine
                 {
                     Coroutine.Wait.NextFrame => frame >= co.m_ResumeFrame,
                     Coroutine.Wait.Seconds => Time.s_Time >= co.m_ResumeTime - 1e-6,
-                    Coroutine.Wait.Realtime => Time.s_Realtime >= co.m_ResumeTime - 1e-6,
                     _ => false,
                 };
                 if (due) Advance(co);

@@ -102,8 +102,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (needed != null && GetComponent(needed) == null) AddComponent(needed);
+                if (GetComponent(req.required) == null) AddComponent(req.required);
             }
             Component c = Engine.CreateComponentInstance(componentType);
             c.m_GameObject = this;

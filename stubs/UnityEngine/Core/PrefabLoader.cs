@@ -335,25 +335,11 @@ namespace UnityEngine
             if (type == typeof(bool)) return ParseBool(v);
             if (type == typeof(int)) return int.Parse(v, inv);
             if (type == typeof(float)) return float.Parse(v, inv);
-            if (type == typeof(double)) return double.Parse(v, inv);
-            if (type == typeof(long)) return long.Parse(v, inv);
-            if (type == typeof(uint)) return uint.Parse(v, inv);
-            if (type == typeof(short)) return short.Parse(v, inv);
-            if (type == typeof(byte)) return byte.Parse(v, inv);
             if (type.IsEnum) return Enum.Parse(type, v.Replace('|', ','), true);
             if (type == typeof(Vector2)) { float[] f = Floats(v, 2); return new Vector2(f[0], f[1]); }
             if (type == typeof(Vector3)) { float[] f = Floats(v, 3); return new Vector3(f[0], f[1], f[2]); }
-            if (type == typeof(Vector4)) { float[] f = Floats(v, 4); return new Vector4(f[0], f[1], f[2], f[3]); }
-            if (type == typeof(Quaternion))
-            {
-                float[] f = Floats(v, 4);
-                return v.Split(',').Length == 4 ? new Quaternion(f[0], f[1], f[2], f[3]) : Quaternion.Euler(f[0], f[1], f[2]);
-            }
-            if (type == typeof(Rect)) { float[] f = Floats(v, 4); return new Rect(f[0], f[1], f[2], f[3]); }
             if (type == typeof(Color)) return ParseColor(v);
-            if (type == typeof(Color32)) return (Color32)ParseColor(v);
             if (type == typeof(Gradient)) return ParseGradient(v);
-            if (type.Name == "LayerMask") return LayerMaskValue(v, type, ctx);
             if (typeof(Object).IsAssignableFrom(type)) return ObjectValue(v, type, ctx);
             Type et = ElementType(type);
             if (et != null)
@@ -450,29 +436,6 @@ namespace UnityEngine
                 case "Ground": return 8;
                 default: return -1;
             }
-        }
-
-        // A mask as a number, or layer names separated by ',' or '|'.
-        private static object LayerMaskValue(string v, Type type, Context ctx)
-        {
-            int mask = 0;
-            if (!int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out mask))
-            {
-                mask = 0;
-                foreach (string name in v.Split(',', '|'))
-                {
-                    if (name.Trim().Length == 0) continue;
-                    int layer = ParseLayer(name, ctx);
-                    mask |= 1 << layer;
-                }
-            }
-            MethodInfo conv = type.GetMethods(BindingFlags.Static | BindingFlags.Public)
-                .FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == type && m.GetParameters()[0].ParameterType == typeof(int));
-            if (conv != null) return conv.Invoke(null, new object[] { mask });
-            object boxed = CreateInstance(type);
-            FieldInfo field = type.GetField("m_Mask", Flags) ?? type.GetFields(Flags).FirstOrDefault(f => f.FieldType == typeof(int));
-            field?.SetValue(boxed, mask);
-            return boxed;
         }
 
         // "" / "null" -> null; "@path" -> an asset; otherwise a path in this prefab ("." is the root).

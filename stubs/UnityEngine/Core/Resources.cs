@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -124,13 +123,7 @@ namespace UnityEngine
             Object asset;
             if (assetType == typeof(GameObject)) asset = PrefabLoader.LoadAsset(file);
             else if (assetType == typeof(TextAsset)) asset = new TextAsset(File.ReadAllText(file));
-            else
-            {
-                asset = (Object)Activator.CreateInstance(assetType, true);
-                // A stand-in asset type that reads its file declares: internal void LoadFromFile(string path).
-                MethodInfo loader = assetType.GetMethod("LoadFromFile", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(string) }, null);
-                loader?.Invoke(asset, new object[] { file });
-            }
+            else asset = (Object)Activator.CreateInstance(assetType, true);
             if (asset == null) return null;
             if (!(asset is GameObject)) asset.name = Path.GetFileNameWithoutExtension(file);
             s_Cache[key] = asset;

@@ -4,10 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space
-    {
-    }
-
     public class Transform : Component, IEnumerable
     {
         [NotCopied] internal Transform m_Parent;
@@ -33,8 +29,6 @@ namespace UnityEngine
         }
 
         public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
-
-        public Vector3 up { get => rotation * Vector3.up; }
 
         public Transform parent
         {

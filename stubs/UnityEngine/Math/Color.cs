@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's colour types (UnityEngine.Color, UnityEngine.Color32).
+// Stand-in for the Unity engine's colour type (UnityEngine.Color).
 using System;
 using System.Globalization;
 
@@ -28,13 +28,9 @@ namespace UnityEngine
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
 
-        public static Color HSVToRGB(float H, float S, float V) => HSVToRGB(H, S, V, true);
-
-        public static Color HSVToRGB(float H, float S, float V, bool hdr)
+        // Hue, saturation and value in 0..1.
+        public static Color HSVToRGB(float H, float S, float V)
         {
-            Color c = new Color(V, V, V, 1f);
-            if (S == 0f) return Clip(c, hdr);
-            if (V == 0f) return new Color(0f, 0f, 0f, 1f);
             float h6 = H * 6f;
             int sector = (int)Math.Floor(h6);
             float f = h6 - sector;
@@ -43,18 +39,14 @@ namespace UnityEngine
             float t = V * (1f - S * (1f - f));
             switch (((sector % 6) + 6) % 6)
             {
-                case 0: c = new Color(V, t, p, 1f); break;
-                case 1: c = new Color(q, V, p, 1f); break;
-                case 2: c = new Color(p, V, t, 1f); break;
-                case 3: c = new Color(p, q, V, 1f); break;
-                case 4: c = new Color(t, p, V, 1f); break;
-                default: c = new Color(V, p, q, 1f); break;
+                case 0: return new Color(V, t, p, 1f);
+                case 1: return new Color(q, V, p, 1f);
+                case 2: return new Color(p, V, t, 1f);
+                case 3: return new Color(p, q, V, 1f);
+                case 4: return new Color(t, p, V, 1f);
+                default: return new Color(V, p, q, 1f);
             }
-            return Clip(c, hdr);
         }
-
-        private static Color Clip(Color c, bool hdr) =>
-            hdr ? c : new Color(Mathf.Clamp01(c.r), Mathf.Clamp01(c.g), Mathf.Clamp01(c.b), c.a);
 
         public static bool operator ==(Color a, Color b) =>
             Math.Abs(a.r - b.r) < 1e-5f && Math.Abs(a.g - b.g) < 1e-5f && Math.Abs(a.b - b.b) < 1e-5f && Math.Abs(a.a - b.a) < 1e-5f;
@@ -64,22 +56,5 @@ namespace UnityEngine
         public override bool Equals(object other) => other is Color c && Equals(c);
         public override int GetHashCode() => r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-    }
-
-    [Serializable]
-    public struct Color32
-    {
-        public byte r;
-        public byte g;
-        public byte b;
-        public byte a;
-
-        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-
-        private static byte ToByte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
-
-        public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r, g, b, a);
     }
 }

@@ -132,7 +132,7 @@ namespace UnityEngine
             foreach (KeyValuePair<Rigidbody2D, Vector2> entry in moved)
             {
                 Rigidbody2D body = entry.Key;
-                if (body == null || !body.IsDynamic || body.PositionFrozen) continue;
+                if (body == null || !body.simulated || body.PositionFrozen) continue;
                 PushOut(body, entry.Value, colliders, joined, jointed);
             }
 
@@ -197,7 +197,7 @@ namespace UnityEngine
             }
         }
 
-        private static bool Movable(Rigidbody2D body) => body.IsDynamic && !body.PositionFrozen;
+        private static bool Movable(Rigidbody2D body) => body.simulated && !body.PositionFrozen;
 
         // A body held by joints (a bridge plank) is not pushed by free bodies: they are pushed off it instead.
         private static void PushOut(Rigidbody2D body, Vector2 delta, List<Collider2D> colliders, HashSet<BodyPair> joined, HashSet<Rigidbody2D> jointed)
@@ -217,7 +217,7 @@ namespace UnityEngine
                     Rigidbody2D otherBody = col.attachedRigidbody;
                     if (otherBody == body) continue;
                     if (otherBody != null && joined.Contains(new BodyPair(body, otherBody))) continue;
-                    if (otherBody != null && otherBody.IsDynamic && jointed.Contains(body) && !jointed.Contains(otherBody)) continue;
+                    if (otherBody != null && otherBody.simulated && jointed.Contains(body) && !jointed.Contains(otherBody)) continue;
                     others.Add(col);
                 }
             }
@@ -315,7 +315,7 @@ namespace UnityEngine
                     else
                     {
                         // Solid contacts need a moving body on one side.
-                        if (!(ra != null && ra.IsDynamic) && !(rb != null && rb.IsDynamic)) continue;
+                        if (!(ra != null && ra.simulated) && !(rb != null && rb.simulated)) continue;
                         if (!Overlaps(bounds[i], bounds[j], ContactSlop)) continue;
                     }
                     current[new Pair(a, b)] = new Contact(trigger, ra, rb);

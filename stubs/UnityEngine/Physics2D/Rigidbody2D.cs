@@ -7,12 +7,6 @@ namespace UnityEngine
         Impulse = 1
     }
 
-    public enum RigidbodyType2D
-    {
-        Dynamic = 0,
-        Static = 2
-    }
-
     [System.Flags]
     public enum RigidbodyConstraints2D
     {
@@ -30,7 +24,6 @@ namespace UnityEngine
         private float _mass = 1f;
         private float _drag;
         private bool _simulated = true;
-        private RigidbodyType2D _bodyType = RigidbodyType2D.Dynamic;
         private RigidbodyConstraints2D _constraints = RigidbodyConstraints2D.None;
         private Vector2 _force;
         private bool _hasMoveTarget;
@@ -73,8 +66,6 @@ namespace UnityEngine
             _moveTarget = position;
         }
 
-        internal bool IsDynamic => _simulated && _bodyType == RigidbodyType2D.Dynamic;
-
         internal bool PositionFrozen =>
             (_constraints & RigidbodyConstraints2D.FreezePosition) == RigidbodyConstraints2D.FreezePosition;
 
@@ -83,7 +74,7 @@ namespace UnityEngine
         {
             Vector2 force = _force;
             _force = Vector2.zero;
-            if (!_simulated || _bodyType == RigidbodyType2D.Static)
+            if (!_simulated)
             {
                 _hasMoveTarget = false;
                 return Vector2.zero;
@@ -97,11 +88,8 @@ namespace UnityEngine
                 return _moveTarget - start;
             }
 
-            if (_bodyType == RigidbodyType2D.Dynamic)
-            {
-                _velocity += (gravity * _gravityScale + force / _mass) * dt;
-                if (_drag > 0f) _velocity *= 1f / (1f + _drag * dt);
-            }
+            _velocity += (gravity * _gravityScale + force / _mass) * dt;
+            if (_drag > 0f) _velocity *= 1f / (1f + _drag * dt);
             if ((_constraints & RigidbodyConstraints2D.FreezePositionX) != 0) _velocity.x = 0f;
             if ((_constraints & RigidbodyConstraints2D.FreezePositionY) != 0) _velocity.y = 0f;
 

@@ -30,16 +30,6 @@ namespace UnityEngine
             _positions[index] = position;
         }
 
-        public Vector3 GetPosition(int index)
-        {
-            if (index < 0 || index >= _positions.Length)
-            {
-                Debug.LogError("LineRenderer.GetPosition index out of bounds!");
-                return Vector3.zero;
-            }
-            return _positions[index];
-        }
-
         public float startWidth { get => _startWidth; set => _startWidth = value; }
         public float endWidth { get => _endWidth; set => _endWidth = value; }
         public float widthMultiplier { get => _widthMultiplier; set => _widthMultiplier = value; }

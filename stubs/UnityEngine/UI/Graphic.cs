@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's UI graphics base (UnityEngine.UI.Graphic, MaskableGraphic); plain: keeps colour and flags.
+// Stand-in for the Unity engine's UI graphics base (UnityEngine.UI.Graphic, MaskableGraphic); plain: keeps its colour.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -9,19 +9,10 @@ namespace UnityEngine.UI
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private bool m_RaycastTarget = true;
 
-        // Set when the look changed since it was last drawn; nothing draws here, so it only records it.
-        internal bool verticesDirty;
-        internal bool materialDirty;
-
         public virtual Color color
         {
             get { return m_Color; }
-            set
-            {
-                if (m_Color == value) return;
-                m_Color = value;
-                SetVerticesDirty();
-            }
+            set { m_Color = value; }
         }
 
         public virtual bool raycastTarget
@@ -39,20 +30,9 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual void SetAllDirty()
-        {
-            SetVerticesDirty();
-            SetMaterialDirty();
-        }
-
+        // Asks for a redraw; nothing draws here.
         public virtual void SetVerticesDirty()
         {
-            verticesDirty = true;
-        }
-
-        public virtual void SetMaterialDirty()
-        {
-            materialDirty = true;
         }
     }
 

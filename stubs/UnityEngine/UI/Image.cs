@@ -9,25 +9,14 @@ namespace UnityEngine.UI
         public Sprite sprite
         {
             get { return m_Sprite; }
-            set
-            {
-                if (m_Sprite == value) return;
-                m_Sprite = value;
-                SetAllDirty();
-            }
+            set { m_Sprite = value; }
         }
 
         // Kept between 0 and 1, as Unity's is.
         public float fillAmount
         {
             get { return m_FillAmount; }
-            set
-            {
-                float v = Mathf.Clamp01(value);
-                if (v == m_FillAmount) return;
-                m_FillAmount = v;
-                SetVerticesDirty();
-            }
+            set { m_FillAmount = Mathf.Clamp01(value); }
         }
     }
 }

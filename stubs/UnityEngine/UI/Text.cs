@@ -8,13 +8,7 @@ namespace UnityEngine.UI
         public virtual string text
         {
             get { return m_Text; }
-            set
-            {
-                string v = value ?? string.Empty;
-                if (v == m_Text) return;
-                m_Text = v;
-                SetVerticesDirty();
-            }
+            set { m_Text = value ?? string.Empty; }
         }
     }
 }

@@ -25,7 +25,6 @@ namespace UnityEngine.Video
         public delegate void ErrorEventHandler(VideoPlayer source, string message);
 
         public event EventHandler prepareCompleted;
-        public event EventHandler loopPointReached;
         public event ErrorEventHandler errorReceived;
 
         private VideoSource _source = VideoSource.VideoClip;
@@ -33,7 +32,6 @@ namespace UnityEngine.Video
         private string _url = "";
         private Camera _targetCamera;
         private float _targetCameraAlpha = 1f;
-        private bool _isLooping;
         private AudioSource[] _targetAudioSources = new AudioSource[0];
         private double _time;
         private bool _prepared;
@@ -86,12 +84,6 @@ namespace UnityEngine.Video
             _playWhenPrepared = true;
         }
 
-        public void Pause()
-        {
-            _playing = false;
-            _playWhenPrepared = false;
-        }
-
         private bool HasContent => _source == VideoSource.VideoClip ? _clip != null : !string.IsNullOrEmpty(_url);
 
         private void Unprepare()
@@ -128,16 +120,8 @@ namespace UnityEngine.Video
             double end = length;
             if (_time >= end)
             {
-                loopPointReached?.Invoke(this);
-                if (_isLooping && end > 0.0)
-                {
-                    _time %= end;
-                }
-                else
-                {
-                    _time = end;
-                    _playing = false;
-                }
+                _time = end;
+                _playing = false;
             }
         }
     }
