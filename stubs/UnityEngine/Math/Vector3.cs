@@ -42,33 +42,17 @@ namespace UnityEngine
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t); }
 
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            float vx = currentVelocity.x, vy = currentVelocity.y, vz = currentVelocity.z;
-            // Per axis, with the speed limit applied to the whole vector as Unity does.
-            smoothTime = Math.Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float k = omega * deltaTime;
-            float exp = 1f / (1f + k + 0.48f * k * k + 0.235f * k * k * k);
-            Vector3 change = current - target;
-            Vector3 originalTo = target;
-            float maxChange = maxSpeed * smoothTime;
-            float sq = change.sqrMagnitude;
-            if (sq > maxChange * maxChange) change = change / (float)Math.Sqrt(sq) * maxChange;
-            target = current - change;
-            Vector3 temp = (new Vector3(vx, vy, vz) + omega * change) * deltaTime;
-            currentVelocity = (new Vector3(vx, vy, vz) - omega * temp) * exp;
-            Vector3 output = target + (change + temp) * exp;
-            if (Dot(originalTo - current, output - originalTo) > 0f)
-            {
-                output = originalTo;
-                currentVelocity = (output - originalTo) / deltaTime;
-            }
-            return output;
-        }
-
+        // Follows the target like a spring with just enough damping not to swing past it: the follow
+        // speeds up, then settles, most of the way there after about smoothTime. The velocity is the
+        // follow's state from one frame to the next.
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
-            => SmoothDamp(current, target, ref currentVelocity, smoothTime, Mathf.Infinity, Time.deltaTime);
+        {
+            float dt = Time.deltaTime;
+            float stiffness = 2f / Math.Max(smoothTime, 0.0001f);
+            Vector3 pull = (target - current) * (stiffness * stiffness) - currentVelocity * (2f * stiffness);
+            currentVelocity += pull * dt;
+            return current + currentVelocity * dt;
+        }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
