@@ -1,240 +1,116 @@
-// Stand-in for the Unity engine's EventSystem with its standalone input module (UnityEngine.EventSystems.EventSystem).
+// Stand-in for the Unity engine's EventSystem and its input module (UnityEngine.EventSystems.EventSystem): the mouse and Submit for the UI.
 using System.Collections.Generic;
+using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
-    // Also the input module: each frame it reads the mouse and the Submit button through Input and
-    // sends pointer, selection and submit events. The object under the mouse is the topmost active
-    // object whose enabled 2D collider's world bounds contain Input.mousePosition (screen = world units).
+    // Each frame the current event system reads Input. Submit clicks the selected button. The object
+    // under the mouse is the topmost active object whose enabled 2D collider's world bounds contain
+    // Input.mousePosition (screen = world units here): a press there goes to its pointer-down handler
+    // and selects its button (or nothing), a release over the same button clicks it, and the pointer
+    // coming onto a new handler's object goes to its pointer-enter handler.
     public class EventSystem : UIBehaviour
     {
-        private static readonly List<EventSystem> s_Systems = new List<EventSystem>();
+        private static readonly List<EventSystem> _enabledSystems = new List<EventSystem>();
 
-        [SerializeField] private GameObject m_FirstSelected;
+        [SerializeField] private GameObject _firstSelected;
 
-        private GameObject m_CurrentSelected;
-        private bool m_Selecting;
-        private PointerEventData m_Pointer;
-        private bool m_MouseHeld;
+        private GameObject _selected;
+        private Button _pressed;
+        private GameObject _entered;
 
+        // The first enabled one.
         public static EventSystem current
         {
             get
             {
-                s_Systems.RemoveAll(s => s == null);
-                return s_Systems.Count > 0 ? s_Systems[0] : null;
-            }
-            set
-            {
-                s_Systems.Remove(value);
-                if (value != null) s_Systems.Insert(0, value);
+                _enabledSystems.RemoveAll(s => s == null);
+                return _enabledSystems.Count > 0 ? _enabledSystems[0] : null;
             }
         }
 
         public GameObject firstSelectedGameObject
         {
-            get { return m_FirstSelected; }
-            set { m_FirstSelected = value; }
+            get { return _firstSelected; }
+            set { _firstSelected = value; }
         }
 
-        public GameObject currentSelectedGameObject
-        {
-            get { return m_CurrentSelected; }
-        }
+        internal GameObject currentSelectedGameObject => _selected;
 
         public void SetSelectedGameObject(GameObject selected)
         {
-            SetSelectedGameObject(selected, new BaseEventData(this));
-        }
-
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
-        {
-            if (m_Selecting)
-            {
-                Debug.LogError("Attempting to select " + (selected != null ? selected.name : "null") + " while already selecting an object.");
-                return;
-            }
-            // A destroyed selection counts as none.
-            if (m_CurrentSelected == null) m_CurrentSelected = null;
-            if (selected == m_CurrentSelected) return;
-
-            m_Selecting = true;
-            try
-            {
-                ExecuteEvents.Execute<IDeselectHandler>(m_CurrentSelected, pointer, (h, d) => h.OnDeselect(d));
-                m_CurrentSelected = selected;
-                ExecuteEvents.Execute<ISelectHandler>(m_CurrentSelected, pointer, (h, d) => h.OnSelect(d));
-            }
-            finally
-            {
-                m_Selecting = false;
-            }
+            _selected = selected;
         }
 
         private void OnEnable()
         {
-            if (!s_Systems.Contains(this)) s_Systems.Add(this);
+            if (!_enabledSystems.Contains(this)) _enabledSystems.Add(this);
         }
 
         private void OnDisable()
         {
-            s_Systems.Remove(this);
+            _enabledSystems.Remove(this);
         }
 
         private void Start()
         {
-            if (m_FirstSelected != null && m_CurrentSelected == null)
-                SetSelectedGameObject(m_FirstSelected);
+            if (_firstSelected != null && _selected == null) _selected = _firstSelected;
         }
 
         private void Update()
         {
             if (current != this) return;
-            ProcessSubmit();
-            ProcessMouse();
-        }
 
-        private void ProcessSubmit()
-        {
-            if (!Input.GetButtonDown("Submit")) return;
-            if (m_CurrentSelected == null) return;
-            ExecuteEvents.Execute<ISubmitHandler>(m_CurrentSelected, new BaseEventData(this), (h, d) => h.OnSubmit(d));
-        }
+            if (Input.GetButtonDown("Submit") && _selected != null)
+            {
+                Button selectedButton = _selected.GetComponent<Button>();
+                if (selectedButton != null) selectedButton.Click();
+            }
 
-        private void ProcessMouse()
-        {
             Vector3 mouse = Input.mousePosition;
-            Vector2 position = new Vector2(mouse.x, mouse.y);
+            GameObject over = ObjectUnderPointer(new Vector2(mouse.x, mouse.y));
+            var data = new PointerEventData();
 
-            // (a copy made by Instantiate shares the original's pointer data until it makes its own)
-            if (m_Pointer == null || m_Pointer.eventSystem != this)
+            if (Input.GetMouseButtonDown(0))
             {
-                m_Pointer = new PointerEventData(this);
-                m_Pointer.position = position;
-            }
-            PointerEventData data = m_Pointer;
-            data.button = PointerEventData.InputButton.Left;
-            data.delta = position - data.position;
-            data.position = position;
-
-            GameObject over = ObjectUnderPointer(position);
-
-            // As Unity's standalone module: press/release, then enter/exit, then drag.
-            if (Input.GetMouseButtonDown(0)) ProcessPress(data, over);
-            if (Input.GetMouseButtonUp(0)) ProcessRelease(data, over);
-            ProcessMove(data, over);
-            ProcessDrag(data);
-        }
-
-        private void ProcessPress(PointerEventData data, GameObject over)
-        {
-            m_MouseHeld = true;
-            data.eligibleForClick = true;
-            data.delta = Vector2.zero;
-            data.dragging = false;
-            data.pressPosition = data.position;
-
-            // Pressing somewhere that is not the selected object deselects it.
-            GameObject selectable = ExecuteEvents.GetEventHandler<ISelectHandler>(over);
-            if (selectable != m_CurrentSelected) SetSelectedGameObject(null, data);
-
-            GameObject pressed = ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(over, data, (h, d) => h.OnPointerDown((PointerEventData)d));
-            if (pressed == null) pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
-            data.pointerPress = pressed;
-            data.rawPointerPress = over;
-            data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
-        }
-
-        private void ProcessRelease(PointerEventData data, GameObject over)
-        {
-            m_MouseHeld = false;
-            GameObject pressed = data.pointerPress;
-            ExecuteEvents.Execute<IPointerUpHandler>(pressed, data, (h, d) => h.OnPointerUp((PointerEventData)d));
-
-            GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
-            if (pressed != null && pressed == clickHandler && data.eligibleForClick)
-                ExecuteEvents.Execute<IPointerClickHandler>(pressed, data, (h, d) => h.OnPointerClick((PointerEventData)d));
-
-            if (data.pointerDrag != null && data.dragging)
-                ExecuteEvents.Execute<IEndDragHandler>(data.pointerDrag, data, (h, d) => h.OnEndDrag((PointerEventData)d));
-
-            data.eligibleForClick = false;
-            data.pointerPress = null;
-            data.rawPointerPress = null;
-            data.pointerDrag = null;
-            data.dragging = false;
-        }
-
-        // Exit to the old object and its parents, enter to the new one and its parents, up to their common parent.
-        private void ProcessMove(PointerEventData data, GameObject over)
-        {
-            GameObject old = data.pointerEnter;
-            if (old == null) old = null; // destroyed
-            if (old == over)
-            {
-                data.pointerEnter = over;
-                return;
+                _pressed = NearestButton(over);
+                _selected = _pressed != null && _pressed.Usable ? _pressed.gameObject : null;
+                foreach (IPointerDownHandler h in NearestHandlers<IPointerDownHandler>(over)) h.OnPointerDown(data);
             }
 
-            GameObject common = CommonRoot(old, over);
-            if (old != null)
+            if (Input.GetMouseButtonUp(0))
             {
-                for (Transform t = old.transform; t != null; t = t.parent)
-                {
-                    if (common != null && t.gameObject == common) break;
-                    ExecuteEvents.Execute<IPointerExitHandler>(t.gameObject, data, (h, d) => h.OnPointerExit((PointerEventData)d));
-                }
+                if (_pressed != null && NearestButton(over) == _pressed) _pressed.Click();
+                _pressed = null;
             }
 
-            data.pointerEnter = over;
-            if (over != null)
+            List<IPointerEnterHandler> entered = NearestHandlers<IPointerEnterHandler>(over);
+            GameObject enteredObject = entered.Count > 0 ? ((Component)entered[0]).gameObject : null;
+            if (enteredObject != _entered)
             {
-                for (Transform t = over.transform; t != null; t = t.parent)
-                {
-                    if (common != null && t.gameObject == common) break;
-                    ExecuteEvents.Execute<IPointerEnterHandler>(t.gameObject, data, (h, d) => h.OnPointerEnter((PointerEventData)d));
-                }
+                _entered = enteredObject;
+                foreach (IPointerEnterHandler h in entered) h.OnPointerEnter(data);
             }
         }
 
-        // Drag starts on the first movement while the button is held over a drag handler.
-        private void ProcessDrag(PointerEventData data)
+        private static Button NearestButton(GameObject go)
         {
-            if (!m_MouseHeld || data.pointerDrag == null) return;
-            bool moved = data.delta != Vector2.zero;
-
-            if (!data.dragging && moved)
-            {
-                ExecuteEvents.Execute<IBeginDragHandler>(data.pointerDrag, data, (h, d) => h.OnBeginDrag((PointerEventData)d));
-                data.dragging = true;
-            }
-
-            if (data.dragging && moved)
-            {
-                // Dragging cancels the press: the pressed object gets its pointer up and no click.
-                if (data.pointerPress != null && data.pointerPress != data.pointerDrag)
-                {
-                    ExecuteEvents.Execute<IPointerUpHandler>(data.pointerPress, data, (h, d) => h.OnPointerUp((PointerEventData)d));
-                    data.eligibleForClick = false;
-                    data.pointerPress = null;
-                    data.rawPointerPress = null;
-                }
-                if (data.pointerDrag != null)
-                    ExecuteEvents.Execute<IDragHandler>(data.pointerDrag, data, (h, d) => h.OnDrag((PointerEventData)d));
-            }
+            List<Button> buttons = NearestHandlers<Button>(go);
+            return buttons.Count > 0 ? buttons[0] : null;
         }
 
-        private static GameObject CommonRoot(GameObject a, GameObject b)
+        // The components of type T (enabled, on an active object) of the nearest object, from this one
+        // up its parents, that has any.
+        private static List<T> NearestHandlers<T>(GameObject go) where T : class
         {
-            if (a == null || b == null) return null;
-            for (Transform ta = a.transform; ta != null; ta = ta.parent)
+            var found = new List<T>();
+            for (Transform t = go != null ? go.transform : null; t != null && found.Count == 0; t = t.parent)
             {
-                for (Transform tb = b.transform; tb != null; tb = tb.parent)
-                {
-                    if (ta == tb) return ta.gameObject;
-                }
+                if (!t.gameObject.activeInHierarchy) continue;
+                foreach (Component c in t.gameObject.GetComponents<Component>())
+                    if (c is T h && !(c is Behaviour b && !b.enabled)) found.Add(h);
             }
-            return null;
+            return found;
         }
 
         // Topmost: the highest renderer sorting order on the collider's object, then the nearest to the camera (smallest z).

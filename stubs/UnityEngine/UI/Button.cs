@@ -1,44 +1,51 @@
-// Stand-in for the Unity engine's UI button (UnityEngine.UI.Button): clicked by the pointer or by Submit while selected.
+// Stand-in for the Unity engine's UI button (UnityEngine.UI.Button): the event system clicks it on a mouse click or on Submit while it is selected.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : UIBehaviour
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
         {
         }
 
-        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        [SerializeField] private ButtonClickedEvent _onClick = new ButtonClickedEvent();
+        private bool _interactable = true;
 
         public ButtonClickedEvent onClick
         {
             get
             {
-                if (m_OnClick == null) m_OnClick = new ButtonClickedEvent();
-                return m_OnClick;
+                if (_onClick == null) _onClick = new ButtonClickedEvent();
+                return _onClick;
             }
-            set { m_OnClick = value; }
+            set { _onClick = value; }
         }
 
-        private void Press()
+        public bool interactable
         {
-            if (!IsActive() || !IsInteractable()) return;
-            onClick.Invoke();
+            get { return _interactable; }
+            set
+            {
+                _interactable = value;
+                // A button that can no longer be used loses the selection.
+                EventSystem es = EventSystem.current;
+                if (!value && es != null && es.currentSelectedGameObject == gameObject)
+                    es.SetSelectedGameObject(null);
+            }
         }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            Press();
-        }
+        public Image image => GetComponent<Image>();
 
-        public virtual void OnSubmit(BaseEventData eventData)
+        // Active, interactable, and no enabled CanvasGroup above it turns interaction off.
+        internal bool Usable => IsActive() && _interactable && CanvasGroup.AllowInteraction(gameObject);
+
+        internal void Click()
         {
-            Press();
+            if (Usable) onClick.Invoke();
         }
     }
 }

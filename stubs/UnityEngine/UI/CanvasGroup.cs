@@ -9,7 +9,7 @@ namespace UnityEngine
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
-        // Whether the groups on this object's hierarchy let Selectables be used: an enabled group
+        // Whether the groups on this object's hierarchy let buttons be used: an enabled group
         // that is not interactable blocks its children.
         internal static bool AllowInteraction(GameObject go)
         {
