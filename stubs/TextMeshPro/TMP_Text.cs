@@ -6,12 +6,12 @@ namespace TMPro
     // A UI Graphic that keeps its text; drawing is plain.
     public class TMP_Text : MaskableGraphic
     {
-        [UnityEngine.SerializeField] protected string m_text = string.Empty;
+        [UnityEngine.SerializeField] protected string _text = string.Empty;
 
         public virtual string text
         {
-            get { return m_text; }
-            set { m_text = value; }
+            get { return _text; }
+            set { _text = value; }
         }
 
         // Pushes changed colours/vertices to the mesh; there is no mesh here.

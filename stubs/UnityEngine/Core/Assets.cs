@@ -5,14 +5,14 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        private readonly string m_Text;
+        private readonly string _text;
 
         public TextAsset() : this("") { }
-        public TextAsset(string text) { m_Text = text ?? ""; }
+        public TextAsset(string text) { _text = text ?? ""; }
 
-        public string text => m_Text;
-        public byte[] bytes => Encoding.UTF8.GetBytes(m_Text);
-        public override string ToString() => m_Text;
+        public string text => _text;
+        public byte[] bytes => Encoding.UTF8.GetBytes(_text);
+        public override string ToString() => _text;
     }
 
     public class Texture : Object

@@ -31,15 +31,15 @@ namespace UnityEngine
             root.name = source.name + "(Clone)";
             foreach (var pair in pairs) CopyFields(pair.Key, pair.Value, map);
 
-            Transform rt = root.m_Transform;
-            Transform st = source.m_Transform;
+            Transform rt = root._transform;
+            Transform st = source._transform;
             Vector3 worldPos = st.position;
             Quaternion worldRot = st.rotation;
             Vector3 worldScale = st.lossyScale;
             if (parent != null)
             {
-                rt.m_Parent = parent;
-                parent.m_Children.Add(rt);
+                rt._parent = parent;
+                parent._children.Add(rt);
             }
             if (position.HasValue)
             {
@@ -53,11 +53,11 @@ namespace UnityEngine
                 if (parent != null)
                 {
                     Vector3 ps = parent.lossyScale;
-                    rt.m_LocalScale = new Vector3(ps.x == 0f ? 0f : worldScale.x / ps.x, ps.y == 0f ? 0f : worldScale.y / ps.y, ps.z == 0f ? 0f : worldScale.z / ps.z);
+                    rt._localScale = new Vector3(ps.x == 0f ? 0f : worldScale.x / ps.x, ps.y == 0f ? 0f : worldScale.y / ps.y, ps.z == 0f ? 0f : worldScale.z / ps.z);
                 }
             }
 
-            bool asAsset = parent != null && parent.m_GameObject.m_IsAsset;
+            bool asAsset = parent != null && parent._gameObject._isAsset;
             RegisterTree(rt, asAsset);
             Engine.Refresh(root);
             return original is GameObject ? root : (Object)map[original];
@@ -65,41 +65,41 @@ namespace UnityEngine
 
         private static GameObject Shell(GameObject src, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)
         {
-            var t = (Transform)Engine.CreateComponentInstance(src.m_Transform.GetType());
+            var t = (Transform)Engine.CreateComponentInstance(src._transform.GetType());
             var go = new GameObject(src.name, t)
             {
-                m_Tag = src.m_Tag,
-                m_Layer = src.m_Layer,
-                m_ActiveSelf = src.m_ActiveSelf
+                _tag = src._tag,
+                _layer = src._layer,
+                _activeSelf = src._activeSelf
             };
             map[src] = go;
-            map[src.m_Transform] = t;
-            pairs.Add(new KeyValuePair<Component, Component>(src.m_Transform, t));
-            for (int i = 1; i < src.m_Components.Count; i++)
+            map[src._transform] = t;
+            pairs.Add(new KeyValuePair<Component, Component>(src._transform, t));
+            for (int i = 1; i < src._components.Count; i++)
             {
-                Component c = src.m_Components[i];
-                if (c.m_Destroyed) continue;
+                Component c = src._components[i];
+                if (c._destroyed) continue;
                 Component copy = Engine.CreateComponentInstance(c.GetType());
-                copy.m_GameObject = go;
-                go.m_Components.Add(copy);
+                copy._gameObject = go;
+                go._components.Add(copy);
                 map[c] = copy;
                 pairs.Add(new KeyValuePair<Component, Component>(c, copy));
             }
-            foreach (Transform child in src.m_Transform.m_Children)
+            foreach (Transform child in src._transform._children)
             {
-                if (child.m_Destroyed) continue;
-                GameObject cg = Shell(child.m_GameObject, map, pairs);
-                cg.m_Transform.m_Parent = t;
-                t.m_Children.Add(cg.m_Transform);
+                if (child._destroyed) continue;
+                GameObject cg = Shell(child._gameObject, map, pairs);
+                cg._transform._parent = t;
+                t._children.Add(cg._transform);
             }
             return go;
         }
 
         private static void RegisterTree(Transform t, bool asAsset)
         {
-            if (asAsset) t.m_GameObject.m_IsAsset = true;
-            else Engine.Register(t.m_GameObject);
-            foreach (Transform child in t.m_Children) RegisterTree(child, asAsset);
+            if (asAsset) t._gameObject._isAsset = true;
+            else Engine.Register(t._gameObject);
+            foreach (Transform child in t._children) RegisterTree(child, asAsset);
         }
 
         // Instance fields of the type and its bases, except engine bookkeeping.

@@ -5,53 +5,53 @@ namespace UnityEngine
 {
     public class Component : Object
     {
-        [NotCopied] internal GameObject m_GameObject;
-        [NotCopied] internal bool m_Awoken;        // Awake sent
-        [NotCopied] internal bool m_Live;          // OnEnable sent and not yet OnDisable: active in hierarchy and enabled
-        [NotCopied] internal bool m_Started;       // Start sent
-        [NotCopied] internal bool m_StartQueued;
-        [NotCopied] internal bool m_InAwake;       // its OnEnable waits until Awake returns
-        [NotCopied] internal MessageSet m_Messages;
+        [NotCopied] internal GameObject _gameObject;
+        [NotCopied] internal bool _awoken;        // Awake sent
+        [NotCopied] internal bool _live;          // OnEnable sent and not yet OnDisable: active in hierarchy and enabled
+        [NotCopied] internal bool _started;       // Start sent
+        [NotCopied] internal bool _startQueued;
+        [NotCopied] internal bool _inAwake;       // its OnEnable waits until Awake returns
+        [NotCopied] internal MessageSet _messages;
 
-        internal MessageSet MessagesSet => m_Messages ??= UnityEngine.Messages.For(GetType());
+        internal MessageSet MessagesSet => _messages ??= UnityEngine.Messages.For(GetType());
 
-        public GameObject gameObject => m_GameObject;
-        public Transform transform => m_GameObject?.m_Transform;
+        public GameObject gameObject => _gameObject;
+        public Transform transform => _gameObject?._transform;
 
-        internal override string GetName() => m_GameObject != null ? m_GameObject.name : base.GetName();
-        internal override void SetName(string value) { if (m_GameObject != null) m_GameObject.name = value; else base.SetName(value); }
+        internal override string GetName() => _gameObject != null ? _gameObject.name : base.GetName();
+        internal override void SetName(string value) { if (_gameObject != null) _gameObject.name = value; else base.SetName(value); }
 
         public string tag
         {
-            get => m_GameObject.tag;
-            set => m_GameObject.tag = value;
+            get => _gameObject.tag;
+            set => _gameObject.tag = value;
         }
 
         // Enabled state that gates messages: Behaviours have their own flag, other components are always on.
         internal virtual bool IsEnabledForMessages => true;
 
-        public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponent<T>() => _gameObject.GetComponent<T>();
+        public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
+        public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
     }
 
     public class Behaviour : Component
     {
-        private bool m_Enabled = true;
+        private bool _enabled = true;
 
         public bool enabled
         {
-            get => m_Enabled;
+            get => _enabled;
             set
             {
-                if (m_Enabled == value) return;
-                m_Enabled = value;
-                if (m_GameObject != null) Engine.RefreshComponent(this);
+                if (_enabled == value) return;
+                _enabled = value;
+                if (_gameObject != null) Engine.RefreshComponent(this);
             }
         }
 
-        internal override bool IsEnabledForMessages => m_Enabled;
+        internal override bool IsEnabledForMessages => _enabled;
     }
 }

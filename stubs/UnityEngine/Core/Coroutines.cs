@@ -9,8 +9,8 @@ namespace UnityEngine
 
     public sealed class WaitForSeconds : YieldInstruction
     {
-        internal float m_Seconds;
-        public WaitForSeconds(float seconds) { m_Seconds = seconds; }
+        internal float _seconds;
+        public WaitForSeconds(float seconds) { _seconds = seconds; }
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
@@ -19,14 +19,14 @@ namespace UnityEngine
     {
         internal enum Wait { NextFrame, Seconds, EndOfFrame, Child }
 
-        internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Routine;
-        internal bool m_Done;
-        internal Wait m_Wait;
-        internal int m_ResumeFrame;
-        internal double m_ResumeTime;
-        internal Coroutine m_Child;
-        internal List<Coroutine> m_Waiters;
+        internal MonoBehaviour _owner;
+        internal IEnumerator _routine;
+        internal bool _done;
+        internal Wait _wait;
+        internal int _resumeFrame;
+        internal double _resumeTime;
+        internal Coroutine _child;
+        internal List<Coroutine> _waiters;
 
         internal Coroutine() { }
     }
@@ -37,8 +37,8 @@ namespace UnityEngine
 
         public static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { m_Owner = owner, m_Routine = routine };
-            (owner.m_Coroutines ??= new List<Coroutine>()).Add(co);
+            var co = new Coroutine { _owner = owner, _routine = routine };
+            (owner._coroutines ??= new List<Coroutine>()).Add(co);
             s_All.Add(co);
             Advance(co);
             return co;
@@ -46,12 +46,12 @@ namespace UnityEngine
 
         private static void Advance(Coroutine co)
         {
-            if (co.m_Done) return;
-            if (co.m_Owner == null || !co.m_Owner.gameObject.activeInHierarchy) { Stop(co); return; }
+            if (co._done) return;
+            if (co._owner == null || !co._owner.gameObject.activeInHierarchy) { Stop(co); return; }
             bool more;
             try
             {
-                more = co.m_Routine.MoveNext();
+                more = co._routine.MoveNext();
             }
             catch (Exception e)
             {
@@ -59,66 +59,66 @@ namespace UnityEngine
                 Finish(co);
                 return;
             }
-            if (co.m_Done) return; // stopped from inside
+            if (co._done) return; // stopped from inside
             if (!more) { Finish(co); return; }
-            object y = co.m_Routine.Current;
+            object y = co._routine.Current;
             switch (y)
             {
                 case WaitForSeconds w:
-                    co.m_Wait = Coroutine.Wait.Seconds;
-                    co.m_ResumeTime = Time.s_Time + w.m_Seconds;
+                    co._wait = Coroutine.Wait.Seconds;
+                    co._resumeTime = Time.s_Time + w._seconds;
                     break;
                 case WaitForEndOfFrame _:
-                    co.m_Wait = Coroutine.Wait.EndOfFrame;
-                    co.m_ResumeFrame = Engine.InEndOfFrame ? Time.s_FrameCount + 1 : Time.s_FrameCount;
+                    co._wait = Coroutine.Wait.EndOfFrame;
+                    co._resumeFrame = Engine.InEndOfFrame ? Time.s_FrameCount + 1 : Time.s_FrameCount;
                     break;
-                case Coroutine other when !other.m_Done:
-                    co.m_Wait = Coroutine.Wait.Child;
-                    co.m_Child = other;
-                    (other.m_Waiters ??= new List<Coroutine>()).Add(co);
+                case Coroutine other when !other._done:
+                    co._wait = Coroutine.Wait.Child;
+                    co._child = other;
+                    (other._waiters ??= new List<Coroutine>()).Add(co);
                     break;
                 case IEnumerator nested:
-                    var child = new Coroutine { m_Owner = co.m_Owner, m_Routine = nested };
-                    co.m_Owner.m_Coroutines.Add(child);
+                    var child = new Coroutine { _owner = co._owner, _routine = nested };
+                    co._owner._coroutines.Add(child);
                     s_All.Add(child);
-                    co.m_Wait = Coroutine.Wait.Child;
-                    co.m_Child = child;
-                    child.m_Waiters = new List<Coroutine> { co };
+                    co._wait = Coroutine.Wait.Child;
+                    co._child = child;
+                    child._waiters = new List<Coroutine> { co };
                     Advance(child);
                     break;
                 default:
                     // null, numbers and anything else: the next frame.
-                    co.m_Wait = Coroutine.Wait.NextFrame;
-                    co.m_ResumeFrame = Time.s_FrameCount + 1;
+                    co._wait = Coroutine.Wait.NextFrame;
+                    co._resumeFrame = Time.s_FrameCount + 1;
                     break;
             }
         }
 
         private static void Finish(Coroutine co)
         {
-            co.m_Done = true;
-            co.m_Owner?.m_Coroutines?.Remove(co);
-            if (co.m_Waiters == null) return;
-            foreach (Coroutine w in co.m_Waiters.ToArray())
-                if (!w.m_Done && w.m_Wait == Coroutine.Wait.Child && w.m_Child == co)
+            co._done = true;
+            co._owner?._coroutines?.Remove(co);
+            if (co._waiters == null) return;
+            foreach (Coroutine w in co._waiters.ToArray())
+                if (!w._done && w._wait == Coroutine.Wait.Child && w._child == co)
                 {
-                    w.m_Child = null;
+                    w._child = null;
                     Advance(w);
                 }
         }
 
         public static void Stop(Coroutine co)
         {
-            if (co.m_Done) return;
-            co.m_Done = true;
-            co.m_Owner?.m_Coroutines?.Remove(co);
+            if (co._done) return;
+            co._done = true;
+            co._owner?._coroutines?.Remove(co);
         }
 
         public static void StopAll(MonoBehaviour owner)
         {
-            if (owner.m_Coroutines == null) return;
-            foreach (Coroutine co in owner.m_Coroutines.ToArray()) co.m_Done = true;
-            owner.m_Coroutines.Clear();
+            if (owner._coroutines == null) return;
+            foreach (Coroutine co in owner._coroutines.ToArray()) co._done = true;
+            owner._coroutines.Clear();
         }
 
         // After Update: everything waiting for a frame or for time that has come.
@@ -129,11 +129,11 @@ namespace UnityEngine
             int frame = Time.s_FrameCount;
             foreach (Coroutine co in snapshot)
             {
-                if (co.m_Done) continue;
-                bool due = co.m_Wait switch
+                if (co._done) continue;
+                bool due = co._wait switch
                 {
-                    Coroutine.Wait.NextFrame => frame >= co.m_ResumeFrame,
-                    Coroutine.Wait.Seconds => Time.s_Time >= co.m_ResumeTime - 1e-6,
+                    Coroutine.Wait.NextFrame => frame >= co._resumeFrame,
+                    Coroutine.Wait.Seconds => Time.s_Time >= co._resumeTime - 1e-6,
                     _ => false,
                 };
                 if (due) Advance(co);
@@ -146,10 +146,10 @@ namespace UnityEngine
             Coroutine[] snapshot = s_All.ToArray();
             int frame = Time.s_FrameCount;
             foreach (Coroutine co in snapshot)
-                if (!co.m_Done && co.m_Wait == Coroutine.Wait.EndOfFrame && frame >= co.m_ResumeFrame) Advance(co);
+                if (!co._done && co._wait == Coroutine.Wait.EndOfFrame && frame >= co._resumeFrame) Advance(co);
         }
 
-        public static void Compact() => s_All.RemoveAll(c => c.m_Done);
+        public static void Compact() => s_All.RemoveAll(c => c._done);
 
         public static void Clear() => s_All.Clear();
     }

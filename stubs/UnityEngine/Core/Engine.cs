@@ -141,15 +141,15 @@ namespace UnityEngine
             {
                 foreach (GameObject go in s_Objects)
                 {
-                    go.m_Destroyed = true;
-                    foreach (Component c in go.m_Components) { c.m_Destroyed = true; c.m_Live = false; }
+                    go._destroyed = true;
+                    foreach (Component c in go._components) { c._destroyed = true; c._live = false; }
                 }
                 s_Objects.Clear();
                 s_Components.Clear();
                 s_StartQueue.Clear();
                 s_Deferred.Clear();
                 s_PendingDestroy.Clear();
-                foreach (Coroutine co in Coroutines.s_All) co.m_Done = true;
+                foreach (Coroutine co in Coroutines.s_All) co._done = true;
                 Coroutines.Clear();
                 s_PendingScene = null;
                 s_DeferDepth = 0;
@@ -178,9 +178,9 @@ namespace UnityEngine
 
         internal static void Register(GameObject go)
         {
-            go.m_Registered = true;
+            go._registered = true;
             s_Objects.Add(go);
-            foreach (Component c in go.m_Components) s_Components.Add(c);
+            foreach (Component c in go._components) s_Components.Add(c);
         }
 
         internal static void RegisterComponent(Component c) => s_Components.Add(c);
@@ -196,7 +196,7 @@ namespace UnityEngine
         // Awake and OnEnable for what became active, OnDisable (and the end of coroutines) for what did not.
         internal static void Refresh(GameObject go, bool recurse = true)
         {
-            if (ReferenceEquals(go, null) || go.m_IsAsset || !go.m_Registered || go.m_Destroyed || s_Resetting) return;
+            if (ReferenceEquals(go, null) || go._isAsset || !go._registered || go._destroyed || s_Resetting) return;
             if (s_DeferDepth > 0)
             {
                 s_Deferred.TryGetValue(go, out bool r);
@@ -208,13 +208,13 @@ namespace UnityEngine
 
         private static void RefreshNode(GameObject go, bool recurse)
         {
-            if (go.m_Destroyed) return;
-            Component[] comps = go.m_Components.ToArray();
+            if (go._destroyed) return;
+            Component[] comps = go._components.ToArray();
             if (go.activeInHierarchy)
             {
                 foreach (Component c in comps)
                 {
-                    if (c.m_Destroyed) continue;
+                    if (c._destroyed) continue;
                     if (!go.activeInHierarchy) break;
                     Activate(c);
                 }
@@ -223,34 +223,34 @@ namespace UnityEngine
             {
                 foreach (Component c in comps)
                 {
-                    if (c.m_Live)
+                    if (c._live)
                     {
-                        c.m_Live = false;
+                        c._live = false;
                         Messages.Call(c, c.MessagesSet.OnDisable);
                     }
                     if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
                 }
             }
             if (!recurse) return;
-            foreach (Transform child in go.m_Transform.m_Children.ToArray())
-                RefreshNode(child.m_GameObject, true);
+            foreach (Transform child in go._transform._children.ToArray())
+                RefreshNode(child._gameObject, true);
         }
 
         // Awake (once), then OnEnable if enabled, for a component of an active object.
         private static void Activate(Component c)
         {
-            GameObject go = c.m_GameObject;
-            if (c.m_Destroyed || !go.activeInHierarchy) return;
-            if (!c.m_Awoken)
+            GameObject go = c._gameObject;
+            if (c._destroyed || !go.activeInHierarchy) return;
+            if (!c._awoken)
             {
-                c.m_Awoken = true;
-                c.m_InAwake = true;
+                c._awoken = true;
+                c._inAwake = true;
                 try { Messages.Call(c, c.MessagesSet.Awake); }
-                finally { c.m_InAwake = false; }
+                finally { c._inAwake = false; }
             }
-            if (!c.m_Destroyed && !c.m_Live && !c.m_InAwake && c.IsEnabledForMessages && go.activeInHierarchy)
+            if (!c._destroyed && !c._live && !c._inAwake && c.IsEnabledForMessages && go.activeInHierarchy)
             {
-                c.m_Live = true;
+                c._live = true;
                 Messages.Call(c, c.MessagesSet.OnEnable);
                 QueueStart(c);
             }
@@ -259,28 +259,28 @@ namespace UnityEngine
         // A component just added.
         internal static void ActivateComponent(Component c)
         {
-            GameObject go = c.m_GameObject;
-            if (ReferenceEquals(go, null) || go.m_IsAsset || !go.m_Registered || c.m_Destroyed || s_Resetting) return;
+            GameObject go = c._gameObject;
+            if (ReferenceEquals(go, null) || go._isAsset || !go._registered || c._destroyed || s_Resetting) return;
             if (s_DeferDepth > 0) { Refresh(go, false); return; }
             Activate(c);
         }
 
         internal static void RefreshComponent(Component c)
         {
-            GameObject go = c.m_GameObject;
-            if (ReferenceEquals(go, null) || go.m_IsAsset || !go.m_Registered || c.m_Destroyed || s_Resetting) return;
+            GameObject go = c._gameObject;
+            if (ReferenceEquals(go, null) || go._isAsset || !go._registered || c._destroyed || s_Resetting) return;
             if (s_DeferDepth > 0) { Refresh(go, false); return; }
-            if (!c.m_Awoken || c.m_InAwake) { Activate(c); return; }
+            if (!c._awoken || c._inAwake) { Activate(c); return; }
             bool shouldBeLive = c.IsEnabledForMessages && go.activeInHierarchy;
-            if (shouldBeLive && !c.m_Live)
+            if (shouldBeLive && !c._live)
             {
-                c.m_Live = true;
+                c._live = true;
                 Messages.Call(c, c.MessagesSet.OnEnable);
                 QueueStart(c);
             }
-            else if (!shouldBeLive && c.m_Live)
+            else if (!shouldBeLive && c._live)
             {
-                c.m_Live = false;
+                c._live = false;
                 Messages.Call(c, c.MessagesSet.OnDisable);
             }
         }
@@ -296,8 +296,8 @@ namespace UnityEngine
 
         private static void QueueStart(Component c)
         {
-            if (c.m_Started || c.m_StartQueued) return;
-            c.m_StartQueued = true;
+            if (c._started || c._startQueued) return;
+            c._startQueued = true;
             s_StartQueue.Add(c);
         }
 
@@ -309,9 +309,9 @@ namespace UnityEngine
                 s_StartQueue.Clear();
                 foreach (Component c in batch)
                 {
-                    c.m_StartQueued = false;
-                    if (c.m_Destroyed || !c.m_Live || c.m_Started) continue;
-                    c.m_Started = true;
+                    c._startQueued = false;
+                    if (c._destroyed || !c._live || c._started) continue;
+                    c._started = true;
                     Messages.Call(c, c.MessagesSet.Start);
                 }
             }
@@ -323,7 +323,7 @@ namespace UnityEngine
             Component[] snapshot = s_Components.ToArray();
             foreach (Component c in snapshot)
             {
-                if (!c.m_Live || !c.m_Started || c.m_Destroyed) continue;
+                if (!c._live || !c._started || c._destroyed) continue;
                 MessageSet set = c.MessagesSet;
                 MethodInfo m = which == 0 ? set.Update : which == 1 ? set.LateUpdate : set.FixedUpdate;
                 if (m != null) Messages.Call(c, m);
@@ -357,7 +357,7 @@ namespace UnityEngine
 
         internal static void DestroyNow(Object obj, bool sendMessages)
         {
-            if (ReferenceEquals(obj, null) || obj.m_Destroyed) return;
+            if (ReferenceEquals(obj, null) || obj._destroyed) return;
             switch (obj)
             {
                 case GameObject go:
@@ -370,51 +370,51 @@ namespace UnityEngine
                     DestroyComponent(c, sendMessages);
                     break;
                 default:
-                    obj.m_Destroyed = true;
+                    obj._destroyed = true;
                     break;
             }
         }
 
         private static void CollectTree(Transform t, List<GameObject> list)
         {
-            list.Add(t.m_GameObject);
-            foreach (Transform child in t.m_Children) CollectTree(child, list);
+            list.Add(t._gameObject);
+            foreach (Transform child in t._children) CollectTree(child, list);
         }
 
         private static void DestroyGameObject(GameObject go, bool sendMessages)
         {
             var tree = new List<GameObject>();
-            CollectTree(go.m_Transform, tree);
-            bool messages = sendMessages && go.m_Registered && !go.m_IsAsset && !s_Resetting;
+            CollectTree(go._transform, tree);
+            bool messages = sendMessages && go._registered && !go._isAsset && !s_Resetting;
             if (messages)
             {
                 foreach (GameObject node in tree)
-                    foreach (Component c in node.m_Components.ToArray())
-                        if (c.m_Live && !c.m_Destroyed)
+                    foreach (Component c in node._components.ToArray())
+                        if (c._live && !c._destroyed)
                         {
-                            c.m_Live = false;
+                            c._live = false;
                             Messages.Call(c, c.MessagesSet.OnDisable);
                         }
                 foreach (GameObject node in tree)
-                    foreach (Component c in node.m_Components.ToArray())
-                        if (c.m_Awoken && !c.m_Destroyed)
+                    foreach (Component c in node._components.ToArray())
+                        if (c._awoken && !c._destroyed)
                         {
-                            c.m_Awoken = false;
+                            c._awoken = false;
                             Messages.Call(c, c.MessagesSet.OnDestroy);
                         }
             }
-            if (go.m_Transform.m_Parent != null)
+            if (go._transform._parent != null)
             {
-                go.m_Transform.m_Parent.m_Children.Remove(go.m_Transform);
-                go.m_Transform.m_Parent = null;
+                go._transform._parent._children.Remove(go._transform);
+                go._transform._parent = null;
             }
             foreach (GameObject node in tree)
             {
-                node.m_Destroyed = true;
-                foreach (Component c in node.m_Components)
+                node._destroyed = true;
+                foreach (Component c in node._components)
                 {
-                    c.m_Destroyed = true;
-                    c.m_Live = false;
+                    c._destroyed = true;
+                    c._live = false;
                     if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
                 }
             }
@@ -422,30 +422,30 @@ namespace UnityEngine
 
         private static void DestroyComponent(Component c, bool sendMessages)
         {
-            GameObject go = c.m_GameObject;
-            if (sendMessages && go != null && go.m_Registered && !go.m_IsAsset && !s_Resetting)
+            GameObject go = c._gameObject;
+            if (sendMessages && go != null && go._registered && !go._isAsset && !s_Resetting)
             {
-                if (c.m_Live)
+                if (c._live)
                 {
-                    c.m_Live = false;
+                    c._live = false;
                     Messages.Call(c, c.MessagesSet.OnDisable);
                 }
-                if (c.m_Awoken && !c.m_Destroyed)
+                if (c._awoken && !c._destroyed)
                 {
-                    c.m_Awoken = false;
+                    c._awoken = false;
                     Messages.Call(c, c.MessagesSet.OnDestroy);
                 }
             }
             if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
-            go?.m_Components.Remove(c);
-            c.m_Destroyed = true;
-            c.m_Live = false;
+            go?._components.Remove(c);
+            c._destroyed = true;
+            c._live = false;
         }
 
         private static void Compact()
         {
-            s_Objects.RemoveAll(o => o.m_Destroyed);
-            s_Components.RemoveAll(c => c.m_Destroyed);
+            s_Objects.RemoveAll(o => o._destroyed);
+            s_Components.RemoveAll(c => c._destroyed);
             Coroutines.Compact();
         }
 
@@ -461,14 +461,14 @@ namespace UnityEngine
                 return;
             }
             foreach (GameObject go in s_Objects.ToArray())
-                if (!go.m_Destroyed && go.m_Transform.m_Parent == null && !go.m_DontDestroy) DestroyNow(go, true);
+                if (!go._destroyed && go._transform._parent == null && !go._dontDestroy) DestroyNow(go, true);
             for (int i = s_PendingDestroy.Count - 1; i >= 0; i--)
-                if (s_PendingDestroy[i].Key.m_Destroyed) s_PendingDestroy.RemoveAt(i);
+                if (s_PendingDestroy[i].Key._destroyed) s_PendingDestroy.RemoveAt(i);
             s_ActiveScene = new Scene(name, index);
             Build(s_Scenes[index].Value);
         }
 
-        private static bool IsActive(Component c) => c.m_Live || c.m_GameObject.activeInHierarchy;
+        private static bool IsActive(Component c) => c._live || c._gameObject.activeInHierarchy;
 
         internal static IEnumerable<Object> EnumerateSceneObjects(Type type)
         {
@@ -477,14 +477,14 @@ namespace UnityEngine
                 for (int i = 0; i < s_Objects.Count; i++)
                 {
                     GameObject go = s_Objects[i];
-                    if (!go.m_Destroyed && go.activeInHierarchy) yield return go;
+                    if (!go._destroyed && go.activeInHierarchy) yield return go;
                 }
                 yield break;
             }
             for (int i = 0; i < s_Components.Count; i++)
             {
                 Component c = s_Components[i];
-                if (!c.m_Destroyed && type.IsInstanceOfType(c) && IsActive(c)) yield return c;
+                if (!c._destroyed && type.IsInstanceOfType(c) && IsActive(c)) yield return c;
             }
         }
 
@@ -496,7 +496,7 @@ namespace UnityEngine
                 for (int i = 0; i < s_Objects.Count; i++)
                 {
                     GameObject go = s_Objects[i];
-                    if (!go.m_Destroyed && go.name == name && go.activeInHierarchy) return go;
+                    if (!go._destroyed && go.name == name && go.activeInHierarchy) return go;
                 }
                 return null;
             }
@@ -508,9 +508,9 @@ namespace UnityEngine
             for (int i = 0; i < s_Objects.Count; i++)
             {
                 GameObject go = s_Objects[i];
-                if (go.m_Destroyed || go.name != first || (rooted && go.m_Transform.m_Parent != null)) continue;
-                Transform t = rest.Length == 0 ? go.m_Transform : go.m_Transform.Find(rest);
-                if (t != null && t.m_GameObject.activeInHierarchy) return t.m_GameObject;
+                if (go._destroyed || go.name != first || (rooted && go._transform._parent != null)) continue;
+                Transform t = rest.Length == 0 ? go._transform : go._transform.Find(rest);
+                if (t != null && t._gameObject.activeInHierarchy) return t._gameObject;
             }
             return null;
         }

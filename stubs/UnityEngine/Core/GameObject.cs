@@ -12,14 +12,14 @@ namespace UnityEngine
 
     public sealed class GameObject : Object
     {
-        internal readonly List<Component> m_Components = new List<Component>();
-        internal Transform m_Transform;
-        internal bool m_ActiveSelf = true;
-        internal string m_Tag = "Untagged";
-        internal int m_Layer;
-        internal bool m_IsAsset;       // part of a loaded prefab asset: outside the scene, gets no messages
-        internal bool m_Registered;    // listed in the engine's scene
-        internal bool m_DontDestroy;
+        internal readonly List<Component> _components = new List<Component>();
+        internal Transform _transform;
+        internal bool _activeSelf = true;
+        internal string _tag = "Untagged";
+        internal int _layer;
+        internal bool _isAsset;       // part of a loaded prefab asset: outside the scene, gets no messages
+        internal bool _registered;    // listed in the engine's scene
+        internal bool _dontDestroy;
 
         public GameObject() : this("New Game Object") { }
 
@@ -30,10 +30,10 @@ namespace UnityEngine
             base.SetName(name);
             bool rect = false;
             if (components != null) foreach (Type t in components) if (t == typeof(RectTransform)) rect = true;
-            m_Transform = rect ? new RectTransform() : new Transform();
-            m_Transform.m_GameObject = this;
-            m_Components.Add(m_Transform);
-            if (Engine.AssetDepth > 0) m_IsAsset = true;
+            _transform = rect ? new RectTransform() : new Transform();
+            _transform._gameObject = this;
+            _components.Add(_transform);
+            if (Engine.AssetDepth > 0) _isAsset = true;
             else Engine.Register(this);
             if (components != null)
                 foreach (Type t in components)
@@ -44,44 +44,44 @@ namespace UnityEngine
         internal GameObject(string name, Transform transform)
         {
             base.SetName(name);
-            m_Transform = transform;
-            m_Transform.m_GameObject = this;
-            m_Components.Add(m_Transform);
+            _transform = transform;
+            _transform._gameObject = this;
+            _components.Add(_transform);
         }
 
-        public Transform transform => m_Transform;
+        public Transform transform => _transform;
 
-        public bool activeSelf => m_ActiveSelf;
-        public bool activeInHierarchy => !m_IsAsset && m_Registered && !m_Destroyed && ActiveInChain;
+        public bool activeSelf => _activeSelf;
+        public bool activeInHierarchy => !_isAsset && _registered && !_destroyed && ActiveInChain;
 
         // Active ignoring the asset flag: used by component searches so prefab assets can be inspected.
         internal bool ActiveInChain
         {
             get
             {
-                for (Transform t = m_Transform; t != null; t = t.m_Parent)
-                    if (!t.m_GameObject.m_ActiveSelf) return false;
+                for (Transform t = _transform; t != null; t = t._parent)
+                    if (!t._gameObject._activeSelf) return false;
                 return true;
             }
         }
 
         public void SetActive(bool value)
         {
-            if (m_ActiveSelf == value) return;
-            m_ActiveSelf = value;
+            if (_activeSelf == value) return;
+            _activeSelf = value;
             Engine.Refresh(this);
         }
 
         public string tag
         {
-            get => m_Tag;
-            set => m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value;
+            get => _tag;
+            set => _tag = string.IsNullOrEmpty(value) ? "Untagged" : value;
         }
 
         public int layer
         {
-            get => m_Layer;
-            set => m_Layer = value;
+            get => _layer;
+            set => _layer = value;
         }
 
         // ---- components ----
@@ -94,61 +94,61 @@ namespace UnityEngine
                 Debug.LogError("AddComponent asking for invalid type " + componentType);
                 return null;
             }
-            if (componentType == typeof(Transform)) return m_Transform;
+            if (componentType == typeof(Transform)) return _transform;
             if (typeof(Transform).IsAssignableFrom(componentType))
             {
-                if (!componentType.IsInstanceOfType(m_Transform)) ReplaceTransform((Transform)Activator.CreateInstance(componentType, true));
-                return m_Transform;
+                if (!componentType.IsInstanceOfType(_transform)) ReplaceTransform((Transform)Activator.CreateInstance(componentType, true));
+                return _transform;
             }
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 if (GetComponent(req.required) == null) AddComponent(req.required);
             }
             Component c = Engine.CreateComponentInstance(componentType);
-            c.m_GameObject = this;
-            m_Components.Add(c);
-            if (m_Registered) Engine.RegisterComponent(c);
+            c._gameObject = this;
+            _components.Add(c);
+            if (_registered) Engine.RegisterComponent(c);
             Engine.ActivateComponent(c);
             return c;
         }
 
         internal void ReplaceTransform(Transform replacement)
         {
-            Transform old = m_Transform;
-            replacement.m_GameObject = this;
-            replacement.m_LocalPosition = old.m_LocalPosition;
-            replacement.m_LocalRotation = old.m_LocalRotation;
-            replacement.m_LocalScale = old.m_LocalScale;
-            replacement.m_Parent = old.m_Parent;
-            if (old.m_Parent != null)
+            Transform old = _transform;
+            replacement._gameObject = this;
+            replacement._localPosition = old._localPosition;
+            replacement._localRotation = old._localRotation;
+            replacement._localScale = old._localScale;
+            replacement._parent = old._parent;
+            if (old._parent != null)
             {
-                int i = old.m_Parent.m_Children.IndexOf(old);
-                old.m_Parent.m_Children[i] = replacement;
+                int i = old._parent._children.IndexOf(old);
+                old._parent._children[i] = replacement;
             }
-            replacement.m_Children.AddRange(old.m_Children);
-            foreach (Transform child in replacement.m_Children) child.m_Parent = replacement;
-            old.m_Children.Clear();
-            old.m_Parent = null;
-            m_Components[0] = replacement;
-            m_Transform = replacement;
-            old.m_Destroyed = true;
-            if (m_Registered) Engine.RegisterComponent(replacement);
+            replacement._children.AddRange(old._children);
+            foreach (Transform child in replacement._children) child._parent = replacement;
+            old._children.Clear();
+            old._parent = null;
+            _components[0] = replacement;
+            _transform = replacement;
+            old._destroyed = true;
+            if (_registered) Engine.RegisterComponent(replacement);
         }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
         public Component GetComponent(Type type)
         {
-            foreach (Component c in m_Components)
-                if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
+            foreach (Component c in _components)
+                if (!c._destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
 
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
-            foreach (Component c in m_Components)
-                if (!c.m_Destroyed && c is T t) list.Add(t);
+            foreach (Component c in _components)
+                if (!c._destroyed && c is T t) list.Add(t);
             return list.ToArray();
         }
 
@@ -159,16 +159,16 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             if (!includeInactive && !ActiveInChain) return null;
-            return FindInChildren(m_Transform, type, includeInactive);
+            return FindInChildren(_transform, type, includeInactive);
         }
 
         private static Component FindInChildren(Transform t, Type type, bool includeInactive)
         {
-            GameObject go = t.m_GameObject;
-            if (!includeInactive && !go.m_ActiveSelf) return null;
+            GameObject go = t._gameObject;
+            if (!includeInactive && !go._activeSelf) return null;
             Component found = go.GetComponent(type);
             if (found != null) return found;
-            foreach (Transform child in t.m_Children)
+            foreach (Transform child in t._children)
             {
                 found = FindInChildren(child, type, includeInactive);
                 if (found != null) return found;
@@ -181,26 +181,26 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
-            if (includeInactive || ActiveInChain) CollectInChildren(m_Transform, includeInactive, list);
+            if (includeInactive || ActiveInChain) CollectInChildren(_transform, includeInactive, list);
             return list.ToArray();
         }
 
         private static void CollectInChildren<T>(Transform t, bool includeInactive, List<T> list)
         {
-            GameObject go = t.m_GameObject;
-            if (!includeInactive && !go.m_ActiveSelf) return;
-            foreach (Component c in go.m_Components)
-                if (!c.m_Destroyed && c is T item) list.Add(item);
-            foreach (Transform child in t.m_Children) CollectInChildren(child, includeInactive, list);
+            GameObject go = t._gameObject;
+            if (!includeInactive && !go._activeSelf) return;
+            foreach (Component c in go._components)
+                if (!c._destroyed && c is T item) list.Add(item);
+            foreach (Transform child in t._children) CollectInChildren(child, includeInactive, list);
         }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!activeInHierarchy) return;
             bool received = false;
-            foreach (Component c in m_Components.ToArray())
+            foreach (Component c in _components.ToArray())
             {
-                if (c.m_Destroyed) continue;
+                if (c._destroyed) continue;
                 if (Messages.Send(c, methodName, value)) received = true;
             }
             if (!received && options == SendMessageOptions.RequireReceiver)

@@ -60,7 +60,7 @@ namespace UnityEngine
                 Engine.ReportException(e.InnerException ?? e);
                 return;
             }
-            if (result is IEnumerator routine && target is MonoBehaviour mb && !mb.m_Destroyed && mb.gameObject.activeInHierarchy)
+            if (result is IEnumerator routine && target is MonoBehaviour mb && !mb._destroyed && mb.gameObject.activeInHierarchy)
                 mb.StartCoroutine(routine);
         }
 

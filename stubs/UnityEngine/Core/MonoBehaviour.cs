@@ -6,12 +6,12 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        [NotCopied] internal List<Coroutine> m_Coroutines;
+        [NotCopied] internal List<Coroutine> _coroutines;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) return null;
-            if (m_GameObject == null || !m_GameObject.activeInHierarchy)
+            if (_gameObject == null || !_gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;

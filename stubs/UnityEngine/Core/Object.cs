@@ -12,9 +12,9 @@ namespace UnityEngine
     {
         private static int s_NextId;
 
-        [NotCopied] internal int m_InstanceId = ++s_NextId;
-        [NotCopied] internal bool m_Destroyed;
-        [NotCopied] private string m_Name = "";
+        [NotCopied] internal int _instanceId = ++s_NextId;
+        [NotCopied] internal bool _destroyed;
+        [NotCopied] private string _name = "";
 
         public string name
         {
@@ -22,30 +22,30 @@ namespace UnityEngine
             set => SetName(value);
         }
 
-        internal virtual string GetName() => m_Name;
-        internal virtual void SetName(string value) => m_Name = value ?? "";
+        internal virtual string GetName() => _name;
+        internal virtual void SetName(string value) => _name = value ?? "";
 
-        public override string ToString() => (m_Destroyed ? "null" : name) + " (" + GetType().FullName + ")";
-        public override bool Equals(object other) => ReferenceEquals(this, other) || (other == null && m_Destroyed);
-        public override int GetHashCode() => m_InstanceId;
+        public override string ToString() => (_destroyed ? "null" : name) + " (" + GetType().FullName + ")";
+        public override bool Equals(object other) => ReferenceEquals(this, other) || (other == null && _destroyed);
+        public override int GetHashCode() => _instanceId;
 
         public static bool operator ==(Object x, Object y)
         {
-            bool xNull = ReferenceEquals(x, null) || x.m_Destroyed;
-            bool yNull = ReferenceEquals(y, null) || y.m_Destroyed;
+            bool xNull = ReferenceEquals(x, null) || x._destroyed;
+            bool yNull = ReferenceEquals(y, null) || y._destroyed;
             if (xNull || yNull) return xNull && yNull;
             return ReferenceEquals(x, y);
         }
 
         public static bool operator !=(Object x, Object y) => !(x == y);
 
-        public static implicit operator bool(Object exists) => !ReferenceEquals(exists, null) && !exists.m_Destroyed;
+        public static implicit operator bool(Object exists) => !ReferenceEquals(exists, null) && !exists._destroyed;
 
         internal Object ShallowClone()
         {
             var copy = (Object)MemberwiseClone();
-            copy.m_InstanceId = ++s_NextId;
-            copy.m_Destroyed = false;
+            copy._instanceId = ++s_NextId;
+            copy._destroyed = false;
             return copy;
         }
 
@@ -67,7 +67,7 @@ namespace UnityEngine
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (go == null) return;
-            go.transform.root.gameObject.m_DontDestroy = true;
+            go.transform.root.gameObject._dontDestroy = true;
         }
 
         // ---- Find ----

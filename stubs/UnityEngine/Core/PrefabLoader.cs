@@ -55,15 +55,15 @@ namespace UnityEngine
             if (e.Name.LocalName != "GameObject") Error(ctx, "expected <GameObject>, found <" + e.Name.LocalName + ">");
             var go = new GameObject((string)e.Attribute("name") ?? "GameObject");
             string active = (string)e.Attribute("active");
-            if (active != null) go.m_ActiveSelf = ParseBool(active);
+            if (active != null) go._activeSelf = ParseBool(active);
             string tag = (string)e.Attribute("tag");
             if (tag != null) go.tag = tag;
             string layer = (string)e.Attribute("layer");
-            if (layer != null) go.m_Layer = ParseLayer(layer, ctx);
+            if (layer != null) go._layer = ParseLayer(layer, ctx);
             if (parent != null)
             {
-                go.m_Transform.m_Parent = parent;
-                parent.m_Children.Add(go.m_Transform);
+                go._transform._parent = parent;
+                parent._children.Add(go._transform);
             }
             var claimed = new HashSet<Component>();
             foreach (XElement child in e.Elements())
@@ -71,7 +71,7 @@ namespace UnityEngine
                 string name = child.Name.LocalName;
                 if (name == "GameObject")
                 {
-                    BuildObject(child, go.m_Transform, ctx);
+                    BuildObject(child, go._transform, ctx);
                     continue;
                 }
                 Type type = ResolveType(name, typeof(Component));
@@ -83,14 +83,14 @@ namespace UnityEngine
                 Component c;
                 if (typeof(Transform).IsAssignableFrom(type))
                 {
-                    if (!type.IsInstanceOfType(go.m_Transform)) go.ReplaceTransform((Transform)Engine.CreateComponentInstance(type));
-                    c = go.m_Transform;
+                    if (!type.IsInstanceOfType(go._transform)) go.ReplaceTransform((Transform)Engine.CreateComponentInstance(type));
+                    c = go._transform;
                 }
                 else
                 {
                     // A component added earlier through [RequireComponent] takes this element's values.
                     c = null;
-                    foreach (Component existing in go.m_Components)
+                    foreach (Component existing in go._components)
                         if (existing.GetType() == type && !claimed.Contains(existing) && !(existing is Transform)) { c = existing; break; }
                     if (c == null) c = go.AddComponent(type);
                     if (c == null) continue;
@@ -476,9 +476,9 @@ namespace UnityEngine
             path = path.Trim();
             if (path == "." || path == "" || path == "/") return ctx.Root;
             if (path.StartsWith("./")) path = path.Substring(2);
-            Transform t = ctx.Root.m_Transform.Find(path);
+            Transform t = ctx.Root._transform.Find(path);
             if (t == null) Error(ctx, "no object at path '" + path + "'");
-            return t?.m_GameObject;
+            return t?._gameObject;
         }
 
         // ---------- types ----------

@@ -3,11 +3,11 @@ namespace UnityEngine.SceneManagement
 {
     public struct Scene
     {
-        private readonly string m_Name;
+        private readonly string _name;
 
-        internal Scene(string name, int buildIndex) { m_Name = name; }
+        internal Scene(string name, int buildIndex) { _name = name; }
 
-        public string name => m_Name ?? "";
+        public string name => _name ?? "";
     }
 
     public static class SceneManager

@@ -6,16 +6,16 @@ namespace UnityEngine
     [Serializable]
     public struct Bounds : IEquatable<Bounds>
     {
-        private Vector3 m_Center;
-        private Vector3 m_Extents;
+        private Vector3 _center;
+        private Vector3 _extents;
 
-        public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
+        public Bounds(Vector3 center, Vector3 size) { _center = center; _extents = size * 0.5f; }
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public Vector3 extents { get => m_Extents; set => m_Extents = value; }
-        public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
-        public Vector3 min => m_Center - m_Extents;
-        public Vector3 max => m_Center + m_Extents;
+        public Vector3 center { get => _center; set => _center = value; }
+        public Vector3 extents { get => _extents; set => _extents = value; }
+        public Vector3 size { get => _extents * 2f; set => _extents = value * 0.5f; }
+        public Vector3 min => _center - _extents;
+        public Vector3 max => _center + _extents;
 
         public bool Contains(Vector3 point)
         {
@@ -23,9 +23,9 @@ namespace UnityEngine
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
         }
 
-        public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
+        public bool Equals(Bounds other) => _center.Equals(other._center) && _extents.Equals(other._extents);
         public override bool Equals(object other) => other is Bounds b && Equals(b);
-        public override int GetHashCode() => m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
-        public override string ToString() => "Center: " + m_Center + ", Extents: " + m_Extents;
+        public override int GetHashCode() => _center.GetHashCode() ^ (_extents.GetHashCode() << 2);
+        public override string ToString() => "Center: " + _center + ", Extents: " + _extents;
     }
 }

@@ -22,25 +22,25 @@ namespace UnityEngine
     [Serializable]
     public class Gradient
     {
-        private GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
-        private GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
+        private GradientColorKey[] _colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
+        private GradientAlphaKey[] _alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
         public GradientColorKey[] colorKeys
         {
-            get => (GradientColorKey[])m_ColorKeys.Clone();
-            set => m_ColorKeys = Sorted(value);
+            get => (GradientColorKey[])_colorKeys.Clone();
+            set => _colorKeys = Sorted(value);
         }
 
         public GradientAlphaKey[] alphaKeys
         {
-            get => (GradientAlphaKey[])m_AlphaKeys.Clone();
-            set => m_AlphaKeys = Sorted(value);
+            get => (GradientAlphaKey[])_alphaKeys.Clone();
+            set => _alphaKeys = Sorted(value);
         }
 
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
         {
-            m_ColorKeys = Sorted(colorKeys);
-            m_AlphaKeys = Sorted(alphaKeys);
+            _colorKeys = Sorted(colorKeys);
+            _alphaKeys = Sorted(alphaKeys);
         }
 
         private static GradientColorKey[] Sorted(GradientColorKey[] keys)
@@ -61,29 +61,29 @@ namespace UnityEngine
         public Color Evaluate(float time)
         {
             Color c = Color.white;
-            if (m_ColorKeys.Length > 0)
+            if (_colorKeys.Length > 0)
             {
                 int i = 0;
-                while (i < m_ColorKeys.Length && m_ColorKeys[i].time < time) i++;
-                if (i == 0) c = m_ColorKeys[0].color;
-                else if (i == m_ColorKeys.Length) c = m_ColorKeys[i - 1].color;
+                while (i < _colorKeys.Length && _colorKeys[i].time < time) i++;
+                if (i == 0) c = _colorKeys[0].color;
+                else if (i == _colorKeys.Length) c = _colorKeys[i - 1].color;
                 else
                 {
-                    var p = m_ColorKeys[i - 1]; var q = m_ColorKeys[i];
+                    var p = _colorKeys[i - 1]; var q = _colorKeys[i];
                     float span = q.time - p.time;
                     c = Color.Lerp(p.color, q.color, span > 0f ? (time - p.time) / span : 1f);
                 }
             }
             float alpha = 1f;
-            if (m_AlphaKeys.Length > 0)
+            if (_alphaKeys.Length > 0)
             {
                 int i = 0;
-                while (i < m_AlphaKeys.Length && m_AlphaKeys[i].time < time) i++;
-                if (i == 0) alpha = m_AlphaKeys[0].alpha;
-                else if (i == m_AlphaKeys.Length) alpha = m_AlphaKeys[i - 1].alpha;
+                while (i < _alphaKeys.Length && _alphaKeys[i].time < time) i++;
+                if (i == 0) alpha = _alphaKeys[0].alpha;
+                else if (i == _alphaKeys.Length) alpha = _alphaKeys[i - 1].alpha;
                 else
                 {
-                    var p = m_AlphaKeys[i - 1]; var q = m_AlphaKeys[i];
+                    var p = _alphaKeys[i - 1]; var q = _alphaKeys[i];
                     float span = q.time - p.time;
                     alpha = Mathf.Lerp(p.alpha, q.alpha, span > 0f ? (time - p.time) / span : 1f);
                 }

@@ -7,26 +7,26 @@ namespace UnityEngine
     [Serializable]
     public struct Rect : IEquatable<Rect>
     {
-        private float m_XMin;
-        private float m_YMin;
-        private float m_Width;
-        private float m_Height;
+        private float _xMin;
+        private float _yMin;
+        private float _width;
+        private float _height;
 
-        public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
+        public Rect(float x, float y, float width, float height) { _xMin = x; _yMin = y; _width = width; _height = height; }
 
-        public float x { get => m_XMin; set => m_XMin = value; }
-        public float y { get => m_YMin; set => m_YMin = value; }
-        public float width { get => m_Width; set => m_Width = value; }
-        public float height { get => m_Height; set => m_Height = value; }
+        public float x { get => _xMin; set => _xMin = value; }
+        public float y { get => _yMin; set => _yMin = value; }
+        public float width { get => _width; set => _width = value; }
+        public float height { get => _height; set => _height = value; }
 
-        public Vector2 size { get => new Vector2(m_Width, m_Height); set { m_Width = value.x; m_Height = value.y; } }
+        public Vector2 size { get => new Vector2(_width, _height); set { _width = value.x; _height = value.y; } }
         public Vector2 min => new Vector2(xMin, yMin);
         public Vector2 max => new Vector2(xMax, yMax);
 
-        public float xMin { get => m_XMin; set { float old = xMax; m_XMin = value; m_Width = old - m_XMin; } }
-        public float yMin { get => m_YMin; set { float old = yMax; m_YMin = value; m_Height = old - m_YMin; } }
-        public float xMax { get => m_XMin + m_Width; set => m_Width = value - m_XMin; }
-        public float yMax { get => m_YMin + m_Height; set => m_Height = value - m_YMin; }
+        public float xMin { get => _xMin; set { float old = xMax; _xMin = value; _width = old - _xMin; } }
+        public float yMin { get => _yMin; set { float old = yMax; _yMin = value; _height = old - _yMin; } }
+        public float xMax { get => _xMin + _width; set => _width = value - _xMin; }
+        public float yMax { get => _yMin + _height; set => _height = value - _yMin; }
 
         public static bool operator ==(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
         public static bool operator !=(Rect a, Rect b) => !(a == b);

@@ -28,23 +28,23 @@ namespace UnityEngine
 
         public struct MinMaxCurve
         {
-            private ParticleSystemCurveMode m_Mode;
-            private float m_ConstantMin;
-            private float m_ConstantMax;
+            private ParticleSystemCurveMode _mode;
+            private float _constantMin;
+            private float _constantMax;
 
             public MinMaxCurve(float constant)
             {
-                m_Mode = ParticleSystemCurveMode.Constant;
-                m_ConstantMin = 0f;
-                m_ConstantMax = constant;
+                _mode = ParticleSystemCurveMode.Constant;
+                _constantMin = 0f;
+                _constantMax = constant;
             }
 
             // As in Unity, the single constant and the upper constant are the same value.
-            public float constant { get => m_ConstantMax; set => m_ConstantMax = value; }
-            public float constantMin { get => m_ConstantMin; set => m_ConstantMin = value; }
-            public float constantMax { get => m_ConstantMax; set => m_ConstantMax = value; }
+            public float constant { get => _constantMax; set => _constantMax = value; }
+            public float constantMin { get => _constantMin; set => _constantMin = value; }
+            public float constantMax { get => _constantMax; set => _constantMax = value; }
 
-            internal float Longest => m_Mode == ParticleSystemCurveMode.TwoConstants ? Mathf.Max(m_ConstantMin, m_ConstantMax) : m_ConstantMax;
+            internal float Longest => _mode == ParticleSystemCurveMode.TwoConstants ? Mathf.Max(_constantMin, _constantMax) : _constantMax;
 
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
@@ -52,14 +52,14 @@ namespace UnityEngine
         // A view of the system's settings: setting a property writes into the system, as in Unity.
         public struct MainModule
         {
-            private readonly ParticleSystem m_System;
+            private readonly ParticleSystem _system;
 
-            internal MainModule(ParticleSystem system) { m_System = system; }
+            internal MainModule(ParticleSystem system) { _system = system; }
 
-            public float duration { get => m_System._duration; set => m_System._duration = Mathf.Max(0.05f, value); }
-            public bool loop { get => m_System._loop; set => m_System._loop = value; }
-            public MinMaxCurve startLifetime { get => m_System._startLifetime; set => m_System._startLifetime = value; }
-            public MinMaxCurve startSpeed { get => m_System._startSpeed; set => m_System._startSpeed = value; }
+            public float duration { get => _system._duration; set => _system._duration = Mathf.Max(0.05f, value); }
+            public bool loop { get => _system._loop; set => _system._loop = value; }
+            public MinMaxCurve startLifetime { get => _system._startLifetime; set => _system._startLifetime = value; }
+            public MinMaxCurve startSpeed { get => _system._startSpeed; set => _system._startSpeed = value; }
         }
 
         public MainModule main => new MainModule(this);

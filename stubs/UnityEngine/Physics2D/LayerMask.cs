@@ -6,11 +6,11 @@ namespace UnityEngine
         // The project's layer table: Default 0, TransparentFX 1, Ignore Raycast 2, Water 4, UI 5, Ground 8.
         private static readonly string[] LayerNames = BuildNames();
 
-        private int m_Mask;
+        private int _mask;
 
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
+        public static implicit operator int(LayerMask mask) => mask._mask;
 
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+        public static implicit operator LayerMask(int intVal) => new LayerMask { _mask = intVal };
 
         private static string[] BuildNames()
         {

@@ -3,14 +3,14 @@ namespace UnityEngine
 {
     public struct RaycastHit2D
     {
-        private Collider2D m_Collider;
+        private Collider2D _collider;
 
         internal RaycastHit2D(Collider2D collider, Vector2 point, Vector2 normal, float distance, float fraction)
         {
-            m_Collider = collider;
+            _collider = collider;
         }
 
         // True only when something was hit.
-        public static implicit operator bool(RaycastHit2D hit) => hit.m_Collider != null;
+        public static implicit operator bool(RaycastHit2D hit) => hit._collider != null;
     }
 }

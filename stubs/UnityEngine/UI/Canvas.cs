@@ -10,14 +10,14 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
-        [SerializeField] private RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
-        [SerializeField] private Camera m_Camera;
-        [SerializeField] private int m_SortingOrder;
-        [SerializeField] private string m_SortingLayerName = "Default";
+        [SerializeField] private RenderMode _renderMode = RenderMode.ScreenSpaceOverlay;
+        [SerializeField] private Camera _camera;
+        [SerializeField] private int _sortingOrder;
+        [SerializeField] private string _sortingLayerName = "Default";
 
-        public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
-        public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
-        public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-        public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
+        public RenderMode renderMode { get { return _renderMode; } set { _renderMode = value; } }
+        public Camera worldCamera { get { return _camera; } set { _camera = value; } }
+        public int sortingOrder { get { return _sortingOrder; } set { _sortingOrder = value; } }
+        public string sortingLayerName { get { return _sortingLayerName; } set { _sortingLayerName = value; } }
     }
 }

@@ -3,11 +3,11 @@ namespace UnityEngine
 {
     public sealed class CanvasGroup : Behaviour
     {
-        [SerializeField] private float m_Alpha = 1f;
-        [SerializeField] private bool m_Interactable = true;
+        [SerializeField] private float _alpha = 1f;
+        [SerializeField] private bool _interactable = true;
 
-        public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
-        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+        public float alpha { get { return _alpha; } set { _alpha = Mathf.Clamp01(value); } }
+        public bool interactable { get { return _interactable; } set { _interactable = value; } }
 
         // Whether the groups on this object's hierarchy let buttons be used: an enabled group
         // that is not interactable blocks its children.

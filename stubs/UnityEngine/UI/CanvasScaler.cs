@@ -5,8 +5,8 @@ namespace UnityEngine.UI
 {
     public class CanvasScaler : UIBehaviour
     {
-        [SerializeField] private Vector2 m_ReferenceResolution = new Vector2(800, 600);
+        [SerializeField] private Vector2 _referenceResolution = new Vector2(800, 600);
 
-        public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }
+        public Vector2 referenceResolution { get { return _referenceResolution; } set { _referenceResolution = value; } }
     }
 }

@@ -6,19 +6,19 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
-        [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private bool m_RaycastTarget = true;
+        [SerializeField] private Color _color = Color.white;
+        [SerializeField] private bool _raycastTarget = true;
 
         public virtual Color color
         {
-            get { return m_Color; }
-            set { m_Color = value; }
+            get { return _color; }
+            set { _color = value; }
         }
 
         public virtual bool raycastTarget
         {
-            get { return m_RaycastTarget; }
-            set { m_RaycastTarget = value; }
+            get { return _raycastTarget; }
+            set { _raycastTarget = value; }
         }
 
         public RectTransform rectTransform

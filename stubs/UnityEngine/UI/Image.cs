@@ -3,20 +3,20 @@ namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic
     {
-        [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private float m_FillAmount = 1f;
+        [SerializeField] private Sprite _sprite;
+        [SerializeField] private float _fillAmount = 1f;
 
         public Sprite sprite
         {
-            get { return m_Sprite; }
-            set { m_Sprite = value; }
+            get { return _sprite; }
+            set { _sprite = value; }
         }
 
         // Kept between 0 and 1, as Unity's is.
         public float fillAmount
         {
-            get { return m_FillAmount; }
-            set { m_FillAmount = Mathf.Clamp01(value); }
+            get { return _fillAmount; }
+            set { _fillAmount = Mathf.Clamp01(value); }
         }
     }
 }

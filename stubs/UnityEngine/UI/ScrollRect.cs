@@ -6,8 +6,8 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour
     {
-        [SerializeField] private RectTransform m_Content;
+        [SerializeField] private RectTransform _content;
 
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+        public RectTransform content { get { return _content; } set { _content = value; } }
     }
 }

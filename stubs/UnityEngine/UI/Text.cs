@@ -3,12 +3,12 @@ namespace UnityEngine.UI
 {
     public class Text : MaskableGraphic
     {
-        [SerializeField] private string m_Text = string.Empty;
+        [SerializeField] private string _text = string.Empty;
 
         public virtual string text
         {
-            get { return m_Text; }
-            set { m_Text = value ?? string.Empty; }
+            get { return _text; }
+            set { _text = value ?? string.Empty; }
         }
     }
 }
