@@ -345,7 +345,7 @@ public class PlatformTests : GameTest
         var splash = Object.FindObjectsOfType<ParticleSystem>().Single(p => p.transform.parent == null);
         Assert.Equal(6.5f, splash.main.startSpeed.constantMin, 3);
         Assert.Equal(11f, splash.main.startSpeed.constantMax, 3);
-        Assert.Equal(0.9f, splash.main.startLifetime.constant, 3);
+        Assert.Equal(0.9f, splash.main.startLifetime.constantMax, 3);
         Run(1.5f);
         Assert.True(splash == null);
         AssertNoExceptions();

@@ -7,7 +7,7 @@ namespace UnityEngine.Analytics
 {
     public enum AnalyticsResult
     {
-        Ok = 0
+        Ok
     }
 
     public static class Analytics

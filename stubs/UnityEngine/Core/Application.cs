@@ -3,8 +3,8 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        LinuxPlayer = 13,
-        WebGLPlayer = 17
+        LinuxPlayer,
+        WebGLPlayer
     }
 
     public static class Application

@@ -6,8 +6,8 @@ namespace UnityEngine
 {
     public enum SendMessageOptions
     {
-        RequireReceiver = 0,
-        DontRequireReceiver = 1
+        RequireReceiver,
+        DontRequireReceiver
     }
 
     public sealed class GameObject : Object

@@ -408,34 +408,12 @@ namespace UnityEngine
             return g;
         }
 
+        // A layer by its name (LayerMask's table).
         private static int ParseLayer(string v, Context ctx)
         {
-            v = v.Trim();
-            if (int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out int n)) return n;
-            int layer = LayerFromName(v);
-            if (layer < 0) { if (ctx != null) Error(ctx, "unknown layer " + v); return 0; }
+            int layer = LayerMask.NameToLayer(v.Trim());
+            if (layer < 0) { Error(ctx, "unknown layer " + v); return 0; }
             return layer;
-        }
-
-        private static int LayerFromName(string name)
-        {
-            Type lm = typeof(Object).Assembly.GetType("UnityEngine.LayerMask");
-            MethodInfo nameToLayer = lm?.GetMethod("NameToLayer", BindingFlags.Static | BindingFlags.Public);
-            if (nameToLayer != null)
-            {
-                int l = (int)nameToLayer.Invoke(null, new object[] { name });
-                if (l >= 0) return l;
-            }
-            switch (name)
-            {
-                case "Default": return 0;
-                case "TransparentFX": return 1;
-                case "Ignore Raycast": return 2;
-                case "Water": return 4;
-                case "UI": return 5;
-                case "Ground": return 8;
-                default: return -1;
-            }
         }
 
         // "" / "null" -> null; "@path" -> an asset; otherwise a path in this prefab ("." is the root).

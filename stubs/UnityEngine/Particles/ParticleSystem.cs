@@ -1,13 +1,6 @@
 // Stand-in for the Unity engine's particle system (UnityEngine.ParticleSystem): no particles are simulated, only how long the system plays and stays alive.
 namespace UnityEngine
 {
-    public enum ParticleSystemCurveMode
-    {
-        Constant = 0,
-        Curve = 1,
-        TwoConstants = 3
-    }
-
     public sealed class ParticleSystem : Component
     {
         // Settings (the main module writes here).
@@ -26,25 +19,20 @@ namespace UnityEngine
         private float _playStart;
         private float _aliveUntil;
 
+        // A start value: one constant, or a lower and an upper one; the one constant is the upper one.
         public struct MinMaxCurve
         {
-            private ParticleSystemCurveMode _mode;
             private float _constantMin;
             private float _constantMax;
 
             public MinMaxCurve(float constant)
             {
-                _mode = ParticleSystemCurveMode.Constant;
                 _constantMin = 0f;
                 _constantMax = constant;
             }
 
-            // As in Unity, the single constant and the upper constant are the same value.
-            public float constant { get => _constantMax; set => _constantMax = value; }
             public float constantMin { get => _constantMin; set => _constantMin = value; }
             public float constantMax { get => _constantMax; set => _constantMax = value; }
-
-            internal float Longest => _mode == ParticleSystemCurveMode.TwoConstants ? Mathf.Max(_constantMin, _constantMax) : _constantMax;
 
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
@@ -113,7 +101,7 @@ namespace UnityEngine
 
         public void Emit(int count)
         {
-            if (count > 0) _aliveUntil = Mathf.Max(_aliveUntil, _clock + _startLifetime.Longest);
+            if (count > 0) _aliveUntil = Mathf.Max(_aliveUntil, _clock + _startLifetime.constantMax);
         }
 
         private void PlayOne()
@@ -127,7 +115,7 @@ namespace UnityEngine
             _stopped = false;
             _emitting = true;
             _playStart = _clock;
-            _aliveUntil = Mathf.Max(_aliveUntil, _clock + _startLifetime.Longest);
+            _aliveUntil = Mathf.Max(_aliveUntil, _clock + _startLifetime.constantMax);
         }
 
         private ParticleSystem[] Systems(bool withChildren)
@@ -156,7 +144,7 @@ namespace UnityEngine
             _clock += Time.deltaTime * _simulationSpeed;
             if (!_emitting) return;
             float emitEnd = _loop ? _clock : Mathf.Min(_clock, _playStart + _duration);
-            _aliveUntil = Mathf.Max(_aliveUntil, emitEnd + _startLifetime.Longest);
+            _aliveUntil = Mathf.Max(_aliveUntil, emitEnd + _startLifetime.constantMax);
             if (!_loop && _clock >= _playStart + _duration) _emitting = false;
         }
     }

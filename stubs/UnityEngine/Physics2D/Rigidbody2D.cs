@@ -3,8 +3,8 @@ namespace UnityEngine
 {
     public enum ForceMode2D
     {
-        Force = 0,
-        Impulse = 1
+        Force,
+        Impulse
     }
 
     [System.Flags]

@@ -10,7 +10,7 @@ namespace UnityEngine
         private bool _orthographic = true;
         private float _orthographicSize = 5f;
         private float _aspect = DefaultAspect;
-        private Color _backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
+        private Color _backgroundColor = Color.black;
 
         // The first enabled camera on an active object tagged MainCamera.
         public static Camera main

@@ -3,8 +3,8 @@ namespace UnityEngine.Video
 {
     public enum VideoSource
     {
-        VideoClip = 0,
-        Url = 1
+        VideoClip,
+        Url
     }
 
     public sealed class VideoClip : Object
