@@ -10,8 +10,8 @@ namespace UnityEngine
     internal static class Cloner
     {
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        private static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
-        private static readonly Dictionary<Type, bool> s_PlainStruct = new Dictionary<Type, bool>();
+        private static readonly Dictionary<Type, FieldInfo[]> _fields = new Dictionary<Type, FieldInfo[]>();
+        private static readonly Dictionary<Type, bool> _plainStruct = new Dictionary<Type, bool>();
 
         public static Object Instantiate(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
         {
@@ -105,14 +105,14 @@ namespace UnityEngine
         // Instance fields of the type and its bases, except engine bookkeeping.
         private static FieldInfo[] FieldsOf(Type type)
         {
-            if (!s_Fields.TryGetValue(type, out FieldInfo[] fields))
+            if (!_fields.TryGetValue(type, out FieldInfo[] fields))
             {
                 var list = new List<FieldInfo>();
                 for (Type t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(Flags))
                         if (!f.IsDefined(typeof(NotCopiedAttribute), false)) list.Add(f);
                 fields = list.ToArray();
-                s_Fields[type] = fields;
+                _fields[type] = fields;
             }
             return fields;
         }
@@ -137,8 +137,8 @@ namespace UnityEngine
 
         private static bool IsPlainStruct(Type t)
         {
-            if (s_PlainStruct.TryGetValue(t, out bool plain)) return plain;
-            s_PlainStruct[t] = true; // guards recursion
+            if (_plainStruct.TryGetValue(t, out bool plain)) return plain;
+            _plainStruct[t] = true; // guards recursion
             plain = true;
             foreach (FieldInfo f in FieldsOf(t))
             {
@@ -148,7 +148,7 @@ namespace UnityEngine
                 plain = false;
                 break;
             }
-            s_PlainStruct[t] = plain;
+            _plainStruct[t] = plain;
             return plain;
         }
 

@@ -33,13 +33,13 @@ namespace UnityEngine
 
     internal static class Coroutines
     {
-        internal static List<Coroutine> s_All = new List<Coroutine>();
+        internal static List<Coroutine> _all = new List<Coroutine>();
 
         public static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             var co = new Coroutine { _owner = owner, _routine = routine };
             (owner._coroutines ??= new List<Coroutine>()).Add(co);
-            s_All.Add(co);
+            _all.Add(co);
             Advance(co);
             return co;
         }
@@ -66,11 +66,11 @@ namespace UnityEngine
             {
                 case WaitForSeconds w:
                     co._wait = Coroutine.Wait.Seconds;
-                    co._resumeTime = Time.s_Time + w._seconds;
+                    co._resumeTime = Time._time + w._seconds;
                     break;
                 case WaitForEndOfFrame _:
                     co._wait = Coroutine.Wait.EndOfFrame;
-                    co._resumeFrame = Engine.InEndOfFrame ? Time.s_FrameCount + 1 : Time.s_FrameCount;
+                    co._resumeFrame = Engine.InEndOfFrame ? Time._frameCount + 1 : Time._frameCount;
                     break;
                 case Coroutine other when !other._done:
                     co._wait = Coroutine.Wait.Child;
@@ -80,7 +80,7 @@ namespace UnityEngine
                 case IEnumerator nested:
                     var child = new Coroutine { _owner = co._owner, _routine = nested };
                     co._owner._coroutines.Add(child);
-                    s_All.Add(child);
+                    _all.Add(child);
                     co._wait = Coroutine.Wait.Child;
                     co._child = child;
                     child._waiters = new List<Coroutine> { co };
@@ -89,7 +89,7 @@ namespace UnityEngine
                 default:
                     // null, numbers and anything else: the next frame.
                     co._wait = Coroutine.Wait.NextFrame;
-                    co._resumeFrame = Time.s_FrameCount + 1;
+                    co._resumeFrame = Time._frameCount + 1;
                     break;
             }
         }
@@ -124,16 +124,16 @@ namespace UnityEngine
         // After Update: everything waiting for a frame or for time that has come.
         public static void RunFrame()
         {
-            if (s_All.Count == 0) return;
-            Coroutine[] snapshot = s_All.ToArray();
-            int frame = Time.s_FrameCount;
+            if (_all.Count == 0) return;
+            Coroutine[] snapshot = _all.ToArray();
+            int frame = Time._frameCount;
             foreach (Coroutine co in snapshot)
             {
                 if (co._done) continue;
                 bool due = co._wait switch
                 {
                     Coroutine.Wait.NextFrame => frame >= co._resumeFrame,
-                    Coroutine.Wait.Seconds => Time.s_Time >= co._resumeTime - 1e-6,
+                    Coroutine.Wait.Seconds => Time._time >= co._resumeTime - 1e-6,
                     _ => false,
                 };
                 if (due) Advance(co);
@@ -142,15 +142,15 @@ namespace UnityEngine
 
         public static void RunEndOfFrame()
         {
-            if (s_All.Count == 0) return;
-            Coroutine[] snapshot = s_All.ToArray();
-            int frame = Time.s_FrameCount;
+            if (_all.Count == 0) return;
+            Coroutine[] snapshot = _all.ToArray();
+            int frame = Time._frameCount;
             foreach (Coroutine co in snapshot)
                 if (!co._done && co._wait == Coroutine.Wait.EndOfFrame && frame >= co._resumeFrame) Advance(co);
         }
 
-        public static void Compact() => s_All.RemoveAll(c => c._done);
+        public static void Compact() => _all.RemoveAll(c => c._done);
 
-        public static void Clear() => s_All.Clear();
+        public static void Clear() => _all.Clear();
     }
 }

@@ -10,20 +10,20 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        internal static readonly List<GameObject> s_Objects = new List<GameObject>();
-        internal static readonly List<Component> s_Components = new List<Component>();
+        internal static readonly List<GameObject> _allObjects = new List<GameObject>();
+        internal static readonly List<Component> _allComponents = new List<Component>();
         internal static int AssetDepth;
         internal static bool InEndOfFrame;
-        internal static Scene s_ActiveScene;
+        internal static Scene _activeScene;
 
-        private static int s_DeferDepth;
-        private static readonly Dictionary<GameObject, bool> s_Deferred = new Dictionary<GameObject, bool>();
-        private static readonly List<Component> s_StartQueue = new List<Component>();
-        private static readonly List<KeyValuePair<Object, double>> s_PendingDestroy = new List<KeyValuePair<Object, double>>();
-        private static readonly List<KeyValuePair<string, Action>> s_Scenes = new List<KeyValuePair<string, Action>>();
-        private static string s_PendingScene;
-        private static bool s_Resetting;
-        private static string s_DataPath;
+        private static int _deferDepth;
+        private static readonly Dictionary<GameObject, bool> _deferred = new Dictionary<GameObject, bool>();
+        private static readonly List<Component> _startQueue = new List<Component>();
+        private static readonly List<KeyValuePair<Object, double>> _pendingDestroy = new List<KeyValuePair<Object, double>>();
+        private static readonly List<KeyValuePair<string, Action>> _scenes = new List<KeyValuePair<string, Action>>();
+        private static string _pendingScene;
+        private static bool _resetting;
+        private static string _dataPath;
 
         // Raised at the end of Reset, for other parts' static state.
         internal static event Action Resetting;
@@ -39,8 +39,8 @@ namespace UnityEngine
         // Application.dataPath: the repo's src folder (the one that holds Game.csproj), unless the host sets another.
         public static string DataPath
         {
-            get => s_DataPath ??= FindDataPath();
-            set => s_DataPath = value;
+            get => _dataPath ??= FindDataPath();
+            set => _dataPath = value;
         }
 
         private static string FindDataPath()
@@ -53,20 +53,20 @@ namespace UnityEngine
 
         public static void RegisterScene(string name, Action build)
         {
-            for (int i = 0; i < s_Scenes.Count; i++)
-                if (s_Scenes[i].Key == name) { s_Scenes[i] = new KeyValuePair<string, Action>(name, build); return; }
-            s_Scenes.Add(new KeyValuePair<string, Action>(name, build));
+            for (int i = 0; i < _scenes.Count; i++)
+                if (_scenes[i].Key == name) { _scenes[i] = new KeyValuePair<string, Action>(name, build); return; }
+            _scenes.Add(new KeyValuePair<string, Action>(name, build));
         }
 
         // Runs host code that builds objects; their Awake/OnEnable wait until it returns, as in a scene load.
         public static void Build(Action build)
         {
-            s_DeferDepth++;
+            _deferDepth++;
             try { build(); }
             finally
             {
-                s_DeferDepth--;
-                if (s_DeferDepth == 0) FlushDeferred();
+                _deferDepth--;
+                if (_deferDepth == 0) FlushDeferred();
             }
         }
 
@@ -89,27 +89,27 @@ namespace UnityEngine
         public static void Step(float seconds)
         {
             if (seconds < 0f || float.IsNaN(seconds)) seconds = 0f;
-            Time.s_FrameCount++;
-            Time.s_UnscaledDeltaTime = seconds;
-            Time.s_UnscaledTime += seconds;
-            Time.s_Realtime += seconds;
+            Time._frameCount++;
+            Time._unscaledDeltaTime = seconds;
+            Time._unscaledTime += seconds;
+            Time._realtime += seconds;
             float dt = seconds * Time.timeScale;
-            Time.s_DeltaTime = dt;
-            Time.s_Time += dt;
+            Time._deltaTime = dt;
+            Time._time += dt;
 
             RunStarts();
-            while (Time.s_FixedTime + Time.fixedDeltaTime <= Time.s_Time + 1e-7)
+            while (Time._fixedTime + Time.fixedDeltaTime <= Time._time + 1e-7)
             {
                 float fdt = Time.fixedDeltaTime;
-                Time.s_FixedTime += fdt;
-                Time.s_InFixedStep = true;
+                Time._fixedTime += fdt;
+                Time._inFixedStep = true;
                 try
                 {
                     Tick(2);
                     try { Physics2D.Step(fdt); }
                     catch (Exception e) { ReportException(e); }
                 }
-                finally { Time.s_InFixedStep = false; }
+                finally { Time._inFixedStep = false; }
             }
             RunStarts();
             Tick(0);
@@ -123,10 +123,10 @@ namespace UnityEngine
                 ProcessDestroys();
             }
             finally { InEndOfFrame = false; }
-            if (s_PendingScene != null)
+            if (_pendingScene != null)
             {
-                string scene = s_PendingScene;
-                s_PendingScene = null;
+                string scene = _pendingScene;
+                _pendingScene = null;
                 DoLoadScene(scene);
             }
             Compact();
@@ -136,23 +136,23 @@ namespace UnityEngine
         // Empties the world for the next test; registered scenes stay.
         public static void Reset()
         {
-            s_Resetting = true;
+            _resetting = true;
             try
             {
-                foreach (GameObject go in s_Objects)
+                foreach (GameObject go in _allObjects)
                 {
                     go._destroyed = true;
                     foreach (Component c in go._components) { c._destroyed = true; c._live = false; }
                 }
-                s_Objects.Clear();
-                s_Components.Clear();
-                s_StartQueue.Clear();
-                s_Deferred.Clear();
-                s_PendingDestroy.Clear();
-                foreach (Coroutine co in Coroutines.s_All) co._done = true;
+                _allObjects.Clear();
+                _allComponents.Clear();
+                _startQueue.Clear();
+                _deferred.Clear();
+                _pendingDestroy.Clear();
+                foreach (Coroutine co in Coroutines._all) co._done = true;
                 Coroutines.Clear();
-                s_PendingScene = null;
-                s_DeferDepth = 0;
+                _pendingScene = null;
+                _deferDepth = 0;
                 AssetDepth = 0;
                 InEndOfFrame = false;
                 Time.Reset();
@@ -161,10 +161,10 @@ namespace UnityEngine
                 Random.InitState(0);
                 Resources.ClearCache();
                 QuitRequested = false;
-                s_ActiveScene = default;
+                _activeScene = default;
                 Exceptions.Clear();
             }
-            finally { s_Resetting = false; }
+            finally { _resetting = false; }
             Resetting?.Invoke();
         }
 
@@ -179,11 +179,11 @@ namespace UnityEngine
         internal static void Register(GameObject go)
         {
             go._registered = true;
-            s_Objects.Add(go);
-            foreach (Component c in go._components) s_Components.Add(c);
+            _allObjects.Add(go);
+            foreach (Component c in go._components) _allComponents.Add(c);
         }
 
-        internal static void RegisterComponent(Component c) => s_Components.Add(c);
+        internal static void RegisterComponent(Component c) => _allComponents.Add(c);
 
         internal static Component CreateComponentInstance(Type type)
         {
@@ -196,11 +196,11 @@ namespace UnityEngine
         // Awake and OnEnable for what became active, OnDisable (and the end of coroutines) for what did not.
         internal static void Refresh(GameObject go, bool recurse = true)
         {
-            if (ReferenceEquals(go, null) || go._isAsset || !go._registered || go._destroyed || s_Resetting) return;
-            if (s_DeferDepth > 0)
+            if (ReferenceEquals(go, null) || go._isAsset || !go._registered || go._destroyed || _resetting) return;
+            if (_deferDepth > 0)
             {
-                s_Deferred.TryGetValue(go, out bool r);
-                s_Deferred[go] = r || recurse;
+                _deferred.TryGetValue(go, out bool r);
+                _deferred[go] = r || recurse;
                 return;
             }
             RefreshNode(go, recurse);
@@ -260,16 +260,16 @@ namespace UnityEngine
         internal static void ActivateComponent(Component c)
         {
             GameObject go = c._gameObject;
-            if (ReferenceEquals(go, null) || go._isAsset || !go._registered || c._destroyed || s_Resetting) return;
-            if (s_DeferDepth > 0) { Refresh(go, false); return; }
+            if (ReferenceEquals(go, null) || go._isAsset || !go._registered || c._destroyed || _resetting) return;
+            if (_deferDepth > 0) { Refresh(go, false); return; }
             Activate(c);
         }
 
         internal static void RefreshComponent(Component c)
         {
             GameObject go = c._gameObject;
-            if (ReferenceEquals(go, null) || go._isAsset || !go._registered || c._destroyed || s_Resetting) return;
-            if (s_DeferDepth > 0) { Refresh(go, false); return; }
+            if (ReferenceEquals(go, null) || go._isAsset || !go._registered || c._destroyed || _resetting) return;
+            if (_deferDepth > 0) { Refresh(go, false); return; }
             if (!c._awoken || c._inAwake) { Activate(c); return; }
             bool shouldBeLive = c.IsEnabledForMessages && go.activeInHierarchy;
             if (shouldBeLive && !c._live)
@@ -287,10 +287,10 @@ namespace UnityEngine
 
         private static void FlushDeferred()
         {
-            if (s_Deferred.Count == 0) return;
-            var pending = new Dictionary<GameObject, bool>(s_Deferred);
-            s_Deferred.Clear();
-            foreach (GameObject go in s_Objects.ToArray())
+            if (_deferred.Count == 0) return;
+            var pending = new Dictionary<GameObject, bool>(_deferred);
+            _deferred.Clear();
+            foreach (GameObject go in _allObjects.ToArray())
                 if (pending.TryGetValue(go, out bool recurse)) RefreshNode(go, recurse);
         }
 
@@ -298,15 +298,15 @@ namespace UnityEngine
         {
             if (c._started || c._startQueued) return;
             c._startQueued = true;
-            s_StartQueue.Add(c);
+            _startQueue.Add(c);
         }
 
         private static void RunStarts()
         {
-            while (s_StartQueue.Count > 0)
+            while (_startQueue.Count > 0)
             {
-                Component[] batch = s_StartQueue.ToArray();
-                s_StartQueue.Clear();
+                Component[] batch = _startQueue.ToArray();
+                _startQueue.Clear();
                 foreach (Component c in batch)
                 {
                     c._startQueued = false;
@@ -320,7 +320,7 @@ namespace UnityEngine
         // 0 = Update, 1 = LateUpdate, 2 = FixedUpdate; only started components that are live.
         private static void Tick(int which)
         {
-            Component[] snapshot = s_Components.ToArray();
+            Component[] snapshot = _allComponents.ToArray();
             foreach (Component c in snapshot)
             {
                 if (!c._live || !c._started || c._destroyed) continue;
@@ -332,21 +332,21 @@ namespace UnityEngine
 
         internal static void ScheduleDestroy(Object obj, float t)
         {
-            double due = t <= 0f ? double.NegativeInfinity : Time.s_Time + t;
-            s_PendingDestroy.Add(new KeyValuePair<Object, double>(obj, due));
+            double due = t <= 0f ? double.NegativeInfinity : Time._time + t;
+            _pendingDestroy.Add(new KeyValuePair<Object, double>(obj, due));
         }
 
         private static void ProcessDestroys()
         {
-            for (int guard = 0; guard < 1000 && s_PendingDestroy.Count > 0; guard++)
+            for (int guard = 0; guard < 1000 && _pendingDestroy.Count > 0; guard++)
             {
                 var due = new List<Object>();
-                for (int i = 0; i < s_PendingDestroy.Count; i++)
+                for (int i = 0; i < _pendingDestroy.Count; i++)
                 {
-                    if (s_PendingDestroy[i].Value <= Time.s_Time + 1e-7)
+                    if (_pendingDestroy[i].Value <= Time._time + 1e-7)
                     {
-                        due.Add(s_PendingDestroy[i].Key);
-                        s_PendingDestroy.RemoveAt(i);
+                        due.Add(_pendingDestroy[i].Key);
+                        _pendingDestroy.RemoveAt(i);
                         i--;
                     }
                 }
@@ -385,7 +385,7 @@ namespace UnityEngine
         {
             var tree = new List<GameObject>();
             CollectTree(go._transform, tree);
-            bool messages = sendMessages && go._registered && !go._isAsset && !s_Resetting;
+            bool messages = sendMessages && go._registered && !go._isAsset && !_resetting;
             if (messages)
             {
                 foreach (GameObject node in tree)
@@ -423,7 +423,7 @@ namespace UnityEngine
         private static void DestroyComponent(Component c, bool sendMessages)
         {
             GameObject go = c._gameObject;
-            if (sendMessages && go != null && go._registered && !go._isAsset && !s_Resetting)
+            if (sendMessages && go != null && go._registered && !go._isAsset && !_resetting)
             {
                 if (c._live)
                 {
@@ -444,28 +444,28 @@ namespace UnityEngine
 
         private static void Compact()
         {
-            s_Objects.RemoveAll(o => o._destroyed);
-            s_Components.RemoveAll(c => c._destroyed);
+            _allObjects.RemoveAll(o => o._destroyed);
+            _allComponents.RemoveAll(c => c._destroyed);
             Coroutines.Compact();
         }
 
         // ---- scenes ----
-        internal static void RequestScene(string name) => s_PendingScene = name;
+        internal static void RequestScene(string name) => _pendingScene = name;
 
         private static void DoLoadScene(string name)
         {
-            int index = s_Scenes.FindIndex(e => e.Key == name);
+            int index = _scenes.FindIndex(e => e.Key == name);
             if (index < 0)
             {
                 Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
                 return;
             }
-            foreach (GameObject go in s_Objects.ToArray())
+            foreach (GameObject go in _allObjects.ToArray())
                 if (!go._destroyed && go._transform._parent == null && !go._dontDestroy) DestroyNow(go, true);
-            for (int i = s_PendingDestroy.Count - 1; i >= 0; i--)
-                if (s_PendingDestroy[i].Key._destroyed) s_PendingDestroy.RemoveAt(i);
-            s_ActiveScene = new Scene(name, index);
-            Build(s_Scenes[index].Value);
+            for (int i = _pendingDestroy.Count - 1; i >= 0; i--)
+                if (_pendingDestroy[i].Key._destroyed) _pendingDestroy.RemoveAt(i);
+            _activeScene = new Scene(name, index);
+            Build(_scenes[index].Value);
         }
 
         private static bool IsActive(Component c) => c._live || c._gameObject.activeInHierarchy;
@@ -474,16 +474,16 @@ namespace UnityEngine
         {
             if (type == typeof(GameObject))
             {
-                for (int i = 0; i < s_Objects.Count; i++)
+                for (int i = 0; i < _allObjects.Count; i++)
                 {
-                    GameObject go = s_Objects[i];
+                    GameObject go = _allObjects[i];
                     if (!go._destroyed && go.activeInHierarchy) yield return go;
                 }
                 yield break;
             }
-            for (int i = 0; i < s_Components.Count; i++)
+            for (int i = 0; i < _allComponents.Count; i++)
             {
-                Component c = s_Components[i];
+                Component c = _allComponents[i];
                 if (!c._destroyed && type.IsInstanceOfType(c) && IsActive(c)) yield return c;
             }
         }
@@ -493,9 +493,9 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(name)) return null;
             if (name.IndexOf('/') < 0)
             {
-                for (int i = 0; i < s_Objects.Count; i++)
+                for (int i = 0; i < _allObjects.Count; i++)
                 {
-                    GameObject go = s_Objects[i];
+                    GameObject go = _allObjects[i];
                     if (!go._destroyed && go.name == name && go.activeInHierarchy) return go;
                 }
                 return null;
@@ -505,9 +505,9 @@ namespace UnityEngine
             int slash = trimmed.IndexOf('/');
             string first = slash < 0 ? trimmed : trimmed.Substring(0, slash);
             string rest = slash < 0 ? "" : trimmed.Substring(slash + 1);
-            for (int i = 0; i < s_Objects.Count; i++)
+            for (int i = 0; i < _allObjects.Count; i++)
             {
-                GameObject go = s_Objects[i];
+                GameObject go = _allObjects[i];
                 if (go._destroyed || go.name != first || (rooted && go._transform._parent != null)) continue;
                 Transform t = rest.Length == 0 ? go._transform : go._transform.Find(rest);
                 if (t != null && t._gameObject.activeInHierarchy) return t._gameObject;

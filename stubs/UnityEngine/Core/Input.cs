@@ -23,40 +23,40 @@ namespace UnityEngine
 
     public static class Input
     {
-        private static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
-        private static readonly bool[] s_MouseHeld = new bool[3];
-        private static readonly bool[] s_MouseDown = new bool[3];
-        private static readonly bool[] s_MouseUp = new bool[3];
-        private static readonly StringBuilder s_Chars = new StringBuilder();
+        private static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
+        private static readonly bool[] _mouseHeld = new bool[3];
+        private static readonly bool[] _mouseDown = new bool[3];
+        private static readonly bool[] _mouseUp = new bool[3];
+        private static readonly StringBuilder _chars = new StringBuilder();
 
         // ---- host side ----
         public static void Press(KeyCode key)
         {
-            if (!s_Held.Add(key)) return;
-            s_Down.Add(key);
+            if (!_held.Add(key)) return;
+            _down.Add(key);
             char c = CharOf(key);
-            if (c != '\0') s_Chars.Append(c);
+            if (c != '\0') _chars.Append(c);
         }
 
         public static void Release(KeyCode key)
         {
-            if (s_Held.Remove(key)) s_Up.Add(key);
+            if (_held.Remove(key)) _up.Add(key);
         }
 
         public static void PressMouse(int button)
         {
-            if (button < 0 || button >= s_MouseHeld.Length || s_MouseHeld[button]) return;
-            s_MouseHeld[button] = true;
-            s_MouseDown[button] = true;
+            if (button < 0 || button >= _mouseHeld.Length || _mouseHeld[button]) return;
+            _mouseHeld[button] = true;
+            _mouseDown[button] = true;
         }
 
         public static void ReleaseMouse(int button)
         {
-            if (button < 0 || button >= s_MouseHeld.Length || !s_MouseHeld[button]) return;
-            s_MouseHeld[button] = false;
-            s_MouseUp[button] = true;
+            if (button < 0 || button >= _mouseHeld.Length || !_mouseHeld[button]) return;
+            _mouseHeld[button] = false;
+            _mouseUp[button] = true;
         }
 
         // World units here: the camera is the identity.
@@ -72,28 +72,28 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
-            s_Down.Clear();
-            s_Up.Clear();
-            s_Chars.Clear();
-            Array.Clear(s_MouseDown, 0, s_MouseDown.Length);
-            Array.Clear(s_MouseUp, 0, s_MouseUp.Length);
+            _down.Clear();
+            _up.Clear();
+            _chars.Clear();
+            Array.Clear(_mouseDown, 0, _mouseDown.Length);
+            Array.Clear(_mouseUp, 0, _mouseUp.Length);
         }
 
         internal static void Reset()
         {
             EndFrame();
-            s_Held.Clear();
-            Array.Clear(s_MouseHeld, 0, s_MouseHeld.Length);
+            _held.Clear();
+            Array.Clear(_mouseHeld, 0, _mouseHeld.Length);
             mousePosition = Vector3.zero;
         }
 
         // ---- script side ----
-        public static bool GetKey(KeyCode key) => s_Held.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
+        public static bool GetKey(KeyCode key) => _held.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => _down.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => _up.Contains(key);
 
-        public static bool anyKeyDown => s_Down.Count > 0 || s_MouseDown[0] || s_MouseDown[1] || s_MouseDown[2];
-        public static string inputString => s_Chars.ToString();
+        public static bool anyKeyDown => _down.Count > 0 || _mouseDown[0] || _mouseDown[1] || _mouseDown[2];
+        public static string inputString => _chars.ToString();
 
         private static KeyCode ButtonKey(string buttonName)
         {
@@ -124,7 +124,7 @@ namespace UnityEngine
             }
         }
 
-        public static bool GetMouseButtonDown(int button) => button >= 0 && button < s_MouseDown.Length && s_MouseDown[button];
-        public static bool GetMouseButtonUp(int button) => button >= 0 && button < s_MouseUp.Length && s_MouseUp[button];
+        public static bool GetMouseButtonDown(int button) => button >= 0 && button < _mouseDown.Length && _mouseDown[button];
+        public static bool GetMouseButtonUp(int button) => button >= 0 && button < _mouseUp.Length && _mouseUp[button];
     }
 }

@@ -14,12 +14,12 @@ namespace UnityEngine
     internal static class Messages
     {
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        private static readonly Dictionary<Type, MessageSet> s_Sets = new Dictionary<Type, MessageSet>();
-        private static readonly Dictionary<(Type, string), MethodInfo[]> s_Named = new Dictionary<(Type, string), MethodInfo[]>();
+        private static readonly Dictionary<Type, MessageSet> _sets = new Dictionary<Type, MessageSet>();
+        private static readonly Dictionary<(Type, string), MethodInfo[]> _named = new Dictionary<(Type, string), MethodInfo[]>();
 
         public static MessageSet For(Type type)
         {
-            if (!s_Sets.TryGetValue(type, out MessageSet set))
+            if (!_sets.TryGetValue(type, out MessageSet set))
             {
                 set = new MessageSet
                 {
@@ -32,7 +32,7 @@ namespace UnityEngine
                     OnDisable = Find(type, "OnDisable", 0),
                     OnDestroy = Find(type, "OnDestroy", 0),
                 };
-                s_Sets[type] = set;
+                _sets[type] = set;
             }
             return set;
         }
@@ -68,7 +68,7 @@ namespace UnityEngine
         public static bool Send(Component target, string name, object value)
         {
             Type type = target.GetType();
-            if (!s_Named.TryGetValue((type, name), out MethodInfo[] candidates))
+            if (!_named.TryGetValue((type, name), out MethodInfo[] candidates))
             {
                 var list = new List<MethodInfo>();
                 var seen = new HashSet<string>();
@@ -83,7 +83,7 @@ namespace UnityEngine
                         if (seen.Add(key)) list.Add(m);
                     }
                 candidates = list.ToArray();
-                s_Named[(type, name)] = candidates;
+                _named[(type, name)] = candidates;
             }
             if (candidates.Length == 0) return false;
             MethodInfo chosen = null;

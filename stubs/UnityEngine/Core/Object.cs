@@ -10,9 +10,9 @@ namespace UnityEngine
 
     public class Object
     {
-        private static int s_NextId;
+        private static int _nextId;
 
-        [NotCopied] internal int _instanceId = ++s_NextId;
+        [NotCopied] internal int _instanceId = ++_nextId;
         [NotCopied] internal bool _destroyed;
         [NotCopied] private string _name = "";
 
@@ -44,7 +44,7 @@ namespace UnityEngine
         internal Object ShallowClone()
         {
             var copy = (Object)MemberwiseClone();
-            copy._instanceId = ++s_NextId;
+            copy._instanceId = ++_nextId;
             copy._destroyed = false;
             return copy;
         }

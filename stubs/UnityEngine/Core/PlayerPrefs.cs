@@ -5,17 +5,17 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        private static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>();
+        private static readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
-        public static void SetInt(string key, int value) => s_Values[key] = value;
-        public static void SetString(string key, string value) => s_Values[key] = value ?? "";
+        public static void SetInt(string key, int value) => _values[key] = value;
+        public static void SetString(string key, string value) => _values[key] = value ?? "";
 
         public static int GetInt(string key) => GetInt(key, 0);
-        public static int GetInt(string key, int defaultValue) => s_Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
+        public static int GetInt(string key, int defaultValue) => _values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         public static string GetString(string key) => GetString(key, "");
-        public static string GetString(string key, string defaultValue) => s_Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+        public static string GetString(string key, string defaultValue) => _values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 
-        public static void DeleteKey(string key) => s_Values.Remove(key);
-        public static void DeleteAll() => s_Values.Clear();
+        public static void DeleteKey(string key) => _values.Remove(key);
+        public static void DeleteAll() => _values.Clear();
     }
 }

@@ -13,11 +13,11 @@ namespace UnityEngine
     internal static class PrefabLoader
     {
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        private static readonly Dictionary<string, GameObject> s_Cache = new Dictionary<string, GameObject>();
-        private static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
-        private static bool s_GameLoadTried;
+        private static readonly Dictionary<string, GameObject> _cache = new Dictionary<string, GameObject>();
+        private static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
+        private static bool _gameLoadTried;
 
-        internal static void ClearCache() => s_Cache.Clear();
+        internal static void ClearCache() => _cache.Clear();
 
         private sealed class Context
         {
@@ -28,7 +28,7 @@ namespace UnityEngine
 
         public static GameObject LoadAsset(string file)
         {
-            if (s_Cache.TryGetValue(file, out GameObject cached) && cached != null) return cached;
+            if (_cache.TryGetValue(file, out GameObject cached) && cached != null) return cached;
             if (!System.IO.File.Exists(file))
             {
                 Debug.LogError("Prefab file not found: " + file);
@@ -40,7 +40,7 @@ namespace UnityEngine
             try
             {
                 ctx.Root = BuildObject(doc.Root, null, ctx);
-                s_Cache[file] = ctx.Root;
+                _cache[file] = ctx.Root;
                 foreach (var m in ctx.Members) ApplyElement(m.Key, m.Value, ctx);
             }
             finally { Engine.AssetDepth--; }
@@ -465,10 +465,10 @@ namespace UnityEngine
         internal static Type ResolveType(string name, Type baseType)
         {
             string key = name + "|" + baseType.FullName;
-            if (s_Types.TryGetValue(key, out Type cached)) return cached;
-            if (!s_GameLoadTried)
+            if (_types.TryGetValue(key, out Type cached)) return cached;
+            if (!_gameLoadTried)
             {
-                s_GameLoadTried = true;
+                _gameLoadTried = true;
                 if (!AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == "Game"))
                 {
                     try { System.Reflection.Assembly.Load("Game"); } catch (Exception) { }
@@ -491,7 +491,7 @@ namespace UnityEngine
                 .OrderBy(t => t.FullName == name ? 0 : 1)
                 .ThenBy(t => t.Assembly.GetName().Name == "Game" ? 0 : t.Namespace == "UnityEngine" ? 1 : t.Namespace != null && t.Namespace.StartsWith("UnityEngine") ? 2 : 3)
                 .FirstOrDefault();
-            s_Types[key] = best;
+            _types[key] = best;
             return best;
         }
     }

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        private static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+        private static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
 
         private static readonly string[] TextExt = { ".txt", ".xml", ".json", ".bytes", ".csv", ".html", ".htm", ".yaml", ".md" };
         private static readonly string[] ImageExt = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".gif", ".bmp" };
@@ -25,9 +25,9 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(type))
                 return (Load(path, typeof(GameObject)) as GameObject)?.GetComponent(type);
             string requestKey = "?" + path + "|" + type.FullName;
-            if (s_Cache.TryGetValue(requestKey, out Object known) && known != null) return known;
+            if (_cache.TryGetValue(requestKey, out Object known) && known != null) return known;
             Object found = Find(path, type);
-            if (found != null) s_Cache[requestKey] = found;
+            if (found != null) _cache[requestKey] = found;
             return found;
         }
 
@@ -81,7 +81,7 @@ namespace UnityEngine
 
         internal static void ClearCache()
         {
-            s_Cache.Clear();
+            _cache.Clear();
             PrefabLoader.ClearCache();
         }
 
@@ -119,14 +119,14 @@ namespace UnityEngine
         private static Object LoadFile(string file, Type assetType)
         {
             string key = file + "|" + assetType.FullName;
-            if (s_Cache.TryGetValue(key, out Object cached) && cached != null) return cached;
+            if (_cache.TryGetValue(key, out Object cached) && cached != null) return cached;
             Object asset;
             if (assetType == typeof(GameObject)) asset = PrefabLoader.LoadAsset(file);
             else if (assetType == typeof(TextAsset)) asset = new TextAsset(File.ReadAllText(file));
             else asset = (Object)Activator.CreateInstance(assetType, true);
             if (asset == null) return null;
             if (!(asset is GameObject)) asset.name = Path.GetFileNameWithoutExtension(file);
-            s_Cache[key] = asset;
+            _cache[key] = asset;
             return asset;
         }
     }

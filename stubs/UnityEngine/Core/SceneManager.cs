@@ -15,6 +15,6 @@ namespace UnityEngine.SceneManagement
         // Takes effect at the end of the frame: everything not kept by DontDestroyOnLoad is destroyed, then the scene is built.
         public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName);
 
-        public static Scene GetActiveScene() => Engine.s_ActiveScene;
+        public static Scene GetActiveScene() => Engine._activeScene;
     }
 }
