@@ -195,6 +195,9 @@ public class BattleTests : GameTest
     public void BattleReactions_PeacocksDancerAndLastBarConfetti()
     {
         LoadBattle();
+        var dances = new List<int>();
+        var dancer = GameObject.Find("PeaDancer").GetComponent<Animator>();
+        Controller.PermanentSequenceChanged += (p, n) => dances.Add(dancer.GetInteger("DanceId"));
         var peacock = GameObject.Find("UnclePea1").transform;
 
         // A missed first note, then 14 hits in a row: the 14th, Excellent, brings the peacocks in.
@@ -209,6 +212,8 @@ public class BattleTests : GameTest
         Assert.Equal(-8f, peacock.position.y, 2);
 
         AssertLastBarConfetti();
+        Assert.Equal(4, dances.Count);
+        Assert.All(dances, d => Assert.InRange(d, 0, 2));
         AssertNoExceptions();
     }
 

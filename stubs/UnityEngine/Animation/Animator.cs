@@ -70,6 +70,8 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) => Param(name).intValue = value;
 
+        public int GetInteger(string name) => Param(name).intValue;
+
         public void Play(string stateName)
         {
             AnimationClip clip = FindClip(stateName);
