@@ -25,71 +25,41 @@ namespace UnityEngine
         private GradientColorKey[] _colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         private GradientAlphaKey[] _alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
 
-        public GradientColorKey[] colorKeys
-        {
-            get => (GradientColorKey[])_colorKeys.Clone();
-            set => _colorKeys = Sorted(value);
-        }
+        public GradientColorKey[] colorKeys => (GradientColorKey[])_colorKeys.Clone();
 
-        public GradientAlphaKey[] alphaKeys
-        {
-            get => (GradientAlphaKey[])_alphaKeys.Clone();
-            set => _alphaKeys = Sorted(value);
-        }
+        public GradientAlphaKey[] alphaKeys => (GradientAlphaKey[])_alphaKeys.Clone();
 
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
         {
-            _colorKeys = Sorted(colorKeys);
-            _alphaKeys = Sorted(alphaKeys);
+            _colorKeys = Sorted(colorKeys, k => k.time);
+            _alphaKeys = Sorted(alphaKeys, k => k.time);
         }
 
-        private static GradientColorKey[] Sorted(GradientColorKey[] keys)
+        private static T[] Sorted<T>(T[] keys, Func<T, float> timeOf)
         {
-            var copy = (GradientColorKey[])(keys ?? new GradientColorKey[0]).Clone();
-            Array.Sort(copy, (p, q) => p.time.CompareTo(q.time));
-            return copy;
-        }
-
-        private static GradientAlphaKey[] Sorted(GradientAlphaKey[] keys)
-        {
-            var copy = (GradientAlphaKey[])(keys ?? new GradientAlphaKey[0]).Clone();
-            Array.Sort(copy, (p, q) => p.time.CompareTo(q.time));
+            var copy = (T[])(keys ?? new T[0]).Clone();
+            Array.Sort(copy, (p, q) => timeOf(p).CompareTo(timeOf(q)));
             return copy;
         }
 
         // Linear blend between the keys on either side of time; flat beyond the first and last key.
         public Color Evaluate(float time)
         {
-            Color c = Color.white;
-            if (_colorKeys.Length > 0)
-            {
-                int i = 0;
-                while (i < _colorKeys.Length && _colorKeys[i].time < time) i++;
-                if (i == 0) c = _colorKeys[0].color;
-                else if (i == _colorKeys.Length) c = _colorKeys[i - 1].color;
-                else
-                {
-                    var p = _colorKeys[i - 1]; var q = _colorKeys[i];
-                    float span = q.time - p.time;
-                    c = Color.Lerp(p.color, q.color, span > 0f ? (time - p.time) / span : 1f);
-                }
-            }
-            float alpha = 1f;
-            if (_alphaKeys.Length > 0)
-            {
-                int i = 0;
-                while (i < _alphaKeys.Length && _alphaKeys[i].time < time) i++;
-                if (i == 0) alpha = _alphaKeys[0].alpha;
-                else if (i == _alphaKeys.Length) alpha = _alphaKeys[i - 1].alpha;
-                else
-                {
-                    var p = _alphaKeys[i - 1]; var q = _alphaKeys[i];
-                    float span = q.time - p.time;
-                    alpha = Mathf.Lerp(p.alpha, q.alpha, span > 0f ? (time - p.time) / span : 1f);
-                }
-            }
-            c.a = alpha;
+            Color c = Blend(_colorKeys, k => k.time, k => k.color, Color.Lerp, time, Color.white);
+            c.a = Blend(_alphaKeys, k => k.time, k => k.alpha, Mathf.Lerp, time, 1f);
             return c;
+        }
+
+        private static V Blend<T, V>(T[] keys, Func<T, float> timeOf, Func<T, V> valueOf, Func<V, V, float, V> lerp, float time, V none)
+        {
+            if (keys.Length == 0) return none;
+            int i = 0;
+            while (i < keys.Length && timeOf(keys[i]) < time) i++;
+            if (i == 0) return valueOf(keys[0]);
+            if (i == keys.Length) return valueOf(keys[i - 1]);
+            float from = timeOf(keys[i - 1]);
+            float span = timeOf(keys[i]) - from;
+            return lerp(valueOf(keys[i - 1]), valueOf(keys[i]), span > 0f ? (time - from) / span : 1f);
         }
     }
 }
