@@ -43,6 +43,8 @@ public class BarChartUI : MonoBehaviour {
 
 		var yMin = Mathf.Min(0f, values.Min());
 		var yMax = values.Max();
+		if(yMax <= yMin)
+			yMax = yMin + 1f; //flat values still get a unit range, so no zero division below
 
 		var xMin = Mathf.Min(0f, xAxis.Min());
 		var xMax = xAxis.Max();

@@ -62,6 +62,7 @@ public class DialogCanvas : CanvasBase
     private float _hideDuration = 0.6f;
 
     private Tween _dialogTextTween;
+    private Coroutine _nextDialogTimer;
 
     public delegate void DialogCompleteDelegate();
     public DialogCompleteDelegate OnComplete;
@@ -142,13 +143,13 @@ public class DialogCanvas : CanvasBase
         {
             DOTween.Complete(_dialogHolder);
         }
-        if (DOTween.IsTweening(_cinematicBarBottom))
+        if (DOTween.IsTweening(_cinematicBarBottom.rectTransform))
         {
-            DOTween.Complete(_cinematicBarBottom);
+            DOTween.Complete(_cinematicBarBottom.rectTransform);
         }
-        if (DOTween.IsTweening(_cinematicBarTop))
+        if (DOTween.IsTweening(_cinematicBarTop.rectTransform))
         {
-            DOTween.Complete(_cinematicBarTop);
+            DOTween.Complete(_cinematicBarTop.rectTransform);
         }
 
         _dialogHolder.DOAnchorPosY(_hiddenYPosition, _hideDuration).OnComplete(() =>
@@ -189,13 +190,13 @@ public class DialogCanvas : CanvasBase
         {
             DOTween.Complete(_dialogHolder);
         }
-        if (DOTween.IsTweening(_cinematicBarBottom))
+        if (DOTween.IsTweening(_cinematicBarBottom.rectTransform))
         {
-            DOTween.Complete(_cinematicBarBottom);
+            DOTween.Complete(_cinematicBarBottom.rectTransform);
         }
-        if (DOTween.IsTweening(_cinematicBarTop))
+        if (DOTween.IsTweening(_cinematicBarTop.rectTransform))
         {
-            DOTween.Complete(_cinematicBarTop);
+            DOTween.Complete(_cinematicBarTop.rectTransform);
         }
 
         // Show reuses the hide duration, so both slides take 0.6 seconds.
@@ -266,7 +267,14 @@ public class DialogCanvas : CanvasBase
         _lastPlayedDialog = null;
         _waitForInput = false;
         _isPlayingSequence = true;
+        _isPlayingEvent = false;
         IsHidingPrevious = false;
+
+        // A timed advance still waiting from the earlier sequence must not move this one on.
+        if (_nextDialogTimer != null)
+        {
+            TweenUtilities.DummyMonobehaviour.Instance.StopCoroutine(_nextDialogTimer);
+        }
     }
 
     public void GotoDialog(int dialogId)
@@ -282,7 +290,8 @@ public class DialogCanvas : CanvasBase
 
     public void PlayNextDialog()
     {
-        // Pause stops both key advances and timed advances.
+        // Pause stops both key advances and timed advances; a timed advance that comes during a
+        // pause leaves the line waiting for a key once unpaused.
         if (!_isPlayingSequence)
         {
             return;
@@ -299,6 +308,7 @@ public class DialogCanvas : CanvasBase
                 IsHidingPrevious = false;
             }
 
+            _isPlayingEvent = false;
             _lastPlayedDialog = null;
         }
 
@@ -359,9 +369,11 @@ public class DialogCanvas : CanvasBase
             if (dialog.Duration > 0)
             {
                 // A positive Duration advances on its own that many seconds after typing ends; the
-                // arrow stays hidden.
-                TweenUtilities.RunAfterDelay(() =>
+                // arrow stays hidden. Should that advance only hide the panel, or come during a
+                // pause, the next key goes on.
+                _nextDialogTimer = TweenUtilities.RunAfterDelay(() =>
                 {
+                    _waitForInput = true;
                     PlayNextDialog();
                 }, dialog.Duration);
             }
@@ -390,8 +402,7 @@ public class DialogCanvas : CanvasBase
 
         _lastPlayedDialog = dialog;
 
-        // This flag is never cleared in this class, so after any event Update stops advancing on
-        // key presses.
+        // Cleared by the next advance or Reset; until then Update does not advance on key presses.
         _isPlayingEvent = true;
         Show();
 

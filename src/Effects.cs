@@ -27,8 +27,9 @@ public static class Effects
 	{
         GameObject effectObject = null;
 
-        // In scene, create it for the first time, or get from cache
-        if (isPersistent && _effectCache.ContainsKey(effect))
+        // In scene, create it for the first time, or get from cache; a cached object destroyed
+        // with its scene is made again
+        if (isPersistent && _effectCache.ContainsKey(effect) && _effectCache[effect])
         {
             effectObject = _effectCache[effect];
         }
@@ -46,9 +47,8 @@ public static class Effects
 
             if (isPersistent)
             {
-                // Add throws if a persistent entry exists, but this branch is reached only when
-                // none does.
-                _effectCache.Add(effect, effectObject);
+                // Replaces a destroyed entry left from an earlier scene.
+                _effectCache[effect] = effectObject;
             }
         }
 

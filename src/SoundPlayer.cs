@@ -33,6 +33,7 @@ public class SoundPlayer : MonoBehaviour
         }
 
         _instance = this;
+        DontDestroyOnLoad(gameObject);
     }
 
     public void PlayClip(AudioClip clip)

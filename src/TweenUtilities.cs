@@ -218,7 +218,7 @@ public static class TweenUtilities
 			// A non-positive duration changes alpha immediately instead of adding a tween.
 			if (duration <= 0f)
 			{
-				ColourTools.SetAlpha(val2, 0f);
+				ColourTools.SetAlpha(val2, newAlpha);
 			}
 			else
 			{
@@ -234,7 +234,7 @@ public static class TweenUtilities
 			}
 			if (duration <= 0f)
 			{
-				ColourTools.SetAlpha(val4, 0f);
+				ColourTools.SetAlpha(val4, newAlpha);
 			}
 			else
 			{
@@ -246,9 +246,13 @@ public static class TweenUtilities
 		TextMeshProUGUI[] components = inObject.GetComponentsInChildren<TextMeshProUGUI>();
 		foreach (TextMeshProUGUI tmp in components)
 		{
+			if (System.Array.IndexOf(ignoredObjects, tmp.gameObject) >= 0)
+			{
+				continue;
+			}
 			if (duration <= 0)
 			{
-				ColourTools.SetAlpha(tmp, 0);
+				ColourTools.SetAlpha(tmp, newAlpha);
 			}
 			else
 			{

@@ -155,8 +155,8 @@ public class MenuTests : GameTest
     /// <summary>
     /// Each kind of line through the canvas: a key completes the typing, then a key advances
     /// a waiting line while a timed line goes on alone; a hideOnEnd line hides the panel until the
-    /// next advance (a key, or the game for a timed line, as the tutorials do); each line's callback
-    /// fires once as it ends, then the end callback.
+    /// next key, after a timed line too; each line's callback fires once as it ends, then the end
+    /// callback.
     /// </summary>
     [Theory]
     [InlineData("dialog/dialog_demo")]            // key lines, a timed line, a hideOnEnd key line; ends on a key
@@ -203,8 +203,7 @@ public class MenuTests : GameTest
                 Assert.True(canvas.IsHidden && canvas.IsHidingPrevious);
                 Run(0.7f);
                 Assert.Equal(i + 1, fired.Count);
-                if (line.Duration > 0) canvas.PlayNextDialog();
-                else Tap(KeyCode.Space);
+                Tap(KeyCode.Space);
             }
         }
         Assert.Equal(lines.Count + 1, fired.Count);
@@ -213,6 +212,44 @@ public class MenuTests : GameTest
         Run(1f);
         Assert.True(CanvasManager.Instance.IsOtherInputAllowed());
         Assert.Equal(lines.Count + 1, fired.Count);
+        AssertNoExceptions();
+    }
+
+    /// <summary>
+    /// Keys go on advancing after an event line, a restart during a timed line's wait is not moved
+    /// on by it, and a timed advance that falls in a pause leaves the line to a key.
+    /// </summary>
+    [Fact]
+    public void DialogGoesOnAfterAnEventARestartOrAPause()
+    {
+        var player = new GameObject("Dialog", typeof(D_Generic)).GetComponent<D_Generic>();
+        player.LoadDialog("dialog/dialog_demo");
+        player.DialogSeq.Events = new System.Collections.Generic.List<Dialog> { new Dialog { Event = "Wave", Speech = "Hi!" } };
+        player.Play();
+        var canvas = player.Canvas;
+        Step();
+        canvas.PlayEvent("wave");
+        Run(0.5f);
+        player.PlayFromStart();
+        Tap(KeyCode.Space);
+        Tap(KeyCode.Space);
+        Assert.Equal(2, canvas.CurrentDialogId);
+
+        // Line 1 is timed: typed out, its advance waits 1 s; the sequence starts again meanwhile.
+        Tap(KeyCode.Space);
+        player.PlayFromStart();
+        Run(1.5f);
+        Assert.Equal(1, canvas.CurrentDialogId);
+
+        Tap(KeyCode.Space);
+        Tap(KeyCode.Space);
+        Tap(KeyCode.Space);
+        canvas.Pause();
+        Run(1.5f);
+        canvas.Unpause();
+        Assert.Equal(2, canvas.CurrentDialogId);
+        Tap(KeyCode.Space);
+        Assert.Equal(3, canvas.CurrentDialogId);
         AssertNoExceptions();
     }
 

@@ -348,6 +348,12 @@ public class PlatformTests : GameTest
         Assert.Equal(0.9f, splash.main.startLifetime.constantMax, 3);
         Run(1.5f);
         Assert.True(splash == null);
+
+        // A persistent splash is kept in its scene and made again in the next.
+        Effects.StartEffect(Effects.EffectType.Splash, Vector3.zero, Quaternion.identity, true, 1f, 10f);
+        LoadPlatform();
+        Effects.StartEffect(Effects.EffectType.Splash, Vector3.zero, Quaternion.identity, true, 1f, 10f);
+        Assert.True(Object.FindObjectsOfType<ParticleSystem>().Single(p => p.transform.parent == null).isPlaying);
         AssertNoExceptions();
     }
 

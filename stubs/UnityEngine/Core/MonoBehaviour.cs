@@ -19,6 +19,11 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null) Coroutines.Stop(routine);
+        }
+
         public static void print(object message) => Debug.Log(message);
     }
 }
