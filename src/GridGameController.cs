@@ -489,7 +489,7 @@ public class GridGameController : MonoBehaviour
                 newGridItem.transform.SetParent(_originObject.transform, false);
                 // Parented with worldPositionStays false, then the origin-relative offset is set
                 // as the local position.
-                newGridItem.transform.localPosition = column;
+                newGridItem.transform.localPosition = column - pos;
 
                 // Add controller reference
                 var gridNote = newGridItem.GetComponent<GridNote>();

@@ -24,6 +24,7 @@ public class MoveToAndFro : Activateable
     {
           _otherBodies = new List<Rigidbody2D>();
         _rigidbody = GetComponent<Rigidbody2D>();
+        _previousPos = transform.position;
     }
 
     public override void Activate()
@@ -39,8 +40,7 @@ public class MoveToAndFro : Activateable
             Vector3 targetLocation = _movingToStart ? _startLocation.position : _endLocation.position;
             // Time.deltaTime inside FixedUpdate is the fixed step.
             Vector2 newPos = Vector2.MoveTowards(transform.position, targetLocation, _speed * Time.deltaTime);
-            // _previousPos starts at zero, so the first step gives a large velocity unless the
-            // object starts at the origin.
+            // _previousPos starts where the object stands, so the first step moves from there.
             _currentVelocity = (newPos - _previousPos) / Time.deltaTime;
             
             if(_rigidbody)
@@ -69,9 +69,9 @@ public class MoveToAndFro : Activateable
             {
                 foreach (Rigidbody2D rigidbody in _otherBodies)
                 {
-                    // Adds half the platform velocity every step, so riders accumulate speed
-                    // rather than match it.
-                    rigidbody.velocity += 0.5f * _currentVelocity;
+                    // Moves riders by the platform's step, so they ride at its speed and keep their
+                    // own velocity.
+                    rigidbody.position += _currentVelocity * Time.deltaTime;
                 }
             }
         }

@@ -249,17 +249,19 @@ public class WaterArea : MonoBehaviour
                     _velocities[i + 1] += rightDeltas[i];
                 }
             }
-        }
 
-        for (int i = 0; i < _xPositions.Length; i++)
-        {
-            if (i > 0)
+            // Each pass moves the heights, so the next pass spreads from where they now are;
+            // frozen end nodes keep their height.
+            for (int i = 0; i < _xPositions.Length; i++)
             {
-                _yPositions[i - 1] += leftDeltas[i];
-            }
-            if (i < _xPositions.Length - 1)
-            {
-                _yPositions[i + 1] += rightDeltas[i];
+                if (i > 0 && (i > 1 || !_freezeLeftMost))
+                {
+                    _yPositions[i - 1] += leftDeltas[i];
+                }
+                if (i < _xPositions.Length - 1 && (i < _xPositions.Length - 2 || !_freezeRightMost))
+                {
+                    _yPositions[i + 1] += rightDeltas[i];
+                }
             }
         }
 

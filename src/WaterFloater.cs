@@ -21,8 +21,8 @@ public class WaterFloater : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D hit)
     {
-        // Assumes the entering collider has a rigidbody; a static collider would throw here.
-        var floatable = hit.attachedRigidbody.GetComponent<Floatable>();
+        // A collider without a rigidbody has nothing to float.
+        var floatable = hit.attachedRigidbody ? hit.attachedRigidbody.GetComponent<Floatable>() : null;
         if(floatable)
         {
             floatable.StartFloat(_gravityScale);
@@ -31,7 +31,7 @@ public class WaterFloater : MonoBehaviour
 
     private void OnTriggerExit2D(Collider2D hit)
     {
-        var floatable = hit.attachedRigidbody.GetComponent<Floatable>();
+        var floatable = hit.attachedRigidbody ? hit.attachedRigidbody.GetComponent<Floatable>() : null;
         if(floatable)
         {
             floatable.EndFloat();
@@ -40,7 +40,7 @@ public class WaterFloater : MonoBehaviour
 
     public void OnTriggerStay2D(Collider2D collision)
     {
-        var floatable = collision.attachedRigidbody.GetComponent<Floatable>();
+        var floatable = collision.attachedRigidbody ? collision.attachedRigidbody.GetComponent<Floatable>() : null;
         if(floatable)
         {
             floatable.StayFloat();

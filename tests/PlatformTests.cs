@@ -236,6 +236,19 @@ public class PlatformTests : GameTest
         Assert.Equal(offset, Player.transform.position.x - platform.position.x, 0);
         Assert.True(Player.Movement.IsGrounded);
 
+        // A to-and-fro platform started with the player on it moves off from where it stands and
+        // carries the player at its own speed.
+        var locked = Named("LockedPlatform").transform;
+        Player.transform.position = locked.position + new Vector3(0f, 0.7f, 0f);
+        Body.velocity = Vector2.zero;
+        Step(10);
+        offset = Player.transform.position.x - locked.position.x;
+        locked.GetComponent<MoveToAndFro>().Activate();
+        Run(1f);
+        Assert.True(locked.position.x > -33.5f, "platform moves");
+        Assert.Equal(offset, Player.transform.position.x - locked.position.x, 1);
+        Assert.True(Player.Movement.IsGrounded);
+
         // Dropped on the bridge's middle: the planks hold the player up, as Log ground.
         Put(-42f, 1f);
         Run(1f);

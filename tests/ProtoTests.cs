@@ -45,6 +45,8 @@ public class ProtoTests : GameTest
         var controller = Find<GridGameController>();
         var token = GameObject.Find("GridToken(Clone)").transform;
         var tiles = Tiles();
+        // The first tile stands one separation right of the origin.
+        Assert.Equal(GameObject.Find("GridOrigin").transform.position + new Vector3(2f, 0f, 0f), tiles[(0, 0)].transform.position);
 
         // Typed letters: from the tile beside the token to the tile beside the exit, breadth first.
         var entry = TileBeside(token.position, tiles.Values);

@@ -12,10 +12,9 @@ namespace Example
             MainCamera(new Vector3(0, 0, -10));
             EventSystem();
 
-            // The controller puts each tile at the origin's position again under the origin, so the
-            // origin sits at half the grid's top-left corner: tiles land at x -3..3, y 3..-3.
+            // The tiles start one separation right of the origin: they land at x -3..3, y 3..-3.
             var origin = Obj("GridOrigin");
-            origin.transform.position = new Vector3(-2.5f, 1.5f, 0);
+            origin.transform.position = new Vector3(-5f, 3f, 0);
 
             // Background music: one two-second bar, looped; the drag beat is its last 0.6 s.
             var bgm = Add<AudioSource>("BGM");
