@@ -32,7 +32,7 @@ public class DisplayNote : MonoBehaviour
     public void Hide()
     {
         _baseImage.SetAlpha(0);
-        _baseImage.SetAlpha(0);
+        _noteText.SetAlpha(0);
         IsShown = false;
     }
 
@@ -93,17 +93,13 @@ public class DisplayNote : MonoBehaviour
         _baseImage.color = Color.white;
     }
 
-    /// <summary>
-    /// Fades always take 0.3 s whatever duration is passed, and the returned Sequence is empty, so
-    /// waiting on it does not wait for the fade.
-    /// </summary>
     public Sequence FadeIn(float duration, bool fadeText = true)
     {
         Sequence s = DOTween.Sequence();
-        _baseImage.DOFade(1, 0.3f);
+        s.Append(_baseImage.DOFade(1, duration));
         if (fadeText)
         {
-            _noteText.DOFade(1, 0.3f);
+            s.Join(_noteText.DOFade(1, duration));
         }
 
         IsShown = true;

@@ -47,6 +47,7 @@ public class KaraokeCanvas : DisplayBase
     private bool[] _clearedSequences;
     private bool[] _leaderSeqEnded;
     private bool[] _playerSeqEnded;
+    private bool[] _leaderSeqCleared;
 
     private float _playerHolderWidth;
     private float _leaderHolderWidth;
@@ -109,6 +110,7 @@ public class KaraokeCanvas : DisplayBase
         _clearedSequences = new bool[currentKData.Sequences.Length];
         _leaderSeqEnded = new bool[currentKData.Sequences.Length];
         _playerSeqEnded = new bool[currentKData.Sequences.Length];
+        _leaderSeqCleared = new bool[currentKData.Sequences.Length];
 
         // Both note arrays are sized by the total note count, so each sequence writes to its own
         // slice starting at absoluteIdCount.
@@ -252,6 +254,11 @@ public class KaraokeCanvas : DisplayBase
 		{
 			Destroy(holderObject);
 		}
+		// Player notes and the indicators go with their holders.
+		foreach (var holderObject in _sequencePlayerHolders)
+		{
+			Destroy(holderObject);
+		}
 		i = 0;
 	}
 
@@ -267,12 +274,12 @@ public class KaraokeCanvas : DisplayBase
         for (int i = 0; i < controller.CurrentKData.Sequences.Length; i++)
         {
             var karaokeSequence = controller.CurrentKData.Sequences[i];
-            // Immediate clear hides notes rather than fading them; clearing still runs after the
-            // delay inside ClearSequence.
+            // Immediate clear hides notes at once rather than fading them.
             ClearSequence(i, true, true);
             _clearedSequences[i] = false;
             _leaderSeqEnded[i] = false;
             _playerSeqEnded[i] = false;
+            _leaderSeqCleared[i] = false;
             _sequenceLeaderHolders[i].SetActive(false);
             _sequencePlayerHolders[i].SetActive(false);
 
@@ -594,10 +601,13 @@ public class KaraokeCanvas : DisplayBase
             //at index -1 nothing will clear :)
             if (isActiveElement && a > 0 && activeElements.Count > 0)
             {
-                if (activeElements.Contains(a - 1) && !_clearedSequences[a - 1])
+                // The leader row is cleared once; the sequence stays uncleared for the full clear
+                // below.
+                if (activeElements.Contains(a - 1) && !_clearedSequences[a - 1] && !_leaderSeqCleared[a - 1])
                 {
                     ClearSequence(a - 1, false);
                     _clearedSequences[a - 1] = false;
+                    _leaderSeqCleared[a - 1] = true;
                 }
             }
 
@@ -658,8 +668,8 @@ public class KaraokeCanvas : DisplayBase
     }
 
     /// <summary>
-    /// Marks the sequence cleared at once, but the hide or fade runs only after a quarter of the
-    /// maximum note duration; non-immediate fades are staggered 0.05 s per note.
+    /// Marks the sequence cleared at once; an immediate clear hides the notes at once, a fade runs
+    /// only after a quarter of the maximum note duration, staggered 0.05 s per note.
     /// </summary>
     public void ClearSequence(int sequenceId, bool clearPlayer = true, bool immediate = false)
     {
@@ -715,7 +725,7 @@ public class KaraokeCanvas : DisplayBase
                     });
                 ++id;
             }
-        }), KaraokeReader.MaximumNoteDuration * 0.25f);
+        }), immediate ? 0f : KaraokeReader.MaximumNoteDuration * 0.25f);
     }
 
     public override void ClearNotes(KaraokeController karaokeController)
@@ -730,6 +740,10 @@ public class KaraokeCanvas : DisplayBase
         {
             Destroy(_leaderNoteHolder.GetChild(i).gameObject);
         }
+        // The notes BeginGame built sit in holders beside the leader holder.
+        if (_sequenceLeaderHolders != null)
+            foreach (var holderObject in _sequenceLeaderHolders)
+                Destroy(holderObject);
 
         _leaderNotes = null;
     }

@@ -109,12 +109,12 @@ public class KaraokeController : MonoBehaviour
     {
         _elapsedTime = elapsedTime;
 
-        // Find the current sequence
+        // Find the current sequence: the one holding the time, or else the next to start
         var foundSeq = false;
         for (var i = 0; i < CurrentKData.Sequences.Length; i++)
         {
             var currentSeq = CurrentKData.Sequences[i];
-            if (currentSeq.IsTimeWithinSequence(elapsedTime))
+            if (currentSeq.IsTimeWithinSequence(elapsedTime) || !currentSeq.HasExceededStartTime(elapsedTime))
             {
                 foundSeq = true;
                 CurrentKData.CurrentSequenceId = i;
@@ -123,20 +123,19 @@ public class KaraokeController : MonoBehaviour
             }
         }
 
-        // A time that falls between sequences or past the last one rewinds the sequence pointer to
-        // the first sequence.
+        // A time past the last sequence leaves none to play.
         if (!foundSeq)
         {
-            CurrentKData.SetToSequenceId(0);
+            CurrentKData.CurrentSequenceId = CurrentKData.Sequences.Length;
+            CurrentKData.SetToSequenceId(CurrentKData.Sequences.Length);
         }
 
-        // Only one source is moved; if the background source exists, the leader source keeps its
-        // old position.
+        // Both sources move, so the leader track stays in step with the background.
         if (_audioSource)
         {
             _audioSource.time = _elapsedTime;
         }
-        else if (_leaderSource)
+        if (_leaderSource)
         {
             _leaderSource.time = _elapsedTime;
         }
@@ -444,7 +443,7 @@ public class KaraokeController : MonoBehaviour
                 currentSequence.HasBegun = true;
                 _currentPlayState = PlayState.LeaderPlaying;
                 if (isPreviousPlaying)
-                    _currentPlayState &= PlayState.PlayerPlaying;
+                    _currentPlayState |= PlayState.PlayerPlaying;
                 
                 // Populate with notes
                 _kCanvas.PopulateNotes(currentSequence, isPreviousPlaying);
@@ -459,7 +458,7 @@ public class KaraokeController : MonoBehaviour
             {
                 _currentPlayState = PlayState.Interval;
                 if (isPreviousPlaying)
-                    _currentPlayState &= PlayState.PlayerPlaying;
+                    _currentPlayState |= PlayState.PlayerPlaying;
             }
             else if (isPlayerNote)
             {
@@ -606,7 +605,8 @@ public class KaraokeController : MonoBehaviour
                 // Do nothing
             }
             else if (!prevSeq.HasHitNote(prevSeq.NoteCount - 1) && !prevSeq.NoteMissed.Get(prevSeq.NoteCount - 1) &&
-                     _elapsedTime - prevSeq.PlayerNoteTimes.Last() > KaraokeReader.MaximumNoteDuration * 0.5f)
+                     _elapsedTime - prevSeq.PlayerNoteTimes.Last() > KaraokeReader.MaximumNoteDuration * 0.5f &&
+                     IsValidNote(prevSeq.Notes[prevSeq.NoteCount - 1].ToString()))
             {
                 Debug.Log("[KAOK] Player missed note " + prevSeq.Notes[prevSeq.NoteCount - 1] + ", " +
                           (prevSeq.NoteCount - 1) + ", " + ElapsedTime);

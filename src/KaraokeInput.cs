@@ -110,7 +110,7 @@ public class KaraokeInput : MonoBehaviour
                 if (noteId > 0 && (_kController.ElapsedTime - _currentSeq.PlayerNoteTimes[noteId - 1] <= KaraokeReader.MaximumNoteDuration * 0.5f &&
                     !_currentSeq.HasHitNote(noteId - 1)))
                 {
-                    if (_currentSeq.Notes[noteId].ToString() == input)
+                    if (_currentSeq.Notes[noteId - 1].ToString() == input)
                     {
                         // Give to the previous note (ambiguous cases)
                         _kController.RegisterHit(true, input, noteId - 1);

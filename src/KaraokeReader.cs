@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 public class KaraokeReader
@@ -105,9 +106,11 @@ public class KaraokeReader
 
         public override string ToString()
         {
-            return StartTime.ToString("0.000") + "," +
-                string.Join("|", LeaderNoteTimes.Select(f => f.ToString("0.000")).ToArray()) + "," + 
-                TimeBetweeenCorrespondingNote.ToString("0.000") + "," +
+            // Written and read with the invariant culture, so the times keep a dot whatever the
+            // system's culture.
+            return StartTime.ToString("0.000", CultureInfo.InvariantCulture) + "," +
+                string.Join("|", LeaderNoteTimes.Select(f => f.ToString("0.000", CultureInfo.InvariantCulture)).ToArray()) + "," + 
+                TimeBetweeenCorrespondingNote.ToString("0.000", CultureInfo.InvariantCulture) + "," +
                 Notes;
         }
 
@@ -529,16 +532,16 @@ public class KaraokeReader
 
             // Parse results are ignored; a bad number leaves 0, or for the offset overwrites the
             // default 2 with 0.
-            var success = float.TryParse(comps[0], out sequence.StartTime);
+            var success = float.TryParse(comps[0], NumberStyles.Float, CultureInfo.InvariantCulture, out sequence.StartTime);
 
             var times = comps[1];
-            success = float.TryParse(comps[2], out sequence.TimeBetweeenCorrespondingNote);
+            success = float.TryParse(comps[2], NumberStyles.Float, CultureInfo.InvariantCulture, out sequence.TimeBetweeenCorrespondingNote);
 
             var noteTimes = times.Split('|');
             var convertedNoteTimes = new float[noteTimes.Length];
             for (var i = 0; i < noteTimes.Length; i++)
             {
-                success = float.TryParse(noteTimes[i], out convertedNoteTimes[i]);
+                success = float.TryParse(noteTimes[i], NumberStyles.Float, CultureInfo.InvariantCulture, out convertedNoteTimes[i]);
             }
 
             // Must follow the StartTime and offset parsing because this setter derives durations

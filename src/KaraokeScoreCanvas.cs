@@ -75,9 +75,9 @@ public class KaraokeScoreCanvas : CanvasBase
 
     public void UpdatePercent(float correct, int total)
     {
-        // Correct is passed as a float so that fractional penalties survive; total 0 gives NaN or
-        // infinity, which the clamp does not reliably catch.
-        var percent = Mathf.Clamp(correct * 1f / total * 100f, 0f, 100f);
+        // Correct is passed as a float so that fractional penalties survive; with no notes at all
+        // the score is 0.
+        var percent = total > 0 ? Mathf.Clamp(correct * 1f / total * 100f, 0f, 100f) : 0f;
         _percentScore.text = percent.ToString("0.0") + "%";
     }
 
@@ -94,8 +94,9 @@ public class KaraokeScoreCanvas : CanvasBase
         if (_canvas.enabled)
         {
             // Keyboard confirm goes through the same onClick, so the disabling listener and close
-            // callbacks run as for a click.
-            if (Input.GetButtonDown("Submit") || Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.Space))
+            // callbacks run as for a click, and like a click it does nothing once disabled.
+            if (_closeButton.interactable &&
+                (Input.GetButtonDown("Submit") || Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.Space)))
             {
                 _closeButton.onClick.Invoke();
             }

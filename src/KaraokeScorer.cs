@@ -147,8 +147,7 @@ public class KaraokeScorer : MonoBehaviour
         {
             return;
         }
-        // Misses add -1000 to the timing list, so GetAverageResponseTime is strongly skewed by any
-        // miss.
+        // Misses add -1000 to the timing list; GetAverageResponseTime leaves them out.
         _timeDifferenceOverTime.Add(-1000);
     }
 
@@ -188,12 +187,18 @@ public class KaraokeScorer : MonoBehaviour
         }
 
         var sum = 0f;
+        var count = 0;
         for (var i = 0; i < _timeDifferenceOverTime.Count; i++)
         {
+            if (_timeDifferenceOverTime[i] == -1000)
+            {
+                continue;
+            }
             sum += _timeDifferenceOverTime[i];
+            count++;
         }
 
-        return sum / _timeDifferenceOverTime.Count;
+        return count > 0 ? sum / count : 0f;
     }
 
     public void HideUI()

@@ -29,6 +29,7 @@ public class NotesRecorder : MonoBehaviour
 
     private void EndRecording()
     {
+        _isRecording = false;
         _isRecordingLeader = false;
         // Convert data
         var s = string.Empty;

@@ -52,7 +52,7 @@ public class RandotsDisplay : DisplayBase
 
     private PointLayoutBase[] _pointPickers;
 
-    private Vector3 _travellerStartPoint;
+    private Vector3[] _travellerStartPoints;
 
     private GameObject[] _sequenceHolders;
     private bool _gameBegun;
@@ -107,6 +107,7 @@ public class RandotsDisplay : DisplayBase
         _curves = new BGCurve[noteCount - currentKData.Sequences.Length];
 
         _sequenceHolders = new GameObject[currentKData.Sequences.Length];
+        _travellerStartPoints = new Vector3[currentKData.Sequences.Length];
 
         _clearedSequences = new bool[currentKData.Sequences.Length];
 
@@ -175,8 +176,8 @@ public class RandotsDisplay : DisplayBase
         // a second clear while the delay is pending.
         _clearedSequences[sequenceId] = true;
 
-        // Delayed by the same quarter of the maximum note duration as the trigger in UpdateNotes.
-        // Example: a maximum of 2 seconds gives a 0.5 second wait.
+        // Delayed by the same quarter of the maximum note duration as the trigger in UpdateNotes,
+        // unless immediate. Example: a maximum of 2 seconds gives a 0.5 second wait.
         TweenUtilities.RunAfterDelay(delegate
         {
             GameObject holder = _sequenceHolders[sequenceId];
@@ -238,7 +239,7 @@ public class RandotsDisplay : DisplayBase
 
                 counter++;
             }
-        }, 0.25f * KaraokeReader.MaximumNoteDuration);
+        }, immediate ? 0f : 0.25f * KaraokeReader.MaximumNoteDuration);
     }
 
     public override void SetCountdownColour(CountdownType type)
@@ -344,7 +345,7 @@ public class RandotsDisplay : DisplayBase
         // at the last sequence's start point.
         Vector3 pointPosition = pickerBase.GenerateStartPoint(ref _leaderNotes, globalNoteIdStart);
         _traveller.transform.position = pointPosition;
-        _travellerStartPoint = pointPosition;
+        _travellerStartPoints[sequenceId] = pointPosition;
     }
 
     private Vector3 GetRandomPositionInScreen()
@@ -384,11 +385,11 @@ public class RandotsDisplay : DisplayBase
                 // During the last second before the first player note, the first note's countdown
                 // fills and the traveller moves from its start point onto that note; the divisor
                 // of 1.0 is that one-second run-up.
-                if (elapsedTime >= (karaokeSequence.PlayerNoteTimes[0] - 1.0f))
+                if (elapsedTime >= (karaokeSequence.PlayerNoteTimes[0] - 1.0f) && elapsedTime <= karaokeSequence.PlayerNoteTimes[0])
                 {
                     _leaderNotes[currentKData.GetAbsoluteNoteId(karaokeSequence, 0)].SetCountdown(1.0f - (karaokeSequence.PlayerNoteTimes[0] - elapsedTime) / 1.0f);
 
-                    _traveller.transform.position = Vector3.Lerp(_travellerStartPoint, _leaderNotes[currentKData.GetAbsoluteNoteId(karaokeSequence, 0)].transform.position, 1.0f - (karaokeSequence.PlayerNoteTimes[0] - elapsedTime) / 1.0f);
+                    _traveller.transform.position = Vector3.Lerp(_travellerStartPoints[s], _leaderNotes[currentKData.GetAbsoluteNoteId(karaokeSequence, 0)].transform.position, 1.0f - (karaokeSequence.PlayerNoteTimes[0] - elapsedTime) / 1.0f);
                 }
 
                 for (int i = 0; i < karaokeSequence.LeaderNoteTimes.Length; i++)

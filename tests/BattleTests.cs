@@ -107,7 +107,16 @@ public class BattleTests : GameTest
         var onFirstCurve = traveller.position;
         RunToSongTime(4.8f);
         Assert.NotEqual(onFirstCurve, traveller.position);
-        for (var i = 1; i < NoteTimes.Length; i++) TapAt(NoteTimes[i], NoteKeys[i]);
+        for (var i = 1; i < NoteTimes.Length; i++)
+        {
+            TapAt(NoteTimes[i], NoteKeys[i]);
+            // Past a sequence's last note the traveller stays at its end, not back on its first dot.
+            if (i == 3)
+            {
+                RunToSongTime(6.1f);
+                Assert.True(Vector3.Distance(GameObject.Find("Holder_0").transform.Find("LNote0").position, traveller.position) > 0.5f);
+            }
+        }
         RunUntil(() => Controller.GameEnded, 5f, "the song end");
 
         // Each hit lands on the dot of its own note, whichever layout its sequence fell to.
@@ -348,6 +357,28 @@ public class BattleTests : GameTest
         Assert.Equal(new[] { (0, 1), (1, 2), (2, 3), (3, -1) }, changes.Select(c => (c.prev, c.next)));
         float[] ends = { 6f, 11f, 16f, 22f };
         for (var i = 0; i < 4; i++) Assert.InRange(changes[i].time - ends[i], 0.16f, 0.16f + 1.5f * Program.FrameTime);
+        AssertNoExceptions();
+    }
+
+    /// <summary>
+    /// A rest (a space) ending a sequence is no note to miss. A seek moves both music tracks, and a
+    /// seek between sequences goes on from the next one: the notes it skips are not played through
+    /// and missed.
+    /// </summary>
+    [Fact]
+    public void RestsAndSeeks_MissOnlyTheNotesPlayedThrough()
+    {
+        LoadBattle();
+        Controller.CurrentKData.Sequences[0].Notes = "ASD ";
+        RunToSongTime(6.5f);
+        Assert.Equal(1, Controller.CurrentKData.CurrentSequenceId);
+        Assert.Equal(3, Controller.KScorer.MissedHits);
+
+        Controller.SetElapsedTime(16.3f);
+        Assert.Equal(16.3f, GameObject.Find("LeaderMusic").GetComponent<AudioSource>().time, 3);
+        Step(3);
+        Assert.Equal(3, Controller.CurrentKData.CurrentSequenceId);
+        Assert.DoesNotContain("Player missed note Z", Log);
         AssertNoExceptions();
     }
 }

@@ -50,6 +50,20 @@ public class ReaderTests : GameTest
         Assert.Equal(5, data.GetTotalNoteCount());
         Assert.Equal(10.5f, data.GetLastNoteTime());
         Assert.Null(KaraokeReader.ReadKaraokeFile("songs/no_such_map"));
+
+        // Times keep their dots where the system writes decimal commas.
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            a = Read("1.0,2.0|2.5|3.0,2.5,ASD\n", false).Sequences[0];
+            Assert.Equal(new[] { 4.5f, 5f, 5.5f }, a.PlayerNoteTimes);
+            Assert.Equal("1.000,2.000|2.500|3.000,2.500,ASD", a.ToString());
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
