@@ -114,7 +114,7 @@ public class KaraokeController : MonoBehaviour
         for (var i = 0; i < CurrentKData.Sequences.Length; i++)
         {
             var currentSeq = CurrentKData.Sequences[i];
-            if (currentSeq.IsTimeWithinSequence(elapsedTime) || !currentSeq.HasExceededStartTime(elapsedTime))
+            if (currentSeq.IsBeforeEndTime(elapsedTime))
             {
                 foundSeq = true;
                 CurrentKData.CurrentSequenceId = i;

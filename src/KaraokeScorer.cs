@@ -11,6 +11,10 @@ public class KaraokeScorer : MonoBehaviour
     /// Odd count so that one bucket sits centred on zero timing error.
     /// </summary>
     private const int _noteTimeBucketCount = 21;
+    /// <summary>
+    /// Stands for a missed note in the timing list.
+    /// </summary>
+    private const float _missedNoteTime = -1000;
     public int MissedHits
     {
         get
@@ -148,7 +152,7 @@ public class KaraokeScorer : MonoBehaviour
             return;
         }
         // Misses add -1000 to the timing list; GetAverageResponseTime leaves them out.
-        _timeDifferenceOverTime.Add(-1000);
+        _timeDifferenceOverTime.Add(_missedNoteTime);
     }
 
     public void UpdateUI()
@@ -190,7 +194,7 @@ public class KaraokeScorer : MonoBehaviour
         var count = 0;
         for (var i = 0; i < _timeDifferenceOverTime.Count; i++)
         {
-            if (_timeDifferenceOverTime[i] == -1000)
+            if (_timeDifferenceOverTime[i] == _missedNoteTime)
             {
                 continue;
             }
