@@ -70,13 +70,11 @@ public static class TweenUtilities
 			}
 			// This object is not marked to survive scene loads, so pending coroutines end with the
 			// scene.
-			GameObject val = new GameObject("DummyObject");
-			_instance = val.AddComponent<DummyMonobehaviour>();
+			GameObject hostObject = new GameObject("DummyObject");
+			_instance = hostObject.AddComponent<DummyMonobehaviour>();
 			return _instance;
 		}
 	}
-
-	private static DOGetter<int> ie;
 
 	public static Tween DOBrightness(this LensFlare flare, float endBrightness, float duration)
 	{
@@ -96,11 +94,11 @@ public static class TweenUtilities
 		}
 		// The stack is captured now so a later exception can be traced back to the scheduling
 		// call.
-		string text = StackTraceUtility.ExtractStackTrace();
+		string stackTrace = StackTraceUtility.ExtractStackTrace();
 		return DummyMonobehaviour.Instance.StartCoroutine(RunAfter(delegate
 		{
 			callback.Invoke();
-		}, delayDuration, SceneManager.GetActiveScene().name, text));
+		}, delayDuration, SceneManager.GetActiveScene().name, stackTrace));
 	}
 
 	public static void RunAfterFrame(TweenCallback callback)
@@ -182,69 +180,69 @@ public static class TweenUtilities
 	public static Sequence FadeAllSprites(GameObject inObject, float newAlpha, float duration, ref List<SpriteAlphaInfo> outInfo, List<SpriteRenderer> ignoredRenderers = null)
 	{
 		// Inactive children are not included.
-		SpriteRenderer[] componentsInChildren = inObject.GetComponentsInChildren<SpriteRenderer>();
-		Sequence val = DOTween.Sequence();
-		foreach (SpriteRenderer val2 in componentsInChildren)
+		SpriteRenderer[] spriteRenderers = inObject.GetComponentsInChildren<SpriteRenderer>();
+		Sequence sequence = DOTween.Sequence();
+		foreach (SpriteRenderer spriteRenderer in spriteRenderers)
 		{
-			if (ignoredRenderers != null && ignoredRenderers.Contains(val2))
+			if (ignoredRenderers != null && ignoredRenderers.Contains(spriteRenderer))
 			{
 				continue;
 			}
 			// Alpha is recorded before the tween starts, for RestoreAllSpritesAlpha.
-			outInfo.Add(new SpriteAlphaInfo(val2));
+			outInfo.Add(new SpriteAlphaInfo(spriteRenderer));
 			// Every tween is inserted at time 0, so all children fade together.
-			TweenSettingsExtensions.Insert(val, 0f, val2.DOFade(newAlpha, duration));
+			sequence.Insert(0f, spriteRenderer.DOFade(newAlpha, duration));
 		}
-		TextMesh[] componentsInChildren2 = inObject.GetComponentsInChildren<TextMesh>();
-		foreach (TextMesh val3 in componentsInChildren2)
+		TextMesh[] textMeshes = inObject.GetComponentsInChildren<TextMesh>();
+		foreach (TextMesh textMesh in textMeshes)
 		{
 			// TextMesh alphas are faded but not recorded in outInfo.
-			TweenSettingsExtensions.Insert(val, 0f, ColourTools.DOFade(val3, newAlpha, duration));
+			sequence.Insert(0f, ColourTools.DOFade(textMesh, newAlpha, duration));
 		}
-		return val;
+		return sequence;
 	}
 
 	public static Sequence FadeAllImagesText(GameObject inObject, float newAlpha, float duration, params GameObject[] ignoredObjects)
 	{
-		Image[] componentsInChildren = inObject.GetComponentsInChildren<Image>();
-		Sequence val = DOTween.Sequence();
-		foreach (Image val2 in componentsInChildren)
+		Image[] images = inObject.GetComponentsInChildren<Image>();
+		Sequence sequence = DOTween.Sequence();
+		foreach (Image image in images)
 		{
 			// Objects to skip are matched by GameObject, not by component.
-			if (System.Array.IndexOf(ignoredObjects, val2.gameObject) >= 0)
+			if (System.Array.IndexOf(ignoredObjects, image.gameObject) >= 0)
 			{
 				continue;
 			}
 			// A non-positive duration changes alpha immediately instead of adding a tween.
 			if (duration <= 0f)
 			{
-				ColourTools.SetAlpha(val2, newAlpha);
+				ColourTools.SetAlpha(image, newAlpha);
 			}
 			else
 			{
-				TweenSettingsExtensions.Insert(val, 0f, val2.DOFade(newAlpha, duration));
+				sequence.Insert(0f, image.DOFade(newAlpha, duration));
 			}
 		}
-		Text[] componentsInChildren2 = inObject.GetComponentsInChildren<Text>();
-		foreach (Text val4 in componentsInChildren2)
+		Text[] texts = inObject.GetComponentsInChildren<Text>();
+		foreach (Text text in texts)
 		{
-			if (System.Array.IndexOf(ignoredObjects, val4.gameObject) >= 0)
+			if (System.Array.IndexOf(ignoredObjects, text.gameObject) >= 0)
 			{
 				continue;
 			}
 			if (duration <= 0f)
 			{
-				ColourTools.SetAlpha(val4, newAlpha);
+				ColourTools.SetAlpha(text, newAlpha);
 			}
 			else
 			{
-				TweenSettingsExtensions.Insert(val, 0f, val4.DOFade(newAlpha, duration));
+				sequence.Insert(0f, text.DOFade(newAlpha, duration));
 			}
 		}
 
 
-		TextMeshProUGUI[] components = inObject.GetComponentsInChildren<TextMeshProUGUI>();
-		foreach (TextMeshProUGUI tmp in components)
+		TextMeshProUGUI[] labels = inObject.GetComponentsInChildren<TextMeshProUGUI>();
+		foreach (TextMeshProUGUI tmp in labels)
 		{
 			if (System.Array.IndexOf(ignoredObjects, tmp.gameObject) >= 0)
 			{
@@ -256,11 +254,11 @@ public static class TweenUtilities
 			}
 			else
 			{
-				DG.Tweening.TweenSettingsExtensions.Insert(val, 0, DG.Tweening.ShortcutExtensions46.DOFade(tmp, newAlpha, duration));
+				sequence.Insert(0, ShortcutExtensions46.DOFade(tmp, newAlpha, duration));
 			}
 		}
 
-		return val;
+		return sequence;
 	}
 
 	/// <summary>
@@ -269,57 +267,57 @@ public static class TweenUtilities
 	/// </summary>
 	public static Sequence FadeInSequence(GameObject inObject, float newAlpha, float duration, float interval, List<SpriteRenderer> ignoredRenderers = null)
 	{
-		Sequence val = DOTween.Sequence();
+		Sequence sequence = DOTween.Sequence();
 		GameObject lastWaveMember = null;
 		for (int i = 0; i < inObject.transform.childCount; i++)
 		{
 			// Both this child's and the previous child's sprites go into this list.
 			List<SpriteAlphaInfo> outInfo = new List<SpriteAlphaInfo>();
-			GameObject val2 = inObject.transform.GetChild(i).gameObject;
-			TweenSettingsExtensions.Append(val, FadeAllSprites(val2, newAlpha, duration, ref outInfo, ignoredRenderers));
+			GameObject child = inObject.transform.GetChild(i).gameObject;
+			sequence.Append(FadeAllSprites(child, newAlpha, duration, ref outInfo, ignoredRenderers));
 			if (lastWaveMember != null)
 			{
-				TweenSettingsExtensions.Join(val, FadeAllSprites(lastWaveMember, 0f, duration, ref outInfo, ignoredRenderers));
+				sequence.Join(FadeAllSprites(lastWaveMember, 0f, duration, ref outInfo, ignoredRenderers));
 			}
-			lastWaveMember = val2;
+			lastWaveMember = child;
 			// A gap follows any step that faded a sprite, except after the last child.
 			if (outInfo.Count > 0 && i < inObject.transform.childCount - 1)
 			{
-				TweenSettingsExtensions.AppendInterval(val, interval);
+				sequence.AppendInterval(interval);
 			}
 		}
-		return val;
+		return sequence;
 	}
 
 	public static Sequence RestoreAllSpritesAlpha(List<SpriteAlphaInfo> alphaInfo, float duration)
 	{
-		Sequence val = DOTween.Sequence();
+		Sequence sequence = DOTween.Sequence();
 		bool isFirst = true;
 		foreach (SpriteAlphaInfo item in alphaInfo)
 		{
 			// Append on an empty sequence also starts at 0, so all restores run in parallel.
 			if (isFirst)
 			{
-				TweenSettingsExtensions.Append(val, item._sprite.DOFade(item._originalAlpha, duration));
+				sequence.Append(item._sprite.DOFade(item._originalAlpha, duration));
 				isFirst = false;
 			}
 			else
 			{
-				TweenSettingsExtensions.Insert(val, 0f, item._sprite.DOFade(item._originalAlpha, duration));
+				sequence.Insert(0f, item._sprite.DOFade(item._originalAlpha, duration));
 			}
 		}
-		return val;
+		return sequence;
 	}
 
 	public static Sequence TweenNumberText(Text textElement, int endValue, float duration)
 	{
-		Sequence val = DOTween.Sequence();
+		Sequence sequence = DOTween.Sequence();
 		// Always counts up from 0, whatever the text showed before.
-		TweenSettingsExtensions.Append(val, DOTween.To(() => 0, delegate(int value)
+		sequence.Append(DOTween.To(() => 0, delegate(int value)
 		{
 			textElement.text = value.ToString();
 		}, endValue, duration));
-		return val;
+		return sequence;
 	}
 
 	public static void SequentialEmit(this ParticleSystem par, int numberOfTimes, int particleCount, float delay)
@@ -339,17 +337,17 @@ public static class TweenUtilities
 	public static Tween MoveByOffset(GameObject objectToMove, Vector3 offset, float duration)
 	{
 		// The target is fixed when called; movement during the tween is not added.
-		Vector3 val2 = objectToMove.transform.position + offset;
-		return objectToMove.transform.DOMove(val2, duration, false);
+		Vector3 destination = objectToMove.transform.position + offset;
+		return objectToMove.transform.DOMove(destination, duration, false);
 	}
 
 	public static Tweener DOText(this TextMeshProUGUI target, string endValue, float duration, bool richTextEnabled = true, ScrambleMode scrambleMode = ScrambleMode.None, string scrambleChars = null)
 	{
 		// The target is set so the tween can be killed or found through the text object.
-		return TweenSettingsExtensions.SetTarget<Tweener>(TweenSettingsExtensions.SetOptions(DOTween.To(() => target.text, delegate(string x)
+		return DOTween.To(() => target.text, delegate(string x)
 		{
 			target.text = x;
-		}, endValue, duration), richTextEnabled, scrambleMode, scrambleChars), target);
+		}, endValue, duration).SetOptions(richTextEnabled, scrambleMode, scrambleChars).SetTarget(target);
 	}
 
 

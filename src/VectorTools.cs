@@ -55,15 +55,15 @@ public static class VectorTools
 
 	public static Vector2 SwitchToRectTransform(RectTransform from, RectTransform to, Rect? overrideRect = null)
 	{
-		Vector2 val;
+		Vector2 localPoint;
 		// For a standard rect, xMin equals -width×pivot.x, so this is 0; e.g. 100×0.5−50 = 0.
-		Vector2 val2 = new Vector2(from.rect.width * from.pivot.x + from.rect.xMin, from.rect.height * from.pivot.y + from.rect.yMin);
+		Vector2 fromPivotOffset = new Vector2(from.rect.width * from.pivot.x + from.rect.xMin, from.rect.height * from.pivot.y + from.rect.yMin);
 		// A null camera in both conversions assumes a Screen Space Overlay canvas.
-		Vector2 val3 = RectTransformUtility.WorldToScreenPoint(null, from.position);
-		val3 += val2;
-		RectTransformUtility.ScreenPointToLocalPointInRectangle(to, val3, null, out val);
-		Rect val4 = ((!overrideRect.HasValue) ? to.rect : overrideRect.Value);
-		Vector2 val5 = new Vector2(val4.width * to.pivot.x + val4.xMin, val4.height * to.pivot.y + val4.yMin);
-		return to.anchoredPosition + val - val5;
+		Vector2 screenPoint = RectTransformUtility.WorldToScreenPoint(null, from.position);
+		screenPoint += fromPivotOffset;
+		RectTransformUtility.ScreenPointToLocalPointInRectangle(to, screenPoint, null, out localPoint);
+		Rect toRect = ((!overrideRect.HasValue) ? to.rect : overrideRect.Value);
+		Vector2 toPivotOffset = new Vector2(toRect.width * to.pivot.x + toRect.xMin, toRect.height * to.pivot.y + toRect.yMin);
+		return to.anchoredPosition + localPoint - toPivotOffset;
 	}
 }
