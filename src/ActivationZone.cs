@@ -27,17 +27,17 @@ public class ActivationZone : MonoBehaviour
 
         if(col.gameObject.GetComponent<PlatformerPlayer>())
         {
-            foreach (var activated in _activateables)
+            foreach (var activateable in _activateables)
             {
                 // Null entries in the serialized array are skipped.
-                if(!activated) { continue; }
+                if(!activateable) { continue; }
 
-                var activateables = activated.GetComponentsInChildren<Activateable>();
-                foreach (var item in activateables)
+                var children = activateable.GetComponentsInChildren<Activateable>();
+                foreach (var child in children)
                 {
-                    item.CannotActivateYet = false;
+                    child.CannotActivateYet = false;
                 }
-                activated.CannotActivateYet = false;
+                activateable.CannotActivateYet = false;
             }
             _activated = true;
         }

@@ -196,7 +196,7 @@ public class ArrowMenu : CanvasBase
         for (int i = 0; i < _options.Length; ++i)
         {
             GameObject item = Instantiate(_menuItemPrefab, Vector3.zero, Quaternion.identity, transform);
-            RectTransform temp = item.GetComponent<RectTransform>();
+            RectTransform itemRect = item.GetComponent<RectTransform>();
 
 
             // Setup click callback
@@ -240,31 +240,31 @@ public class ArrowMenu : CanvasBase
                     itemsThisRow = itemsLeft;
                 }
 
-                float totalRowWidth = (itemsThisRow * temp.rect.width) + ((itemsThisRow - 1) * _xDistance);
+                float totalRowWidth = (itemsThisRow * itemRect.rect.width) + ((itemsThisRow - 1) * _xDistance);
 
-                float anchoredPosX = currentCol * temp.rect.width + (currentCol * _xDistance);
-                anchoredPosX += temp.rect.width / 2.0f;
+                float anchoredPosX = currentCol * itemRect.rect.width + (currentCol * _xDistance);
+                anchoredPosX += itemRect.rect.width / 2.0f;
                 anchoredPosX += (_scaler.referenceResolution.x - totalRowWidth) / 2.0f;
                 anchoredPosX -= _scaler.referenceResolution.x / 2.0f;
                 anchoredPos.x = anchoredPosX;
 
 
                 // Rows go downward from the spawn point by item height plus _yDistance.
-                anchoredPos.y = _spawnPosition.anchoredPosition.y - ((currentRow) * temp.rect.height) - (currentRow * _yDistance);
+                anchoredPos.y = _spawnPosition.anchoredPosition.y - ((currentRow) * itemRect.rect.height) - (currentRow * _yDistance);
                 
-                temp.anchoredPosition = anchoredPos;
+                itemRect.anchoredPosition = anchoredPos;
             }
             else
             {
-                temp.anchoredPosition = position;
+                itemRect.anchoredPosition = position;
                 // In a list, items are stacked downward by each item's height.
-                position.y -= temp.sizeDelta.y;
+                position.y -= itemRect.sizeDelta.y;
             }
 
             // tmp is used without a null check here, so the item prefab needs a TextMeshProUGUI
             // child.
             tmp.UpdateVertexData();
-            _menuItems[i] = temp;
+            _menuItems[i] = itemRect;
 
             // Cached because grid menus position the indicator from this converted point rather
             // than from the item's own anchor.
@@ -311,7 +311,7 @@ public class ArrowMenu : CanvasBase
         // A non-interactable CanvasGroup blocks all keyboard input, including Submit.
         if (_canvasGroup && !_canvasGroup.interactable) return;
 
-        bool nextItem = false;
+        bool selectionMoved = false;
 
         if (Input.GetKeyDown(KeyCode.DownArrow))
         {
@@ -328,7 +328,7 @@ public class ArrowMenu : CanvasBase
                 _currentMenuItem = Mathf.Clamp(_currentMenuItem + _cols, 0, _options.Length - 1);
             }
 
-            nextItem = true;
+            selectionMoved = true;
             UpdateIndicator();
         }
         else if (Input.GetKeyDown(KeyCode.UpArrow))
@@ -345,7 +345,7 @@ public class ArrowMenu : CanvasBase
             {
                 _currentMenuItem = Mathf.Clamp(_currentMenuItem - _cols, 0, _options.Length - 1);
             }
-            nextItem = true;
+            selectionMoved = true;
             UpdateIndicator();
         }
         else if (Input.GetKeyDown(KeyCode.LeftArrow))
@@ -356,13 +356,13 @@ public class ArrowMenu : CanvasBase
             {
                 _currentMenuItem = _options.Length - 1;
             }
-            nextItem = true;
+            selectionMoved = true;
             UpdateIndicator();
         }
         else if (Input.GetKeyDown(KeyCode.RightArrow))
         {
             _currentMenuItem = (_currentMenuItem + 1) % _options.Length;
-            nextItem = true;
+            selectionMoved = true;
             UpdateIndicator();
         }
 
@@ -384,7 +384,7 @@ public class ArrowMenu : CanvasBase
 
         // Play the sound after the index changes, because the clip choice depends on the new
         // index.
-        if (nextItem) PlayNavigationSound();
+        if (selectionMoved) PlayNavigationSound();
     }
 
     public void SetInteractable(bool interactable)

@@ -138,13 +138,13 @@ public class ButterflyMovement : MonoBehaviour
             {
                 // Ten evenly spaced points from the start, each jittered vertically by up to ±1.7.
                 // Point 0 repeats the start position.
-                Vector2 v3 = startPoint + ((_restPoint - startPoint).normalized * ((i)*((_restPoint-startPoint).magnitude / 10.0f)));
+                Vector2 midPoint = startPoint + ((_restPoint - startPoint).normalized * ((i)*((_restPoint-startPoint).magnitude / 10.0f)));
 
-                controlPoint = v3 + new Vector2(Random.value - 0.5f, Random.value - 0.5f).normalized;
+                controlPoint = midPoint + new Vector2(Random.value - 0.5f, Random.value - 0.5f).normalized;
 
-                float generateFloat = 1.7f * Random.value * ((Random.value > 0.5) ? -1 : 1);
-                v3.y += (generateFloat);
-                _path.AddPoint(new BGCurvePoint(_path, v3, BGCurvePoint.ControlTypeEnum.BezierSymmetrical, controlPoint, controlPoint, true));
+                float yJitter = 1.7f * Random.value * ((Random.value > 0.5) ? -1 : 1);
+                midPoint.y += (yJitter);
+                _path.AddPoint(new BGCurvePoint(_path, midPoint, BGCurvePoint.ControlTypeEnum.BezierSymmetrical, controlPoint, controlPoint, true));
             }
 
             // The end point reuses the last mid-point's control point.

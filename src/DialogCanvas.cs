@@ -448,20 +448,20 @@ public class DialogCanvas : CanvasBase
 
         if (!string.IsNullOrEmpty(dialog.Portrait))
         {
-            System.Type type;
+            System.Type portraitType;
             // A portrait name may load as a sprite or an animator controller; any other type
             // leaves the slot hidden.
-            Object obj = ObjectCacher.RetrieveObject(dialog.Portrait, out type);
-            if (obj != null)
+            Object portrait = ObjectCacher.RetrieveObject(dialog.Portrait, out portraitType);
+            if (portrait != null)
             {
-                if (obj is Sprite)
+                if (portrait is Sprite)
                 {
-                    _portraitLeft.sprite = (Sprite)obj;
+                    _portraitLeft.sprite = (Sprite)portrait;
                     ColourTools.SetAlpha(_portraitLeft, 1);
                 }
-                else if (obj is RuntimeAnimatorController)
+                else if (portrait is RuntimeAnimatorController)
                 {
-                    _portraitLeftController.runtimeAnimatorController = (RuntimeAnimatorController)obj;
+                    _portraitLeftController.runtimeAnimatorController = (RuntimeAnimatorController)portrait;
                     ColourTools.SetAlpha(_portraitLeft, 1);
                 }
             }
@@ -469,18 +469,18 @@ public class DialogCanvas : CanvasBase
         
         if (!string.IsNullOrEmpty(dialog.Portrait2))
         {
-            System.Type type2;
-            Object obj2 = ObjectCacher.RetrieveObject(dialog.Portrait2, out type2);
-            if (obj2 != null)
+            System.Type portrait2Type;
+            Object portrait2 = ObjectCacher.RetrieveObject(dialog.Portrait2, out portrait2Type);
+            if (portrait2 != null)
             {
-                if (obj2 is Sprite)
+                if (portrait2 is Sprite)
                 {
-                    _portraitRight.sprite = (Sprite)obj2;
+                    _portraitRight.sprite = (Sprite)portrait2;
                     ColourTools.SetAlpha(_portraitRight, 1);
                 }
-                else if (obj2 is RuntimeAnimatorController)
+                else if (portrait2 is RuntimeAnimatorController)
                 {
-                    _portraitRightController.runtimeAnimatorController = (RuntimeAnimatorController)obj2;
+                    _portraitRightController.runtimeAnimatorController = (RuntimeAnimatorController)portrait2;
                     ColourTools.SetAlpha(_portraitRight, 1);
                 }
             }
@@ -489,11 +489,11 @@ public class DialogCanvas : CanvasBase
         // Dialog sfx
         if (!string.IsNullOrEmpty(dialog.Sound))
         {
-            System.Type type;
-            Object obj = ObjectCacher.RetrieveObject(dialog.Sound, out type);
-            if (obj != null && obj is AudioClip)
+            System.Type soundType;
+            Object sound = ObjectCacher.RetrieveObject(dialog.Sound, out soundType);
+            if (sound != null && sound is AudioClip)
             {
-                AudioClip clip = (AudioClip)obj;
+                AudioClip clip = (AudioClip)sound;
                 _audioSource.PlayOneShot(clip);
             }
         }

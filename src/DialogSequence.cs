@@ -27,15 +27,15 @@ public class DialogSequence
 
     /// <summary>
     /// Path is relative to a Resources folder and has no extension. A missing asset throws on
-    /// _xml.text.
+    /// xmlAsset.text.
     /// </summary>
     public static DialogSequence Load(string dialogFile)
     {
-        TextAsset _xml = Resources.Load<TextAsset>(dialogFile);
+        TextAsset xmlAsset = Resources.Load<TextAsset>(dialogFile);
 
         XmlSerializer serializer = new XmlSerializer(typeof(DialogSequence));
 
-        StringReader reader = new StringReader(_xml.text);
+        StringReader reader = new StringReader(xmlAsset.text);
         DialogSequence loadedSequence = serializer.Deserialize(reader) as DialogSequence;
 
          return loadedSequence;

@@ -95,16 +95,16 @@ public class DisplayNote : MonoBehaviour
 
     public Sequence FadeIn(float duration, bool fadeText = true)
     {
-        Sequence s = DOTween.Sequence();
-        s.Append(_baseImage.DOFade(1, duration));
+        Sequence sequence = DOTween.Sequence();
+        sequence.Append(_baseImage.DOFade(1, duration));
         if (fadeText)
         {
-            s.Join(_noteText.DOFade(1, duration));
+            sequence.Join(_noteText.DOFade(1, duration));
         }
 
         IsShown = true;
 
-        return s;
+        return sequence;
     }
 
     public Sequence FadeOut(float duration)

@@ -64,11 +64,11 @@ public static class Effects
             // Assume particles are expected to last 0.9*duration, where duration fully overlaps action
             var mainMod = effectObject.GetComponent<ParticleSystem>().main;
 
-            var key = mainMod.startSpeed;
+            var startSpeed = mainMod.startSpeed;
             // Example: speed 10 gives start speeds from 6.5 to 11.
-            key.constantMin = 0.65f*speed;
-            key.constantMax = 1.1f*speed;
-            mainMod.startSpeed = key;
+            startSpeed.constantMin = 0.65f*speed;
+            startSpeed.constantMax = 1.1f*speed;
+            mainMod.startSpeed = startSpeed;
 
             // Lifetime is 0.9 × duration, so particles fade before the object is cleaned up at 1.4
             // × duration.

@@ -196,11 +196,11 @@ public class EndDemoCanvas : CanvasBase
             for (int i = 0; i < texts.Length; i++)
             {
                 // Texts fade in 0.5 s apart. With three texts, the last one finishes at 2 s.
-                var thing = texts[i].DOFade(1f, 1f).SetDelay(i * 0.5f);
+                var textFade = texts[i].DOFade(1f, 1f).SetDelay(i * 0.5f);
 
                 if(i == texts.Length - 1)
                 {
-                    thing.OnComplete(() => _atEndOfThankMessage = true);
+                    textFade.OnComplete(() => _atEndOfThankMessage = true);
                 }
             }
 

@@ -363,89 +363,89 @@ public class GridGameController : MonoBehaviour
         }
 
         // Pick a random starting position
-        var r2 = Random.Range(0, _rows);
-        var c2 = Random.Range(0, _columns);
+        var row = Random.Range(0, _rows);
+        var col = Random.Range(0, _columns);
 
         // Append first character
         var sb = new StringBuilder();
-        sb.Append(_gridItems[r2, c2].Note);
+        sb.Append(_gridItems[row, col].Note);
         // For length 3: the first letter is appended here, so the loop runs twice and appends two
         // more.
-        var current = length;
-        current--;
+        var remaining = length;
+        remaining--;
 
         do
         {
             // Reduce criteria left by iterating current position by 1
-            criteria[r2, c2] = 0;
+            criteria[row, col] = 0;
 
-            // Go through queue and see if we can move to node
-            var queue = new List<Direction>();
+            // Go through the directions and see if we can move to node
+            var openDirections = new List<Direction>();
 
             // Up
-            if (r2 - 1 >= 0 && c2 < _columns && c2 >= 0)
+            if (row - 1 >= 0 && col < _columns && col >= 0)
             {
                 // Neighbours are decremented even when not chosen, so a cell whose exits run out
                 // is avoided before the walk enters a dead end.
-                criteria[r2 - 1, c2] = Mathf.Max(0, criteria[r2 - 1, c2] - 1);
-                if (criteria[r2 - 1, c2] > 0)
+                criteria[row - 1, col] = Mathf.Max(0, criteria[row - 1, col] - 1);
+                if (criteria[row - 1, col] > 0)
                 {
-                    queue.Add(Direction.Up);
+                    openDirections.Add(Direction.Up);
                 }
             }
 
             // Down
-            if (r2 + 1 < _rows && c2 < _columns && c2 >= 0)
+            if (row + 1 < _rows && col < _columns && col >= 0)
             {
-                criteria[r2 + 1, c2] = Mathf.Max(0, criteria[r2 + 1, c2] - 1);
-                if (criteria[r2 + 1, c2] > 0)
+                criteria[row + 1, col] = Mathf.Max(0, criteria[row + 1, col] - 1);
+                if (criteria[row + 1, col] > 0)
                 {
-                    queue.Add(Direction.Down);
+                    openDirections.Add(Direction.Down);
                 }
             }
 
             // Left
-            if (c2 - 1 >= 0 && r2 < _rows && r2 >= 0)
+            if (col - 1 >= 0 && row < _rows && row >= 0)
             {
-                criteria[r2, c2 - 1] = Mathf.Max(0, criteria[r2, c2 - 1] - 1);
-                if (criteria[r2, c2 - 1] > 0)
+                criteria[row, col - 1] = Mathf.Max(0, criteria[row, col - 1] - 1);
+                if (criteria[row, col - 1] > 0)
                 {
-                    queue.Add(Direction.Left);
+                    openDirections.Add(Direction.Left);
                 }
             }
 
             // Right
-            if (c2 + 1 < _columns && r2 < _rows && r2 >= 0)
+            if (col + 1 < _columns && row < _rows && row >= 0)
             {
-                criteria[r2, c2 + 1] = Mathf.Max(0, criteria[r2, c2 + 1] - 1);
-                if (criteria[r2, c2 + 1] > 0)
+                criteria[row, col + 1] = Mathf.Max(0, criteria[row, col + 1] - 1);
+                if (criteria[row, col + 1] > 0)
                 {
-                    queue.Add(Direction.Right);
+                    openDirections.Add(Direction.Right);
                 }
             }
 
             // Pick a random driection to go
-            if (queue.Count > 0)
+            if (openDirections.Count > 0)
             {
-                var move = queue[Random.Range(0, queue.Count)];
+                var move = openDirections[Random.Range(0, openDirections.Count)];
                 if (move == Direction.Up)
                 {
-                    r2--;
+                    row--;
                 }
                 else if (move == Direction.Down)
                 {
-                    r2++;
+                    row++;
                 }
                 else if (move == Direction.Left)
                 {
-                    c2--;
+                    col--;
                 }
                 else if (move == Direction.Right)
                 {
-                    c2++;
+                    col++;
                 }
 
-                sb.Append(_gridItems[r2, c2].Note);
+                sb.Append(_gridItems[row, col].Note);
             }
             else
             {
@@ -453,8 +453,8 @@ public class GridGameController : MonoBehaviour
                 return;
             }
 
-            current--;
-        } while (current > 0);
+            remaining--;
+        } while (remaining > 0);
 
         // Set sequence
         RequiredSequence = sb.ToString();
@@ -473,23 +473,23 @@ public class GridGameController : MonoBehaviour
         _gridItems = new GridNote[_rows, _columns];
 
         // Start at top left coorner
-        var pos = _originObject.transform.position;
+        var origin = _originObject.transform.position;
         for (var r = 0; r < _rows; r++)
         {
             // Iterate row
-            var column = pos + new Vector3(0, -r * _separation, 0);
+            var tilePosition = origin + new Vector3(0, -r * _separation, 0);
 
             for (var c = 0; c < _columns; c++)
             {
                 // Iterate column
-                column += new Vector3(_separation, 0, 0);
+                tilePosition += new Vector3(_separation, 0, 0);
 
                 // Spawn new grid item
-                var newGridItem = Instantiate(_gridItemPrefab, column, Quaternion.identity);
+                var newGridItem = Instantiate(_gridItemPrefab, tilePosition, Quaternion.identity);
                 newGridItem.transform.SetParent(_originObject.transform, false);
                 // Parented with worldPositionStays false, then the origin-relative offset is set
                 // as the local position.
-                newGridItem.transform.localPosition = column - pos;
+                newGridItem.transform.localPosition = tilePosition - origin;
 
                 // Add controller reference
                 var gridNote = newGridItem.GetComponent<GridNote>();
@@ -542,9 +542,9 @@ public class GridGameController : MonoBehaviour
                 else
                 {
                     // Each letter in _possibleKeys is chosen with equal chance.
-                    var rnd = Random.Range(0, possibilities.Length);
-                    var c2 = possibilities[rnd].ToString();
-                    gridNote.SetText(c2);
+                    var letterIndex = Random.Range(0, possibilities.Length);
+                    var letter = possibilities[letterIndex].ToString();
+                    gridNote.SetText(letter);
                 }
             }
         }

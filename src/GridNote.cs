@@ -61,10 +61,10 @@ public class GridNote : MonoBehaviour, IBeginDragHandler, IPointerDownHandler, I
     {
         _renderer.DOComplete();
         _textMesh.DOComplete();
-        var dt = DOTween.Sequence();
-        dt.Append(_renderer.DOFade(0, duration));
-        dt.Join(_textMesh.DOFade(0, duration));
-        return dt;
+        var sequence = DOTween.Sequence();
+        sequence.Append(_renderer.DOFade(0, duration));
+        sequence.Join(_textMesh.DOFade(0, duration));
+        return sequence;
     }
 
     public void Hit()

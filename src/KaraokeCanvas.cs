@@ -151,18 +151,18 @@ public class KaraokeCanvas : DisplayBase
     {
         int noteCount = karaokeSequence.NoteCount;
 
-        GameObject NoteHolder = new GameObject
+        GameObject noteHolder = new GameObject
         {
             name = "Holder_" + sequenceId
         };
 
-        holderList[sequenceId] = NoteHolder;
-        RectTransform lNoteHolderTransform = NoteHolder.AddComponent<RectTransform>();
+        holderList[sequenceId] = noteHolder;
+        RectTransform noteHolderTransform = noteHolder.AddComponent<RectTransform>();
         // Every holder, player rows included, is parented beside the leader holder and starts at
         // its position, so the offset alone places the player row.
-        lNoteHolderTransform.SetParent(_leaderNoteHolder.transform.parent, false);
-        lNoteHolderTransform.anchoredPosition = _leaderNoteHolder.anchoredPosition;
-        lNoteHolderTransform.anchoredPosition += offset;
+        noteHolderTransform.SetParent(_leaderNoteHolder.transform.parent, false);
+        noteHolderTransform.anchoredPosition = _leaderNoteHolder.anchoredPosition;
+        noteHolderTransform.anchoredPosition += offset;
 
         // Width grows with duration but is capped, e.g. 3 s at a separation of 100 gives 300,
         // clipped to _maximumHolderWidth if that is smaller.
@@ -173,32 +173,32 @@ public class KaraokeCanvas : DisplayBase
         for (var i = 0; i < noteCount; i++)
         {
             //INSTANTIATE NEW GAMEOBJECT BASED ON PREFAB
-            var leaderNote = Instantiate(_displayNotePrefab, Vector3.zero, Quaternion.identity);
-            leaderNote.name = "LNote" + i;
-            var leaderNoteScript = leaderNote.GetComponent<DisplayNote>();
+            var noteObject = Instantiate(_displayNotePrefab, Vector3.zero, Quaternion.identity);
+            noteObject.name = "LNote" + i;
+            var displayNote = noteObject.GetComponent<DisplayNote>();
 
-            if (leaderNoteScript)
+            if (displayNote)
             {
                 //SET SCRIPT TEXT AND COLOUR TO PASSED PROPERTIES
-                leaderNoteScript.SetText(karaokeSequence.Notes[i].ToString());
+                displayNote.SetText(karaokeSequence.Notes[i].ToString());
                 // A note whose text is a single space is created but hidden, so it keeps its place
                 // in the timing without showing.
                 if (karaokeSequence.Notes[i].ToString() == " ")
                 {
-                    leaderNoteScript.Hide();
+                    displayNote.Hide();
                 }
 
                 // default(Color) means no override, so fully transparent black can never be used
                 // as an override colour.
                 if (textColorOverride != default(Color))
                 {
-                    leaderNoteScript.TextColour = textColorOverride;
+                    displayNote.TextColour = textColorOverride;
                 }
             }
 
             //GET RECTTRANSFORM OF INSTANTIATED NOTE AND SET PARENT TO RENDER AROUND THAT OBJECT
-            var leaderTransform = leaderNote.GetComponent<RectTransform>();
-            leaderTransform.SetParent(lNoteHolderTransform, false);
+            var noteTransform = noteObject.GetComponent<RectTransform>();
+            noteTransform.SetParent(noteHolderTransform, false);
 
             float timeRange = karaokeSequence.GetTotalNoteDuration();
             // Notes are spaced by their time from the first note, e.g. 1 s into a 2 s sequence in
@@ -206,16 +206,16 @@ public class KaraokeCanvas : DisplayBase
             float currentPos = (karaokeSequence.LeaderNoteTimes[i] - karaokeSequence.LeaderNoteTimes[0]) / timeRange *
                                holderWidth;
 
-            //PLACE LEADER NOTE IN RELATION TO HOLDER POSITION
-            leaderTransform.anchoredPosition = new Vector2(currentPos, 0);
+            //PLACE NOTE IN RELATION TO HOLDER POSITION
+            noteTransform.anchoredPosition = new Vector2(currentPos, 0);
 
             //ADD NOTE TO ARRAY OF DISPLAY NOTES
-            displayNoteList[globalNoteIdStart + i] = leaderNoteScript;
+            displayNoteList[globalNoteIdStart + i] = displayNote;
         }
 
         //INSTANTIATE A MOVING INDICATOR FOR THE SEQUENCE TO PLACE ABOVE NOTES
         var indicatorObject = Instantiate(_indicatorPrefab, Vector3.zero, Quaternion.identity);
-        indicatorObject.transform.SetParent(lNoteHolderTransform, false);
+        indicatorObject.transform.SetParent(noteHolderTransform, false);
         //ADD COMPONENT TO ARRAY LISTING
         indicators[sequenceId] = indicatorObject.GetComponent<RectTransform>();
         //MOVE TO FIRST SEQUENCE NOTE
@@ -223,11 +223,11 @@ public class KaraokeCanvas : DisplayBase
             new Vector2(-200f, displayNoteList[0].RectTransform.anchoredPosition.y + 70f);
 
         //hide all sequence elements
-        ColourTools.SetImageAlphaRecursive(NoteHolder, 0, false);
-        ColourTools.SetTextMeshAlphaRecursive(NoteHolder, 0);
+        ColourTools.SetImageAlphaRecursive(noteHolder, 0, false);
+        ColourTools.SetTextMeshAlphaRecursive(noteHolder, 0);
         // Holders are deactivated so UpdateNotes can detect their first activation through
         // activeInHierarchy.
-        NoteHolder.SetActive(false);
+        noteHolder.SetActive(false);
     }
 
     public override void Reset() => ClearAllNotes();
@@ -391,11 +391,11 @@ public class KaraokeCanvas : DisplayBase
         // We will iterate through each sequence, checking the timings.
         for (int a = 0; a < currentKData.Sequences.Length; a++)
         {
-            var LndicatorTransform = _leaderIndicators[a];
-            var PndicatorTransform = _playerIndicators[a];
+            var leaderIndicatorTransform = _leaderIndicators[a];
+            var playerIndicatorTransform = _playerIndicators[a];
 
-            var LIImage = LndicatorTransform.GetComponent<Image>();
-            var PIImage = PndicatorTransform.GetComponent<Image>();
+            var leaderIndicatorImage = leaderIndicatorTransform.GetComponent<Image>();
+            var playerIndicatorImage = playerIndicatorTransform.GetComponent<Image>();
 
             karaokeSequence = currentKData.Sequences[a];
 
@@ -429,9 +429,9 @@ public class KaraokeCanvas : DisplayBase
                     _sequenceLeaderHolders[a].SetActive(true);
                     if (_reactionCanvas)
                         _reactionCanvas.SetToOther();
-                    foreach (var go in _sequenceLeaderHolders[a].GetComponentsInChildren<DisplayNote>())
+                    foreach (var displayNote in _sequenceLeaderHolders[a].GetComponentsInChildren<DisplayNote>())
                     {
-                        go.FadeIn(.3f);
+                        displayNote.FadeIn(.3f);
                     }
                     _leaderIndicators[a].GetComponent<Image>().SetAlpha(1);
                     _lastActiveSequence = a;
@@ -451,10 +451,10 @@ public class KaraokeCanvas : DisplayBase
                     // The indicator drops 100 units onto the first note and fades in over the
                     // final second, e.g. 0.5 s before the note it is halfway down at alpha 0.5.
                     float t = 1 - ((karaokeSequence.LeaderNoteTimes[0] - elapsedTime) / 1);
-                    LndicatorTransform.anchoredPosition =
+                    leaderIndicatorTransform.anchoredPosition =
                         Vector2.Lerp(initialPosition + new Vector2(0, 100), initialPosition, t);
 
-                    LndicatorTransform.GetComponent<Image>().SetAlpha(t);
+                    leaderIndicatorTransform.GetComponent<Image>().SetAlpha(t);
 
                 }
                 else
@@ -519,12 +519,12 @@ public class KaraokeCanvas : DisplayBase
                     _sequencePlayerHolders[a].SetActive(true);
                     if (_reactionCanvas)
                         _reactionCanvas.SetToPlayer();
-                    foreach (var rt in _sequencePlayerHolders[a].GetComponentsInChildren<DisplayNote>())
+                    foreach (var displayNote in _sequencePlayerHolders[a].GetComponentsInChildren<DisplayNote>())
                     {
-                        rt.FadeIn(.3f, false);
+                        displayNote.FadeIn(.3f, false);
                         // Player notes fade in their holder but the note itself stays hidden until
                         // it is played.
-                        rt.HideNote();
+                        displayNote.HideNote();
                     }
                     _playerIndicators[a].GetComponent<Image>().SetAlpha(1);
                 }
@@ -543,10 +543,10 @@ public class KaraokeCanvas : DisplayBase
 
                     float t = 1 - ((karaokeSequence.PlayerNoteTimes[0] - elapsedTime) / 1);
 
-                    PndicatorTransform.anchoredPosition = Vector2.Lerp(initialPosition + new Vector2(0, 100),
+                    playerIndicatorTransform.anchoredPosition = Vector2.Lerp(initialPosition + new Vector2(0, 100),
                         initialPosition, t);
 
-                    PndicatorTransform.GetComponent<Image>().SetAlpha(t);
+                    playerIndicatorTransform.GetComponent<Image>().SetAlpha(t);
                 }
                 else
                 {
@@ -623,13 +623,13 @@ public class KaraokeCanvas : DisplayBase
             if (elapsedTime >= karaokeSequence.LeaderNoteTimes.Last() && !_leaderSeqEnded[a])
             {
                 _leaderSeqEnded[a] = true;
-                LIImage.DOFade(0, 0.3f);
+                leaderIndicatorImage.DOFade(0, 0.3f);
             }
 
             if (elapsedTime >= karaokeSequence.PlayerNoteTimes.Last() && !_playerSeqEnded[a])
             {
                 _playerSeqEnded[a] = true;
-                PIImage.DOFade(0, 0.3f);
+                playerIndicatorImage.DOFade(0, 0.3f);
             }
         }
 
@@ -678,23 +678,23 @@ public class KaraokeCanvas : DisplayBase
         TweenUtilities.RunAfterDelay((() =>
         {
             //GET LEADER SEQ HOLDER OBJECT CHILDREN
-            var holderObject = _sequenceLeaderHolders[sequenceId];
+            var leaderHolder = _sequenceLeaderHolders[sequenceId];
 
             int id = 0;
-            foreach (var go in holderObject.GetComponentsInChildren<DisplayNote>())
+            foreach (var displayNote in leaderHolder.GetComponentsInChildren<DisplayNote>())
             {
-                if (go == null)
+                if (displayNote == null)
                     continue;
 
-                go.transform.DOKill(true);
-                go.DOKill(true);
+                displayNote.transform.DOKill(true);
+                displayNote.DOKill(true);
 
                 float duration = 0.2f;
 
                 if (immediate)
-                    go.Hide();
+                    displayNote.Hide();
                 else
-                    go.FadeOut(duration).SetDelay(id * .05f).OnComplete(() =>
+                    displayNote.FadeOut(duration).SetDelay(id * .05f).OnComplete(() =>
                     {
                     });
                 ++id;
@@ -703,24 +703,24 @@ public class KaraokeCanvas : DisplayBase
             if (!clearPlayer)
                 return;
 
-            var holderObject2 = _sequencePlayerHolders[sequenceId];
+            var playerHolder = _sequencePlayerHolders[sequenceId];
 
             id = 0;
-            foreach (var go in holderObject2.GetComponentsInChildren<DisplayNote>())
+            foreach (var displayNote in playerHolder.GetComponentsInChildren<DisplayNote>())
             {
                 // Player notes never revealed are left alone.
-                if (go == null || !go.IsShown)
+                if (displayNote == null || !displayNote.IsShown)
                     continue;
 
-                go.transform.DOKill(true);
-                go.DOKill(true);
+                displayNote.transform.DOKill(true);
+                displayNote.DOKill(true);
 
                 float duration = 0.2f;
 
                 if (immediate)
-                    go.Hide();
+                    displayNote.Hide();
                 else
-                    go.FadeOut(duration).SetDelay(id * .05f).OnComplete(() =>
+                    displayNote.FadeOut(duration).SetDelay(id * .05f).OnComplete(() =>
                     {
                     });
                 ++id;

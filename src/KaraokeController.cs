@@ -412,13 +412,13 @@ public class KaraokeController : MonoBehaviour
 
                 // Copies the loop index so each callback plays its own note and not the final
                 // value of j.
-                var jj = j;
+                var noteIndex = j;
                 _scheduledSounds.Enqueue(new ActionTime
                                          {
                                              _callback = () =>
                                                  {
-                                                     print("Playing at " + _elapsedTime + ", supposed to be at " + sequence.LeaderNoteTimes[jj]);
-                                                     _instrumentPlayer.PlaySound(sequence.Notes[jj].ToString());
+                                                     print("Playing at " + _elapsedTime + ", supposed to be at " + sequence.LeaderNoteTimes[noteIndex]);
+                                                     _instrumentPlayer.PlaySound(sequence.Notes[noteIndex].ToString());
                                                  },
                                              _executeTime = sequence.LeaderNoteTimes[j]
                                          });
@@ -794,37 +794,37 @@ public class KaraokeController : MonoBehaviour
 
             _kScorer.AddNoteToBucket(delay, absoluteNoteId);
 
-            var closeness = Mathf.Abs(delay);
+            var timingError = Mathf.Abs(delay);
             // Error as a percentage of half a note; for example with MaximumNoteDuration 0.4, a
             // 0.05 s error gives 0.05 / 0.2 * 100 = 25, which grades Excellent.
-            var closePercent = (closeness / (KaraokeReader.MaximumNoteDuration * 0.5f)) * 100;
+            var closePercent = (timingError / (KaraokeReader.MaximumNoteDuration * 0.5f)) * 100;
             Debug.Log("[KAOK] Closeness: " + closePercent);
             
             _kScorer.CorrectHits++;
             // Good is the default, so a hit beyond _goodStart still shows Good but adds to no
             // bucket counter.
-            var closenessVal = DisplayBase.Closeness.Good;
+            var closeness = DisplayBase.Closeness.Good;
             if (closePercent <= _excellentStart)
             {
-                closenessVal = DisplayBase.Closeness.Excellent;
+                closeness = DisplayBase.Closeness.Excellent;
                 _kScorer.ExcellentHits++;
             }
             else if (closePercent <= _greatStart)
             {
-                closenessVal = DisplayBase.Closeness.Great;
+                closeness = DisplayBase.Closeness.Great;
                 _kScorer.GreatHits++;
             }
             else if (closePercent <= _goodStart)
             {
-                closenessVal = DisplayBase.Closeness.Good;
+                closeness = DisplayBase.Closeness.Good;
                 _kScorer.GoodHits++;
             }
 
-            _kCanvas.EmphasiseCloseness(closenessVal);
-            _kCanvas.HitNote(noteId, absoluteNoteId, closenessVal);
+            _kCanvas.EmphasiseCloseness(closeness);
+            _kCanvas.HitNote(noteId, absoluteNoteId, closeness);
 
             var notePosition = _kCanvas.GetNotePosition(noteId, absoluteNoteId);
-            _comboCounter.IncreaseComboCount(noteId, absoluteNoteId, closenessVal, notePosition);
+            _comboCounter.IncreaseComboCount(noteId, absoluteNoteId, closeness, notePosition);
 
             _kCanvas.EmphasiseNote(absoluteNoteId, true);
 

@@ -38,10 +38,10 @@ public class KaraokeInput : MonoBehaviour
 
     void UpdateSequence()
     {
-        var tempSeq = _kController.GetCurrentPlayerSequence();
-        if (_currentSeq == null || _currentSeq != tempSeq)
+        var playerSequence = _kController.GetCurrentPlayerSequence();
+        if (_currentSeq == null || _currentSeq != playerSequence)
         {
-            _currentSeq = tempSeq;
+            _currentSeq = playerSequence;
             if (_currentSeq == null)
             {
                 return;

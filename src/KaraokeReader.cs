@@ -315,8 +315,8 @@ public class KaraokeReader
 
         public float GetNoteStartTime(int noteIndex, bool isPlayer)
         {
-            var time = isPlayer ? PlayerNoteTimes : LeaderNoteTimes;
-            return time[noteIndex];
+            var noteTimes = isPlayer ? PlayerNoteTimes : LeaderNoteTimes;
+            return noteTimes[noteIndex];
         }
 
         public float GetTimeToSequence(float elapsedTime)

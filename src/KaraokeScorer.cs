@@ -130,15 +130,15 @@ public class KaraokeScorer : MonoBehaviour
 
         // Maps the range -0.16 to +0.16 s onto buckets 0 to 21. Example: a difference of 0 gives
         // floor(0.5 * 21) = 10, the centre bucket.
-        var noteId = Mathf.FloorToInt((noteTimeDifference + KaraokeReader.MaximumNoteDuration / 2f) / KaraokeReader.MaximumNoteDuration * _noteTimeBucketCount);
-        if (noteId < 0 || noteId > _noteTimeBucketCount)
+        var bucketIndex = Mathf.FloorToInt((noteTimeDifference + KaraokeReader.MaximumNoteDuration / 2f) / KaraokeReader.MaximumNoteDuration * _noteTimeBucketCount);
+        if (bucketIndex < 0 || bucketIndex > _noteTimeBucketCount)
         {
             return;
         }
 
         // Exactly +0.16 gives 21, which the clamp folds into the last bucket.
-        noteId = Mathf.Clamp(noteId, 0, _noteTimeBucketCount - 1);
-        _noteTimeBuckets[noteId]++;
+        bucketIndex = Mathf.Clamp(bucketIndex, 0, _noteTimeBucketCount - 1);
+        _noteTimeBuckets[bucketIndex]++;
         if (_timeDifferenceOverTime != null)
         {
             _timeDifferenceOverTime.Add(noteTimeDifference);

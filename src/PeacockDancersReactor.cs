@@ -153,18 +153,18 @@ public class PeacockDancersReactor : MonoBehaviour
     private void ChangeDance()
     {
         // Picked once from the first peacock's clip count so all peacocks dance in step.
-        int dancesCt = -1;
+        int danceId = -1;
 
         foreach(GameObject peacock in _peacocks)
         {
             Animator a = peacock.GetComponent<Animator>();
-            int animatorCount = a.runtimeAnimatorController.animationClips.Length;
-            if(dancesCt < 0)
+            int clipCount = a.runtimeAnimatorController.animationClips.Length;
+            if(danceId < 0)
             {
-                dancesCt = Random.Range(0, animatorCount);
+                danceId = Random.Range(0, clipCount);
             }
 
-            a.SetInteger("DanceId", dancesCt);
+            a.SetInteger("DanceId", danceId);
             // DanceId goes back to -1 one frame later, so the animator sees the value as a
             // one-frame trigger.
             TweenUtilities.RunAfterFrame(() => {

@@ -201,7 +201,7 @@ public class PlayerAnimation : MonoBehaviour {
 			_playerSprite.flipX = false;
 		}
 
-		bool finishedTurning = false;
+		bool startedTurning = false;
 		
 		// A change of flip this frame marks a turn; HorizontalSpeed is then left unchanged for
 		// that frame.
@@ -212,7 +212,7 @@ public class PlayerAnimation : MonoBehaviour {
 
 			SpawnDustSide(true);
 
-			finishedTurning = true;
+			startedTurning = true;
 		}
 		else if(prevFlip && !_playerSprite.flipX)
 		{
@@ -221,7 +221,7 @@ public class PlayerAnimation : MonoBehaviour {
 			
 			SpawnDustSide(false);
 
-			finishedTurning = true;
+			startedTurning = true;
 		}
 		else
 		{
@@ -235,7 +235,7 @@ public class PlayerAnimation : MonoBehaviour {
 			return;
 		}
 
-		if (!finishedTurning)
+		if (!startedTurning)
 		{
 			_animator.SetFloat("HorizontalSpeed", Mathf.Abs(_rigidbody2D.velocity.x));
 		}

@@ -122,11 +122,11 @@ public class PointCircular : PointLayoutBase
         curve.AddPoint(new BansheeGz.BGSpline.Curve.BGCurvePoint(curve, startPoint, BansheeGz.BGSpline.Curve.BGCurvePoint.ControlTypeEnum.BezierIndependant, cp1, cp1));
         curve.AddPoint(new BansheeGz.BGSpline.Curve.BGCurvePoint(curve, endPoint, BansheeGz.BGSpline.Curve.BGCurvePoint.ControlTypeEnum.BezierIndependant, cp2, cp2));
 
-        BansheeGz.BGSpline.Components.BGCcMath bGCcMath = go.AddComponent<BansheeGz.BGSpline.Components.BGCcMath>();
-        BansheeGz.BGSpline.Components.BGCcVisualizationLineRenderer bGCcVisualizationLineRenderer = go.AddComponent<BansheeGz.BGSpline.Components.BGCcVisualizationLineRenderer>();
-        bGCcVisualizationLineRenderer.LineRenderer.widthMultiplier = 0.18f;
-        bGCcVisualizationLineRenderer.LineRenderer.sortingOrder = 10;
-        bGCcVisualizationLineRenderer.LineRenderer.sortingLayerName = "Background";
+        BansheeGz.BGSpline.Components.BGCcMath math = go.AddComponent<BansheeGz.BGSpline.Components.BGCcMath>();
+        BansheeGz.BGSpline.Components.BGCcVisualizationLineRenderer lineRenderer = go.AddComponent<BansheeGz.BGSpline.Components.BGCcVisualizationLineRenderer>();
+        lineRenderer.LineRenderer.widthMultiplier = 0.18f;
+        lineRenderer.LineRenderer.sortingOrder = 10;
+        lineRenderer.LineRenderer.sortingLayerName = "Background";
 
         return go;
     }

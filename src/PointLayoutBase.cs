@@ -25,12 +25,12 @@ public abstract class PointLayoutBase : MonoBehaviour
         curve.AddPoint(new BansheeGz.BGSpline.Curve.BGCurvePoint(curve, startPoint, BansheeGz.BGSpline.Curve.BGCurvePoint.ControlTypeEnum.BezierSymmetrical, cp1, cp2));
         curve.AddPoint(new BansheeGz.BGSpline.Curve.BGCurvePoint(curve, endPoint, BansheeGz.BGSpline.Curve.BGCurvePoint.ControlTypeEnum.BezierSymmetrical, cp1, cp2));
 
-        BansheeGz.BGSpline.Components.BGCcMath bGCcMath = go.AddComponent<BansheeGz.BGSpline.Components.BGCcMath>();
-        BansheeGz.BGSpline.Components.BGCcVisualizationLineRenderer bGCcVisualizationLineRenderer = go.AddComponent<BansheeGz.BGSpline.Components.BGCcVisualizationLineRenderer>();
-        bGCcVisualizationLineRenderer.LineRenderer.widthMultiplier = 0.18f;
+        BansheeGz.BGSpline.Components.BGCcMath math = go.AddComponent<BansheeGz.BGSpline.Components.BGCcMath>();
+        BansheeGz.BGSpline.Components.BGCcVisualizationLineRenderer lineRenderer = go.AddComponent<BansheeGz.BGSpline.Components.BGCcVisualizationLineRenderer>();
+        lineRenderer.LineRenderer.widthMultiplier = 0.18f;
         // Drawn on the Background layer at order 10, the same as the circular layout's curves.
-        bGCcVisualizationLineRenderer.LineRenderer.sortingOrder = 10;
-        bGCcVisualizationLineRenderer.LineRenderer.sortingLayerName = "Background";
+        lineRenderer.LineRenderer.sortingOrder = 10;
+        lineRenderer.LineRenderer.sortingLayerName = "Background";
 
         return go;
     }

@@ -34,12 +34,12 @@ public class PointRandomPos : PointLayoutBase {
 	public override void CreatePoint(int globalNoteId, int noteIndex, GameObject displayNotePrefab, 
 									 KaraokeSequence sequence, ref RandotDisplayNote[] notes, 
 									 out RandotDisplayNote outNote, out BGCurve outCurve) {
-		GameObject b = Instantiate(displayNotePrefab, Vector3.zero, Quaternion.identity) as GameObject;
-		b.name = "LNote" + noteIndex;
+		GameObject noteObject = Instantiate(displayNotePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		noteObject.name = "LNote" + noteIndex;
 
-		RandotDisplayNote rdn = b.GetComponent<RandotDisplayNote>();
-		if (rdn) {
-			rdn.SetText(sequence.Notes[noteIndex].ToString());
+		RandotDisplayNote displayNote = noteObject.GetComponent<RandotDisplayNote>();
+		if (displayNote) {
+			displayNote.SetText(sequence.Notes[noteIndex].ToString());
 		}
 
 		// Each note takes a cell and removes it, so a sequence with more notes than remaining
@@ -51,26 +51,26 @@ public class PointRandomPos : PointLayoutBase {
 		// grid.
 		pos += new Vector3(Random.Range(-1.0f, 1.0f), Random.Range(-1.0f, 1.0f));
 		// Keeps the prefab's depth so the marker stays on the same sorting plane.
-		pos.z = rdn.transform.position.z;
+		pos.z = displayNote.transform.position.z;
 
 		_positionList.RemoveAt(positionIndex);
-		rdn.transform.position = pos;
-		rdn.OriginalPosition = rdn.transform.position;
+		displayNote.transform.position = pos;
+		displayNote.OriginalPosition = displayNote.transform.position;
 
 		float karaokeDuration = sequence.GetTotalNoteDuration();
 		float noteTimeST = ((sequence.LeaderNoteTimes[noteIndex] - sequence.LeaderNoteTimes[0]) / 
 							karaokeDuration);
-		rdn.Hide();
+		displayNote.Hide();
 
-		outNote = rdn;
-		notes[globalNoteId] = rdn;
+		outNote = displayNote;
+		notes[globalNoteId] = displayNote;
 
 		// The first note has nothing before it to join, so it gets no curve.
 		if (noteIndex > 0) {
-			GameObject curveGob = GenerateCurve(
+			GameObject curveObject = GenerateCurve(
 				notes[globalNoteId - 1].transform.position, notes[globalNoteId].transform.position);
 
-			outCurve = curveGob.GetComponent<BGCurve>();
+			outCurve = curveObject.GetComponent<BGCurve>();
 		}
 		else {
 			outCurve = null;

@@ -82,29 +82,29 @@ public class PointZigZag : PointLayoutBase {
 		// calls, so notes must be created in order.
 		_offsetDir = -_offsetDir;
 
-		GameObject b = Instantiate(displayNotePrefab, displayNotePos, Quaternion.identity) as GameObject;
-		b.name = "LNote" + globalNoteId;
+		GameObject noteObject = Instantiate(displayNotePrefab, displayNotePos, Quaternion.identity) as GameObject;
+		noteObject.name = "LNote" + globalNoteId;
 
-		RandotDisplayNote rdn = b.GetComponent<RandotDisplayNote>();
-		b.GetComponent<Rigidbody2D>().simulated = false;
+		RandotDisplayNote displayNote = noteObject.GetComponent<RandotDisplayNote>();
+		noteObject.GetComponent<Rigidbody2D>().simulated = false;
 
-		if (rdn) {
-			rdn.SetText(sequence.Notes[noteIndex].ToString());
-			rdn.OriginalPosition = rdn.transform.position;
+		if (displayNote) {
+			displayNote.SetText(sequence.Notes[noteIndex].ToString());
+			displayNote.OriginalPosition = displayNote.transform.position;
 		}
 
-		rdn.Hide();
+		displayNote.Hide();
 
-		outNote = rdn;
+		outNote = displayNote;
 		// Indexed by the global id, so the previous marker is at globalNoteId - 1 even when
 		// several sequences share the array.
-		notes[globalNoteId] = rdn;
+		notes[globalNoteId] = displayNote;
 
 		if (noteIndex > 0) {
-			GameObject curveGob = GenerateCurve(
+			GameObject curveObject = GenerateCurve(
 				notes[globalNoteId - 1].transform.position, notes[globalNoteId].transform.position);
 
-			outCurve = curveGob.GetComponent<BGCurve>();
+			outCurve = curveObject.GetComponent<BGCurve>();
 		}
 		else {
 			outCurve = null;
@@ -129,8 +129,8 @@ public class PointZigZag : PointLayoutBase {
 	}
 
 	protected override GameObject GenerateCurve(Vector3 startPoint, Vector3 endPoint) {
-		GameObject noteObject = new GameObject("BCurve");
-		BGCurve curve = noteObject.AddComponent<BGCurve>();
+		GameObject curveObject = new GameObject("BCurve");
+		BGCurve curve = curveObject.AddComponent<BGCurve>();
 
 		Vector2 controlPoint1;
 		Vector2 controlPoint2;
@@ -160,14 +160,14 @@ public class PointZigZag : PointLayoutBase {
 		curve.AddPoint(new BGCurvePoint(curve, startPoint, BGCurvePoint.ControlTypeEnum.BezierIndependant, controlPoint1, controlPoint1, false));
 		curve.AddPoint(new BGCurvePoint(curve, endPoint, BGCurvePoint.ControlTypeEnum.BezierIndependant, controlPoint2, controlPoint2, false));
 
-		BGCcMath noteRenderer = noteObject.AddComponent<BGCcMath>();
+		BGCcMath math = curveObject.AddComponent<BGCcMath>();
 
-		BGCcVisualizationLineRenderer lineRenderer = noteObject.AddComponent<BGCcVisualizationLineRenderer>();
+		BGCcVisualizationLineRenderer lineRenderer = curveObject.AddComponent<BGCcVisualizationLineRenderer>();
 		lineRenderer.LineRenderer.widthMultiplier = 0.18f;
 		// Drawn on the background layer at order 10 so curves sit behind the markers.
 		lineRenderer.LineRenderer.sortingOrder = 10;
 		lineRenderer.LineRenderer.sortingLayerName = "Background";
 
-		return noteObject;
+		return curveObject;
 	}
 }

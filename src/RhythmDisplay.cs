@@ -76,12 +76,12 @@ public class RhythmDisplay : DisplayBase
 
     private float GetHolderPositionByTime(float time)
     {
-        float outVal = 0.0f;
+        float startX = 0.0f;
 
         TransformTools.TransformData data = _playerNoteHolder.GetStoredTransformData();
-        outVal = data._position.x;
+        startX = data._position.x;
 
-        return outVal - (_holderMoveSpeed * time);
+        return startX - (_holderMoveSpeed * time);
     }
 
     private void GenerateAllNotes(KaraokeReader.KaraokeData data, float startTime)
@@ -117,12 +117,12 @@ public class RhythmDisplay : DisplayBase
             {
                 // A note's local x is proportional to its time, so at holderMoveSpeed it reaches
                 // the holder's stored origin at that time.
-                float newTime = (time / lastNoteTime) * distance;
+                float localX = (time / lastNoteTime) * distance;
 
                 GameObject noteObj = Instantiate(_displayNotePrefab, Vector3.zero, Quaternion.identity);
                 noteObj.name = "LNote" + globalNote;
                 noteObj.transform.SetParent(_playerNoteHolder, false);
-                noteObj.transform.localPosition = new Vector3(newTime, 0, 0);
+                noteObj.transform.localPosition = new Vector3(localX, 0, 0);
 
                 _notes[globalNote] = noteObj.GetComponent<RhythmDisplayNote>();
                 _notes[globalNote].SetText(sequence.Notes[noteOfSeq].ToString());

@@ -65,7 +65,7 @@ public class WaterDetector : MonoBehaviour
                 float size = 1.23f + Mathf.Abs(velocity) * 0.07f;
                 // Uses the raw rigidbody speed, not the mass-scaled value: a fall at 4 gives 1 + 2
                 // * 2 = 5.
-                float lifeTimeMult = 1f + 2 * Mathf.Pow(Mathf.Abs(hit.attachedRigidbody.velocity.y), 0.5f);
+                float speedMultiplier = 1f + 2 * Mathf.Pow(Mathf.Abs(hit.attachedRigidbody.velocity.y), 0.5f);
 
                 Vector3 position;
                 Quaternion rotation;
@@ -79,7 +79,7 @@ public class WaterDetector : MonoBehaviour
                     // the other by which side the body is on.
                     rotation = Quaternion.Euler(-90 + (hit.transform.position.x > transform.position.x ? 90 : -90), 90.0f, 0.0f);
 
-                    lifeTimeMult = 1.2f;
+                    speedMultiplier = 1.2f;
                     size = 1f;
                 }
                 else
@@ -106,8 +106,8 @@ public class WaterDetector : MonoBehaviour
                     {
                         var main = particles.GetComponent<ParticleSystem>().main;
                         var startSpeed = main.startSpeed;
-                        startSpeed.constantMin = 0.65f * lifeTimeMult;
-                        startSpeed.constantMax = 1.1f * lifeTimeMult;
+                        startSpeed.constantMin = 0.65f * speedMultiplier;
+                        startSpeed.constantMax = 1.1f * speedMultiplier;
                         main.startSpeed = startSpeed;
                         main.startLifetime = 0.9f * size;
 

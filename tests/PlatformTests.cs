@@ -196,9 +196,9 @@ public class PlatformTests : GameTest
         var splash = Object.FindObjectsOfType<ParticleSystem>().First(p => p.name.StartsWith("WaterSplash"));
         Assert.True(splash.isPlaying);
         // 1.1 and 0.65 times 1 + 2 sqrt(fall speed); the prefab's own start speed is a constant 5.
-        float lifeTimeMult = splash.main.startSpeed.constantMax / 1.1f;
-        Assert.True(lifeTimeMult > 3f && lifeTimeMult != 5f / 1.1f, "start speed follows the fall speed");
-        Assert.Equal(0.65f * lifeTimeMult, splash.main.startSpeed.constantMin, 3);
+        float speedMultiplier = splash.main.startSpeed.constantMax / 1.1f;
+        Assert.True(speedMultiplier > 3f && speedMultiplier != 5f / 1.1f, "start speed follows the fall speed");
+        Assert.Equal(0.65f * speedMultiplier, splash.main.startSpeed.constantMin, 3);
         // The player floats: InWater mutes the landing and steps, sets the animator's InWater
         // and lets it jump from the water.
         Assert.True(Player.Movement.InWater);
