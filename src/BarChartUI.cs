@@ -62,7 +62,7 @@ public class BarChartUI : MonoBehaviour {
 
 		for (int i = 0; i < values.Length; i++) {
 
-			GameObject barObj = (GameObject) Instantiate(_barPrefab, Vector3.zero, Quaternion.identity);
+			GameObject barObj = Instantiate(_barPrefab, Vector3.zero, Quaternion.identity);
 			barObj.transform.SetParent(_rectTransform, false);
 
 			RectTransform barRect = barObj.GetComponent<RectTransform>();
@@ -82,7 +82,7 @@ public class BarChartUI : MonoBehaviour {
 
 			if(animate) {
 #if DOTWEEN
-				var tween = DOTween.To(() => line.Points[1].y, (val) => { line.Points[1].y=val; line.SetVerticesDirty(); } , ypos, 1.2f)
+				DOTween.To(() => line.Points[1].y, (val) => { line.Points[1].y=val; line.SetVerticesDirty(); } , ypos, 1.2f)
 				.SetDelay(Mathf.Abs(i-values.Length/2f) * 0.2f);
 #endif
 			}

@@ -212,7 +212,7 @@ public class EndDemoCanvas : CanvasBase
                     continue;
 
                 // Images follow 1 s later, spaced 0.7 s apart.
-                var thing = images[i].DOFade(1f, 1f).SetDelay(1f + i*0.7f);
+                images[i].DOFade(1f, 1f).SetDelay(1f + i*0.7f);
             }
         });
     }

@@ -202,14 +202,13 @@ public class GridGameController : MonoBehaviour
     {
         if (_gridItems != null)
         {
-            var tempGridItems = _gridItems;
-            var length = tempGridItems.GetLength(0);
-            var length2 = tempGridItems.GetLength(1);
-            for (var i = 0; i < length; i++)
+            var rowCount = _gridItems.GetLength(0);
+            var columnCount = _gridItems.GetLength(1);
+            for (var i = 0; i < rowCount; i++)
             {
-                for (var j = 0; j < length2; j++)
+                for (var j = 0; j < columnCount; j++)
                 {
-                    var gridNote = tempGridItems[i, j];
+                    var gridNote = _gridItems[i, j];
                     // Unity's overloaded bool test skips slots already destroyed or never filled
                     // when generation stopped early.
                     if (!gridNote)
@@ -311,14 +310,13 @@ public class GridGameController : MonoBehaviour
 
     private void ResetNoteHitStatus()
     {
-        var tempGridItems = _gridItems;
-        var length = tempGridItems.GetLength(0);
-        var length2 = tempGridItems.GetLength(1);
-        for (var i = 0; i < length; i++)
+        var rowCount = _gridItems.GetLength(0);
+        var columnCount = _gridItems.GetLength(1);
+        for (var i = 0; i < rowCount; i++)
         {
-            for (var j = 0; j < length2; j++)
+            for (var j = 0; j < columnCount; j++)
             {
-                var gridNote = tempGridItems[i, j];
+                var gridNote = _gridItems[i, j];
                 gridNote.ResetHitStatus();
             }
         }

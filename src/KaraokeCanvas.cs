@@ -239,12 +239,11 @@ public class KaraokeCanvas : DisplayBase
 			return;
 		
 		int i = 0;
-		foreach (var n in _leaderNotes)
+		foreach (var displayNote in _leaderNotes)
 		{
-			if(n == null)
+			if(displayNote == null)
 				continue;
 
-			var displayNote = n;
 			Destroy(displayNote.gameObject);
 			_leaderNotes[i] = null;
 			++i;

@@ -849,7 +849,7 @@ public class KaraokeController : MonoBehaviour
         }
     }
 
-    public System.Action OnInputResume;
+    public Action OnInputResume;
 
     public void StartPauseCooldown()
     {

@@ -77,7 +77,7 @@ public class KaraokeScoreCanvas : CanvasBase
     {
         // Correct is passed as a float so that fractional penalties survive; with no notes at all
         // the score is 0.
-        var percent = total > 0 ? Mathf.Clamp(correct * 1f / total * 100f, 0f, 100f) : 0f;
+        var percent = total > 0 ? Mathf.Clamp(correct / total * 100f, 0f, 100f) : 0f;
         _percentScore.text = percent.ToString("0.0") + "%";
     }
 

@@ -34,7 +34,7 @@ public class PointRandomPos : PointLayoutBase {
 	public override void CreatePoint(int globalNoteId, int noteIndex, GameObject displayNotePrefab, 
 									 KaraokeSequence sequence, ref RandotDisplayNote[] notes, 
 									 out RandotDisplayNote outNote, out BGCurve outCurve) {
-		GameObject noteObject = Instantiate(displayNotePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject noteObject = Instantiate(displayNotePrefab, Vector3.zero, Quaternion.identity);
 		noteObject.name = "LNote" + noteIndex;
 
 		RandotDisplayNote displayNote = noteObject.GetComponent<RandotDisplayNote>();

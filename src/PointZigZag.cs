@@ -82,7 +82,7 @@ public class PointZigZag : PointLayoutBase {
 		// calls, so notes must be created in order.
 		_offsetDir = -_offsetDir;
 
-		GameObject noteObject = Instantiate(displayNotePrefab, displayNotePos, Quaternion.identity) as GameObject;
+		GameObject noteObject = Instantiate(displayNotePrefab, displayNotePos, Quaternion.identity);
 		noteObject.name = "LNote" + globalNoteId;
 
 		RandotDisplayNote displayNote = noteObject.GetComponent<RandotDisplayNote>();

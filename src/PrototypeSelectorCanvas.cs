@@ -42,7 +42,7 @@ public class PrototypeSelectorCanvas : MonoBehaviour
         _songScrollRect.content.sizeDelta = new Vector2(0, _songs.Count * 80);
         foreach (string song in _songs)
         {
-            GameObject go = Instantiate(_songButtonPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject go = Instantiate(_songButtonPrefab, Vector3.zero, Quaternion.identity);
             go.transform.SetParent(_songScrollRect.content, false);
 
             RectTransform rt = go.GetComponent<RectTransform>();

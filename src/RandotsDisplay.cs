@@ -83,7 +83,7 @@ public class RandotsDisplay : DisplayBase
 
         // The reaction canvas is opened here in Awake, so it is ready before BeginGame calls Clear
         // on it.
-        _reactionCanvas = ((Component)CanvasManager.Instance.Open("KaraokeReactionCanvas", false, false, null)).GetComponent<KaraokeReactionCanvas>();
+        _reactionCanvas = CanvasManager.Instance.Open("KaraokeReactionCanvas", false, false, null).GetComponent<KaraokeReactionCanvas>();
 
         _reactionCanvas.UpdateProgress(0.0f);
         _reactionCanvas.SetShowProfile(false);
@@ -214,12 +214,11 @@ public class RandotsDisplay : DisplayBase
             foreach (LineRenderer line in holder.GetComponentsInChildren<LineRenderer>())
             {
                 if (line == null) continue;
-                LineRenderer cLine = line;
 
                 // Finishes any fade-in still running so it cannot raise the alpha again after this
                 // fade-out starts.
-                cLine.DOComplete(true);
-                Gradient lG = cLine.colorGradient;
+                line.DOComplete(true);
+                Gradient lG = line.colorGradient;
                 // Both alpha keys are zero, which leaves the line transparent, and the colour keys
                 // go back to the yellow edge at the start for the next play-through.
                 lG.SetKeys(new GradientColorKey[]
@@ -233,9 +232,9 @@ public class RandotsDisplay : DisplayBase
                     new GradientAlphaKey(0.0f, 0.00f),
                     new GradientAlphaKey(0.0f, 1.00f)
                 });
-                cLine.colorGradient = lG;
+                line.colorGradient = lG;
 
-                cLine.DOFade(0.0f, 0.4f, true).SetDelay(counter * 0.15f).OnComplete(delegate {});
+                line.DOFade(0.0f, 0.4f, true).SetDelay(counter * 0.15f).OnComplete(delegate {});
 
                 counter++;
             }
@@ -419,7 +418,7 @@ public class RandotsDisplay : DisplayBase
                         // < NoteCount - 1 check keeps it inside this sequence.
                         if (_curves[curveId + 1] != null)
                         {
-                            BGCcMath math = _curves[curveId + 1].GetComponent<BansheeGz.BGSpline.Components.BGCcMath>();
+                            BGCcMath math = _curves[curveId + 1].GetComponent<BGCcMath>();
 
                             LineRenderer curveLine = _curves[curveId + 1].GetComponent<LineRenderer>();
 

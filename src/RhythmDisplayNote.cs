@@ -78,12 +78,12 @@ public class RhythmDisplayNote : MonoBehaviour
             _rigidbody.AddForce(new Vector2(UnityEngine.Random.Range(-5f, -1f), UnityEngine.Random.Range(-5f, 5f)).normalized * 6, ForceMode2D.Impulse);
         }
         FadeOut(0.6f);
-        TweenUtilities.RunAfterDelay(new TweenCallback(delegate()
+        TweenUtilities.RunAfterDelay(delegate()
         {
             if (_rigidbody)
             {
                 _rigidbody.simulated = false;
             }
-        }), 4f);
+        }, 4f);
     }
 }

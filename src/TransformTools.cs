@@ -53,8 +53,7 @@ public static class TransformTools
     {
         if (_savedTransforms.ContainsKey(transform))
         {
-            TransformData transformData = _savedTransforms[transform];
-            return transformData;
+            return _savedTransforms[transform];
         }
         
         // With nothing stored, this default has zero scale and an all-zero rotation, not the
