@@ -35,7 +35,7 @@ public class CricketSpeechTrigger : MonoBehaviour
             _speechText.text = "It goes A - D - S! In time with the beat! Come on!";
         }
 
-        string eventName = "CricketTutorialActivated";
+        string eventName = AnalyticsStrings.CricketTutorialActivated;
 
         Dictionary<string, object> eventData = new Dictionary<string, object>
         {

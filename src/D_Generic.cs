@@ -39,7 +39,7 @@ public class D_Generic : MonoBehaviour
     public void InitCanvas(bool allowDuplicate = false)
     {
         // Load dialog canvas
-        _canvas = (DialogCanvas)CanvasManager.Instance.Open("DialogCanvas", allowDuplicate, false, null); //bypass duplicate if we already created one
+        _canvas = (DialogCanvas)CanvasManager.Instance.Open(CanvasNames.DialogCanvas, allowDuplicate, false, null); //bypass duplicate if we already created one
 
         // Setup DialogCanvas complete callback
         _canvas.OnComplete += delegate ()

@@ -9,7 +9,7 @@ public class D_ProtoIntro : MonoBehaviour
     private void Awake()
     {
         // Loaded in Awake so DialogSeq is ready before any Play call from another object's Start.
-        DialogSeq = DialogSequence.Load("dialog/dialog_proto_pea");
+        DialogSeq = DialogSequence.Load(DialogNames.PrototypePeaIntro);
     }
 
     private void Start()
@@ -22,7 +22,7 @@ public class D_ProtoIntro : MonoBehaviour
     public void Play()
     {
         // Load dialog canvas
-        var dialogCanvas = (DialogCanvas)CanvasManager.Instance.Open("DialogCanvas", false, false, null);
+        var dialogCanvas = (DialogCanvas)CanvasManager.Instance.Open(CanvasNames.DialogCanvas, false, false, null);
 
         // Setup DialogCanvas complete callback
         dialogCanvas.OnComplete += delegate ()

@@ -9,13 +9,13 @@ public class D_ProtoPostGame : MonoBehaviour
     private void Awake()
     {
         // Loaded once in Awake; Play reuses the same sequence, including any handlers added to it.
-        DialogSeq = DialogSequence.Load("dialog/dialog_proto_pea_post_game");
+        DialogSeq = DialogSequence.Load(DialogNames.PrototypePeaPostgame);
     }
 
     public void Play()
     {
         // Load dialog canvas
-        var dialogCanvas = (DialogCanvas)CanvasManager.Instance.Open("DialogCanvas", false, false, null);
+        var dialogCanvas = (DialogCanvas)CanvasManager.Instance.Open(CanvasNames.DialogCanvas, false, false, null);
 
         // Setup DialogCanvas complete callback
         dialogCanvas.OnComplete += delegate ()

@@ -27,15 +27,15 @@ public class DemoEnterBattleTrigger : MonoBehaviour
         MessageBox modeBox = MessageBox.Show("Game Mode", "Which mode shall we play today?",
                                          new MessageBox.MessageBoxOption("Karaoke", box =>
         {
-            SSAnalytics.AddCustomEvent("RepeatKaraokeMode");
+            SSAnalytics.AddCustomEvent(AnalyticsStrings.RepeatKaraokeMode);
             // The challenge option is stored as "dotty", and the tutorial step treats every mode
             // other than "karaoke" as that one.
-            SaveManager.SetSongBattleMode("karaoke");
+            SaveManager.SetSongBattleMode(SongBattleModes.Karaoke);
             return true;
         }), new MessageBox.MessageBoxOption("Challenge", box =>
         {
-            SSAnalytics.AddCustomEvent("RepeatChallengeMode");
-            SaveManager.SetSongBattleMode("dotty");
+            SSAnalytics.AddCustomEvent(AnalyticsStrings.RepeatChallengeMode);
+            SaveManager.SetSongBattleMode(SongBattleModes.Dotty);
             return true;
         }));
         modeBox.OnClose += ShowTutorialSelector;
@@ -49,21 +49,21 @@ public class DemoEnterBattleTrigger : MonoBehaviour
         {
             // The tutorial flag is set for whichever mode was just saved, so this has to run after
             // the mode box.
-            if (SaveManager.GetSongBattleMode() == "karaoke")
+            if (SaveManager.GetSongBattleMode() == SongBattleModes.Karaoke)
             {
-                SSAnalytics.AddCustomEvent("RepeatKaraokeTutorial");
+                SSAnalytics.AddCustomEvent(AnalyticsStrings.RepeatKaraokeTutorial);
                 SaveManager.SetKaraokeTutorialDone(false);
             }
             else
             {
-                SSAnalytics.AddCustomEvent("RepeatChallengeTutorial");
+                SSAnalytics.AddCustomEvent(AnalyticsStrings.RepeatChallengeTutorial);
                 SaveManager.SetDottyTutorialDone(false);
             }
             return true;
         }),
                                                  new MessageBox.MessageBoxOption("No", box =>
         {
-            if (SaveManager.GetSongBattleMode() == "karaoke")
+            if (SaveManager.GetSongBattleMode() == SongBattleModes.Karaoke)
             {
                 SaveManager.SetKaraokeTutorialDone(true);
             }
@@ -112,7 +112,7 @@ public class DemoEnterBattleTrigger : MonoBehaviour
             }
             else if (_switchSceneTrigger)
             {
-                SSAnalytics.AddCustomEvent("StartDemoBattleFirstTime");
+                SSAnalytics.AddCustomEvent(AnalyticsStrings.StartDemoBattleFirstTime);
 
                 // otherwise "play" the tutorial
                 PlatformerPlayer player = col.gameObject.GetComponent<PlatformerPlayer>();

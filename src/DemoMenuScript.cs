@@ -19,13 +19,13 @@ public class DemoMenuScript : MonoBehaviour
 	/// </summary>
 	public void StartKaraokeMode()
 	{
-		SaveManager.SetSongBattleMode("karaoke");
+		SaveManager.SetSongBattleMode(SongBattleModes.Karaoke);
 		EnterNest();
 	}
 
 	public void StartDottyMode()
 	{
-		SaveManager.SetSongBattleMode("dotty");
+		SaveManager.SetSongBattleMode(SongBattleModes.Dotty);
 		EnterDemoPeaBattle();
 	}
 	
@@ -38,7 +38,7 @@ public class DemoMenuScript : MonoBehaviour
 	{
 		Fader.Instance.FadeToBlack(1f, true).OnComplete(delegate()
 		{
-			SceneManager.LoadScene("p_platform_demo_nest");
+			SceneManager.LoadScene(Scenes.DemoNest);
 		});
 	}
 	
@@ -46,7 +46,7 @@ public class DemoMenuScript : MonoBehaviour
 	{
 		Fader.Instance.FadeToBlack(1f, true).OnComplete(delegate()
 		{
-			SceneManager.LoadScene("p_battlesequence");
+			SceneManager.LoadScene(Scenes.SongBattle);
 		});
 	}
 }

@@ -82,7 +82,7 @@ public class DemoPeaBattleSequence : MonoBehaviour {
         TweenUtilities.RunAfterFrame(() => {
             // A tutorial runs only when its mode is selected and not yet marked done; any other
             // mode string, or a finished tutorial, goes straight to the song.
-            if (SaveManager.GetSongBattleMode() == "karaoke" && !SaveManager.GetKaraokeTutorialDone()) {
+            if (SaveManager.GetSongBattleMode() == SongBattleModes.Karaoke && !SaveManager.GetKaraokeTutorialDone()) {
                 Fader.Instance.FadeFromBlack(2.0f, false);
                 _karaokeMode.SetActive(true);
                 // The tutorial calls back into BeginMainSequence when it ends, so the battle
@@ -90,7 +90,7 @@ public class DemoPeaBattleSequence : MonoBehaviour {
                 _karaokeTutorial.OnGameEnded += BeginMainSequence;
                 _karaokeTutorial.PreBegin();
             }
-            else if (SaveManager.GetSongBattleMode() == "dotty" && !SaveManager.GetDottyTutorialDone()) {
+            else if (SaveManager.GetSongBattleMode() == SongBattleModes.Dotty && !SaveManager.GetDottyTutorialDone()) {
                 Fader.Instance.FadeFromBlack(2.0f, false);
                 _dottyMode.SetActive(true);
                 _dottyTutorial.OnGameEnded += BeginMainSequence;
@@ -115,7 +115,7 @@ public class DemoPeaBattleSequence : MonoBehaviour {
         // Any mode other than "karaoke" takes the dotty branch, so an unrecognised mode still gets
         // a song and a display root.
         string songFile = _songFileKaraoke;
-        if (SaveManager.GetSongBattleMode() == "karaoke") {
+        if (SaveManager.GetSongBattleMode() == SongBattleModes.Karaoke) {
             modeRoot = _karaokeMode;
             songFile = _songFileKaraoke;
             _kController.LeaderMusic = _leaderBgmKaraoke;
@@ -161,7 +161,7 @@ public class DemoPeaBattleSequence : MonoBehaviour {
     private void FinishDemo() {
         SaveManager.SetDemoComplete(true);
         Fader.Instance.FadeToColor(new Color(0.0f, 0.0f, 0.0f, 0.6f)).OnComplete(() => {
-            CanvasManager.Instance.Open("EndDemoCanvas");
+            CanvasManager.Instance.Open(CanvasNames.EndDemoCanvas);
         });
     }
     

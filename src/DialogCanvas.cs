@@ -119,7 +119,7 @@ public class DialogCanvas : CanvasBase
     private void Start()
     {
         _canvas.worldCamera = Camera.main;
-        _canvas.sortingLayerName = "UI";
+        _canvas.sortingLayerName = SortingLayers.UI;
         _canvas.sortingOrder = 300;
     }
 

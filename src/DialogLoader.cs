@@ -29,7 +29,7 @@ public class DialogLoader : MonoBehaviour
         DialogSequence sequence = DialogSequence.Load(_dialogFile);
 
         // Load dialog canvas
-        var dialogCanvas = (DialogCanvas)CanvasManager.Instance.Open("DialogCanvas", false, false, null);
+        var dialogCanvas = (DialogCanvas)CanvasManager.Instance.Open(CanvasNames.DialogCanvas, false, false, null);
 
         // Play
         dialogCanvas.Show();

@@ -48,8 +48,8 @@ public class DottyModeTutorial : MonoBehaviour {
         _tutorialDialog = new GameObject("TutorialDialog").AddComponent<D_Generic>();
         _errorDialog = new GameObject("ErrorDialog").AddComponent<D_Generic>();
 
-        _tutorialDialog.LoadDialog("dialog/dialog_dotty_tutorial");
-        _errorDialog.LoadDialog("dialog/dialog_tutorial_try_again");
+        _tutorialDialog.LoadDialog(DialogNames.DottyTutorial);
+        _errorDialog.LoadDialog(DialogNames.KaraokeTryAgain);
 
         // Dialog callbacks are tied to line indices, so reordering the dialog file changes when
         // gameplay starts and ends.
@@ -68,7 +68,7 @@ public class DottyModeTutorial : MonoBehaviour {
     }
     
     public void PreBegin() {
-        SSAnalytics.AddCustomEvent("BeginDottyTutorial");
+        SSAnalytics.AddCustomEvent(AnalyticsStrings.BeginDottyTutorial);
         Begin();
     }
 

@@ -49,7 +49,7 @@ public class EndDemoCanvas : CanvasBase
 
             // Item 1 offers the other mode. A saved "karaoke" shows Challenge, and any other value
             // shows Karaoke. This needs at least two menu items.
-            _menu.MenuItems[1].GetComponentInChildren<TextMeshProUGUI>().text = "Try " + (SaveManager.GetSongBattleMode() == "karaoke" ? "Challenge" : "Karaoke") + " Mode";
+            _menu.MenuItems[1].GetComponentInChildren<TextMeshProUGUI>().text = "Try " + (SaveManager.GetSongBattleMode() == SongBattleModes.Karaoke ? "Challenge" : "Karaoke") + " Mode";
             _menu.MenuItems[1].GetComponent<_2dxFX_BurningFX>().enabled = true;
             _menu.SetSelectedItem(1, true);
             TweenUtilities.RunAfterDelay(() => {
@@ -85,16 +85,16 @@ public class EndDemoCanvas : CanvasBase
         {
             new MessageBox.MessageBoxOption("Yes", (box) => {
 
-                if(gameMode == "karaoke")
+                if(gameMode == SongBattleModes.Karaoke)
                 {
                     // repeat karaoke tutorial
-                    SSAnalytics.AddCustomEvent("RepeatKaraokeTutorial");
+                    SSAnalytics.AddCustomEvent(AnalyticsStrings.RepeatKaraokeTutorial);
                     SaveManager.SetKaraokeTutorialDone(false);
                 }
                 else
                 {
                     // repeat dotty tutorial
-                    SSAnalytics.AddCustomEvent("RepeatChallengeTutorial");
+                    SSAnalytics.AddCustomEvent(AnalyticsStrings.RepeatChallengeTutorial);
                     SaveManager.SetDottyTutorialDone(false);
                 }
 
@@ -112,7 +112,7 @@ public class EndDemoCanvas : CanvasBase
     {
         Fader.Instance.FadeToBlack(1f).OnComplete(() =>
             {
-                SceneManager.LoadScene("p_battlesequence");
+                SceneManager.LoadScene(Scenes.SongBattle);
             });
     }
 
@@ -122,10 +122,10 @@ public class EndDemoCanvas : CanvasBase
 
         // Analytics are logged only for "karaoke" and "dotty"; other modes still reach the
         // tutorial prompt.
-        if (SaveManager.GetSongBattleMode() == "karaoke")
-            SSAnalytics.AddCustomEvent("RepeatKaraokeMode");
-        else if (SaveManager.GetSongBattleMode() == "dotty")
-            SSAnalytics.AddCustomEvent("RepeatChallengeMode");
+        if (SaveManager.GetSongBattleMode() == SongBattleModes.Karaoke)
+            SSAnalytics.AddCustomEvent(AnalyticsStrings.RepeatKaraokeMode);
+        else if (SaveManager.GetSongBattleMode() == SongBattleModes.Dotty)
+            SSAnalytics.AddCustomEvent(AnalyticsStrings.RepeatChallengeMode);
 
         OpenRepeatTutorial(SaveManager.GetSongBattleMode());
     }
@@ -137,20 +137,20 @@ public class EndDemoCanvas : CanvasBase
             _canvas.GetComponent<CanvasGroup>().interactable = false;
 
         // The event is chosen from the mode before it is switched below.
-        if (SaveManager.GetSongBattleMode() == "karaoke" && !SaveManager.GetDottyTutorialDone())
-            SSAnalytics.AddCustomEvent("TryChallengeMode");
-        else if (SaveManager.GetSongBattleMode() == "karaoke")
-            SSAnalytics.AddCustomEvent("RepeatChallengeMode");
+        if (SaveManager.GetSongBattleMode() == SongBattleModes.Karaoke && !SaveManager.GetDottyTutorialDone())
+            SSAnalytics.AddCustomEvent(AnalyticsStrings.TryChallengeMode);
+        else if (SaveManager.GetSongBattleMode() == SongBattleModes.Karaoke)
+            SSAnalytics.AddCustomEvent(AnalyticsStrings.RepeatChallengeMode);
         else
-            SSAnalytics.AddCustomEvent("RepeatKaraokeMode");
+            SSAnalytics.AddCustomEvent(AnalyticsStrings.RepeatKaraokeMode);
 
         // Toggles the mode: "karaoke" becomes "dotty", and anything else becomes "karaoke".
-        SaveManager.SetSongBattleMode(SaveManager.GetSongBattleMode() == "karaoke" ? "dotty" : "karaoke");
+        SaveManager.SetSongBattleMode(SaveManager.GetSongBattleMode() == SongBattleModes.Karaoke ? SongBattleModes.Dotty : SongBattleModes.Karaoke);
 
         // skip tutorial if already done
         // the following boolean logic does not work if the song battle mode is neither karaoke or challenge
-        if ((SaveManager.GetSongBattleMode() == "karaoke" && SaveManager.GetKaraokeTutorialDone()) ||
-            (SaveManager.GetSongBattleMode() == "dotty" && SaveManager.GetDottyTutorialDone()))
+        if ((SaveManager.GetSongBattleMode() == SongBattleModes.Karaoke && SaveManager.GetKaraokeTutorialDone()) ||
+            (SaveManager.GetSongBattleMode() == SongBattleModes.Dotty && SaveManager.GetDottyTutorialDone()))
         {
             // The prompt appears only if the new mode's tutorial is done; otherwise the battle
             // loads at once.
@@ -164,9 +164,9 @@ public class EndDemoCanvas : CanvasBase
     {
         Hide();
         // The mode is reset to karaoke before leaving.
-        SaveManager.SetSongBattleMode("karaoke");
-        SaveManager.TransitToNextScene("p_platform_demo", 0);
-        SSAnalytics.AddCustomEvent("ContinueEndOfDemo");
+        SaveManager.SetSongBattleMode(SongBattleModes.Karaoke);
+        SaveManager.TransitToNextScene(Scenes.DemoMainScene, 0);
+        SSAnalytics.AddCustomEvent(AnalyticsStrings.ContinueEndOfDemo);
         ExitGame();
     }
 
@@ -221,7 +221,7 @@ public class EndDemoCanvas : CanvasBase
     {
         // The effect spawns at the clicked button, and the link opens 1 s later.
         EffectPool.Instance.Spawn(EffectPool.EffectType.NoteExcellentEffect, tran.position, Quaternion.identity, 1f);
-        SSAnalytics.AddCustomEvent("ClickTwitter");
+        SSAnalytics.AddCustomEvent(AnalyticsStrings.ClickTwitter);
         TweenUtilities.RunAfterDelay(() =>
         {
             GeneralTools.OpenLink("https://twitter.com/examplestudio");
@@ -230,7 +230,7 @@ public class EndDemoCanvas : CanvasBase
     public void OpenFacebook(Transform tran)
     {
         EffectPool.Instance.Spawn(EffectPool.EffectType.NoteExcellentEffect, tran.position, Quaternion.identity, 1f);
-        SSAnalytics.AddCustomEvent("ClickFacebook");
+        SSAnalytics.AddCustomEvent(AnalyticsStrings.ClickFacebook);
         TweenUtilities.RunAfterDelay(() =>
         {
             GeneralTools.OpenLink("https://www.facebook.com/examplestudio");
@@ -239,7 +239,7 @@ public class EndDemoCanvas : CanvasBase
     public void OpenPatreon(Transform tran)
     {
         EffectPool.Instance.Spawn(EffectPool.EffectType.NoteExcellentEffect, tran.position, Quaternion.identity, 1f);
-        SSAnalytics.AddCustomEvent("ClickPatreon");
+        SSAnalytics.AddCustomEvent(AnalyticsStrings.ClickPatreon);
         TweenUtilities.RunAfterDelay(() =>
         {
             GeneralTools.OpenLink("https://www.patreon.com/examplestudio");
@@ -249,7 +249,7 @@ public class EndDemoCanvas : CanvasBase
     public void OpenZaltarelWeb(Transform tran)
     {
         EffectPool.Instance.Spawn(EffectPool.EffectType.NoteExcellentEffect, tran.position, Quaternion.identity, 1f);
-        SSAnalytics.AddCustomEvent("ClickWebsite");
+        SSAnalytics.AddCustomEvent(AnalyticsStrings.ClickWebsite);
         TweenUtilities.RunAfterDelay(() =>
         {
             GeneralTools.OpenLink("http://www.examplestudio.example");
@@ -262,7 +262,7 @@ public class EndDemoCanvas : CanvasBase
         // Only this exit fades to white; the others fade to black.
         Fader.Instance.FadeToColor(new Color(1f, 1f, 1f, 1f), 1f).OnComplete(() =>
         {
-            SceneManager.LoadScene("p_demo_menu");
+            SceneManager.LoadScene(Scenes.DemoMenu);
         });
     }
 
@@ -274,7 +274,7 @@ public class EndDemoCanvas : CanvasBase
 
         Fader.Instance.FadeToBlack(1f).OnComplete(() =>
         {
-            SceneManager.LoadScene("p_platform_demo");
+            SceneManager.LoadScene(Scenes.DemoMainScene);
         });
     }
 

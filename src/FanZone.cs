@@ -17,11 +17,11 @@ public class FanZone : MonoBehaviour
     /// </summary>
     private void OnTriggerStay2D(Collider2D col)
     {
-        if(col.gameObject.layer == LayerMask.NameToLayer("Ground"))
+        if(col.gameObject.layer == LayerMask.NameToLayer(Layers.Ground))
         {
             return;
         }
-        RaycastHit2D hit = Physics2D.Linecast(transform.position, col.transform.position, LayerMask.GetMask("Ground"));
+        RaycastHit2D hit = Physics2D.Linecast(transform.position, col.transform.position, LayerMask.GetMask(Layers.Ground));
         if(hit)
         {
             return;

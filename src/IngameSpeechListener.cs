@@ -89,7 +89,7 @@ public class IngameSpeechListener : NoteInputListener
         shockwaveObject.transform.localScale *= 0.5f;
         // Moved onto the UI sorting layer so the ripple draws over the bubble instead of behind
         // it.
-        shockwaveObject.GetComponent<ParticleSystemRenderer>().sortingLayerName = "UI";
+        shockwaveObject.GetComponent<ParticleSystemRenderer>().sortingLayerName = SortingLayers.UI;
         shockwaveObject.GetComponent<ParticleSystem>().Play();
 
         // Spawn star thingy

@@ -72,7 +72,7 @@ public class KaraokeCanvas : DisplayBase
 
         // Opened in Awake so the reaction canvas exists before BeginGame and UpdateNotes, which
         // call it.
-        _reactionCanvas = CanvasManager.Instance.Open("KaraokeReactionCanvas").GetComponent<KaraokeReactionCanvas>();
+        _reactionCanvas = CanvasManager.Instance.Open(CanvasNames.KaraokeReactionCanvas).GetComponent<KaraokeReactionCanvas>();
         _reactionCanvas.UpdateProgress(0);
     }
 
@@ -87,7 +87,7 @@ public class KaraokeCanvas : DisplayBase
         // Assigning the main camera, the UI sorting layer and a sorting order of 100 draws this
         // canvas above lower-ordered UI canvases.
         _canvas.worldCamera = Camera.main;
-        _canvas.sortingLayerName = "UI";
+        _canvas.sortingLayerName = SortingLayers.UI;
         _canvas.sortingOrder = 100;
     }
 
@@ -183,7 +183,7 @@ public class KaraokeCanvas : DisplayBase
                 displayNote.SetText(karaokeSequence.Notes[i].ToString());
                 // A note whose text is a single space is created but hidden, so it keeps its place
                 // in the timing without showing.
-                if (karaokeSequence.Notes[i].ToString() == " ")
+                if (karaokeSequence.Notes[i].ToString() == Constants.Silence)
                 {
                     displayNote.Hide();
                 }

@@ -77,7 +77,7 @@ public class KaraokeController : MonoBehaviour
     /// </summary>
     private void Awake () 
     {
-        var scoreCanvas = CanvasManager.Instance.Open<KaraokeScoreCanvas>("KScoreCanvas");
+        var scoreCanvas = CanvasManager.Instance.Open<KaraokeScoreCanvas>(CanvasNames.KaraokeScoreCanvas);
         KScorer.ScoreCanvas = scoreCanvas;
         _comboCounter = gameObject.AddComponent<KaraokeComboCounter>();
     }
@@ -151,11 +151,11 @@ public class KaraokeController : MonoBehaviour
     public void LoadSongFromDefaults()
     {
         // Check for prefs
-        if (PlayerPrefs.GetInt("FromMenu", 0) == 1)
+        if (PlayerPrefs.GetInt(Constants.Save_CameFromMenu, 0) == 1)
         {
-            _currentKData = KaraokeReader.ReadKaraokeFile(PlayerPrefs.GetString("BeatMapToLoad", _testDataFilename), false);
-            _promptBeatData = KaraokeReader.ReadKaraokeFile(PlayerPrefs.GetString("PreBeatsToLoad", _promptBeatFilename), false);
-            PlayerPrefs.DeleteKey("FromMenu");
+            _currentKData = KaraokeReader.ReadKaraokeFile(PlayerPrefs.GetString(Constants.Save_BeatMapToLoad, _testDataFilename), false);
+            _promptBeatData = KaraokeReader.ReadKaraokeFile(PlayerPrefs.GetString(Constants.Save_PreBeatsToLoad, _promptBeatFilename), false);
+            PlayerPrefs.DeleteKey(Constants.Save_CameFromMenu);
         }
         else
         {
@@ -209,7 +209,7 @@ public class KaraokeController : MonoBehaviour
     public void BackToMenu()
     {
         TweenUtilities.DummyMonobehaviour.Instance.StopAllCoroutines();
-        SceneManager.LoadScene("p_demo_menu");
+        SceneManager.LoadScene(Scenes.DemoMenu);
     }
 
     #region Update and Controls
@@ -329,7 +329,7 @@ public class KaraokeController : MonoBehaviour
         _pauseEnabled = false;
         Pause();
 
-        var pauseScreen = CanvasManager.Instance.Open<SongBattlePauseMenuCanvas>("SongBattlePauseMenuCanvas");
+        var pauseScreen = CanvasManager.Instance.Open<SongBattlePauseMenuCanvas>(CanvasNames.SongBattlePauseMenuCanvas);
         pauseScreen.ParentController = this;
         pauseScreen.Show();
     }
@@ -359,7 +359,7 @@ public class KaraokeController : MonoBehaviour
     /// </summary>
     public static bool IsValidNote(string note)
     {
-        if (note == " ") return false;
+        if (note == Constants.Silence) return false;
         return true;
     }
 
@@ -648,7 +648,7 @@ public class KaraokeController : MonoBehaviour
         _onEndCalled = true;
 
 // Karaoke scorer end stats
-        var key = "SongBattleEnd";
+        var key = AnalyticsStrings.SongBattleEnd;
         var songBattleEndData = new Dictionary<string, object>
         {
             {"songName", _currentKData != null ? _currentKData.Filename : string.Empty},
@@ -712,7 +712,7 @@ public class KaraokeController : MonoBehaviour
         var notePosition = _kCanvas.GetNotePosition(noteId, absNoteId);
         _comboCounter.FailNote(noteId, absNoteId, notePosition);
 
-        PlayInstrument("`");
+        PlayInstrument(Constants.WrongSound);
 
         // Blocks any hit in this frame, so a key pressed as the note expires does not also score.
         _hasMissedThisFrame = true;
@@ -845,7 +845,7 @@ public class KaraokeController : MonoBehaviour
             // Wrong hits reach the combo counter with note id -1 from the input code and a zero
             // position.
             _comboCounter.FailNote(noteId, 0, Vector3.zero);
-            PlayInstrument("`");
+            PlayInstrument(Constants.WrongSound);
         }
     }
 

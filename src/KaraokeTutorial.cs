@@ -44,8 +44,8 @@ public class KaraokeTutorial : MonoBehaviour
         _prototypeDialog = new GameObject("PrototypeDialog", typeof(D_ProtoIntro)).GetComponent<D_ProtoIntro>();
         _tutorialDialog = new GameObject("TutorialDialog").AddComponent<D_Generic>();
         _errorDialog = new GameObject("ErrorDialog").AddComponent<D_Generic>();
-        _tutorialDialog.LoadDialog("dialog/dialog_karaoke_tutorial");
-        _errorDialog.LoadDialog("dialog/dialog_tutorial_try_again");
+        _tutorialDialog.LoadDialog(DialogNames.KaraokeTutorial);
+        _errorDialog.LoadDialog(DialogNames.KaraokeTryAgain);
 
         // Dialog ids map to segments in this order; PostFailureDialog sets CurrentDialogId to
         // these same ids, so renumbering one needs the other.
@@ -70,7 +70,7 @@ public class KaraokeTutorial : MonoBehaviour
     //this fires the intro dialog
     public void PreBegin()
     {
-        SSAnalytics.AddCustomEvent("BeginKaraokeTutorial");
+        SSAnalytics.AddCustomEvent(AnalyticsStrings.BeginKaraokeTutorial);
 
         // Each call adds another handler, so calling PreBegin twice would run Begin twice when the
         // intro completes.

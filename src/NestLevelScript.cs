@@ -55,7 +55,7 @@ public class NestLevelScript : MonoBehaviour
         if (returnId != 1)
         {
             SSAnalytics.AddSceneLoadEvent(SceneManager.GetActiveScene().name);
-            SaveManager.SetSongBattleMode("karaoke");
+            SaveManager.SetSongBattleMode(SongBattleModes.Karaoke);
             SaveManager.SetKaraokeTutorialDone(false);
             BeginIntroVideo();
         }
@@ -75,7 +75,7 @@ public class NestLevelScript : MonoBehaviour
 
         Fader.Instance.SetColour(Color.black);
         Fader.Instance.SetAlpha(0.0f);
-        _playerBirb.Animation.PlayerSprite.sortingLayerName = "Background";
+        _playerBirb.Animation.PlayerSprite.sortingLayerName = SortingLayers.Background;
         _playerBirb.Animation.OnExitAnimationComplete += WalkOutComplete;
 
         ColourTools.SetAlpha(_gameLogo, 0.0f);
@@ -116,7 +116,7 @@ public class NestLevelScript : MonoBehaviour
             _gameLogo.DOFade(1.0f, 1.0f);
             _pressAnyKeyText.DOFade(1.0f, 1.0f).SetDelay(0.5f).OnComplete(() =>
             {
-                SSAnalytics.AddCustomEvent("IntroVideoPlayed");
+                SSAnalytics.AddCustomEvent(AnalyticsStrings.IntroVideoPlayed);
                 _canBegin = true;
             });
         };
@@ -146,7 +146,7 @@ public class NestLevelScript : MonoBehaviour
     /// </summary>
     public void BeginMainGame()
     {
-        SSAnalytics.AddCustomEvent("IntroBeginInteraction");
+        SSAnalytics.AddCustomEvent(AnalyticsStrings.IntroBeginInteraction);
 
         _gameLogo.DOFade(0.0f, 0.5f);
         _pressAnyKeyText.DOFade(0.0f, 0.5f);
@@ -161,7 +161,7 @@ public class NestLevelScript : MonoBehaviour
         _playerBirb.Movement.CanMove = false;
         TweenUtilities.RunAfterDelay(delegate
         {
-            _playerBirb.Animation.PlayerSprite.sortingLayerName = "Default";
+            _playerBirb.Animation.PlayerSprite.sortingLayerName = SortingLayers.Default;
         }, 0.5f);
 
         _playerBirb.GetComponent<PlayerCamera>().FocusTransform = null;
@@ -222,7 +222,7 @@ public class NestLevelScript : MonoBehaviour
         _gameLogo.DOFade(1.0f, 1.0f);
         _pressAnyKeyText.DOFade(1.0f, 1.0f).SetDelay(0.5f).OnComplete(() =>
         {
-            SSAnalytics.AddCustomEvent("IntroVideoPlayed");
+            SSAnalytics.AddCustomEvent(AnalyticsStrings.IntroVideoPlayed);
             _canBegin = true;
         });
     }

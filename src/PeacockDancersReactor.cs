@@ -42,7 +42,7 @@ public class PeacockDancersReactor : MonoBehaviour
                 _peacocks.Add(transform.GetChild(i).gameObject);
         }
 
-        SetPeacocksSortingLayer(-13, "Background");
+        SetPeacocksSortingLayer(-13, SortingLayers.Background);
     }
 
     private void Start()
@@ -146,7 +146,7 @@ public class PeacockDancersReactor : MonoBehaviour
         // The sorting layer changes 0.3 s into the 0.7 s hide jump, not at its end.
         _peacockSequence.InsertCallback(0.3f, () =>
         {
-            SetPeacocksSortingLayer(-13, "Background");
+            SetPeacocksSortingLayer(-13, SortingLayers.Background);
         });
     }
 

@@ -114,10 +114,10 @@ public class PlayerAnimation : MonoBehaviour {
 		Vector3 lineVector = new Vector3(0f, -_collider.bounds.size.y * 0.25f);
 
 		RaycastHit2D leftHit = Physics2D.Linecast(contactStart, contactStart + lineVector, 
-			LayerMask.GetMask("Ground"));
+			LayerMask.GetMask(Layers.Ground));
 		
 		RaycastHit2D rightHit = Physics2D.Linecast(contactEnd, contactEnd + lineVector, 
-			LayerMask.GetMask("Ground"));
+			LayerMask.GetMask(Layers.Ground));
 
 		// RaycastHit2D converts to true only when a collider was hit.
 		isLeftHit = leftHit;

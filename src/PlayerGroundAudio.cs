@@ -33,11 +33,11 @@ public class PlayerGroundAudio : MonoBehaviour {
 			return;
 		}
 
-		if (groundTag == "Dirt")
+		if (groundTag == GroundTags.Dirt)
 		{
 			AudioController.Play("Footsteps_Dirt");
 		}
-		else if (groundTag == "Log")
+		else if (groundTag == GroundTags.Log)
 		{
 			AudioController.Play("Footsteps_Log");
 		}
@@ -55,11 +55,11 @@ public class PlayerGroundAudio : MonoBehaviour {
 			return;
 		}
 
-		if (groundTag == "Dirt")
+		if (groundTag == GroundTags.Dirt)
 		{
 			AudioController.Play("Footsteps_Dirt_Landing");
 		}
-		else if (groundTag == "Log")
+		else if (groundTag == GroundTags.Log)
 		{
 			AudioController.Play("Footsteps_Log_Landing");
 		}

@@ -219,11 +219,11 @@ public class PlayerMovement : MonoBehaviour {
 		Vector2 boxSize = new Vector2(_spriteReference.bounds.size.x * 0.45f, 0.1f);
 		
 		
-		Collider2D box = Physics2D.OverlapBox(boxPos, boxSize, 0f, LayerMask.GetMask("Ground"));
+		Collider2D box = Physics2D.OverlapBox(boxPos, boxSize, 0f, LayerMask.GetMask(Layers.Ground));
 
 		bool prevGrounded = _isGrounded;
 			
-		if (box && box.gameObject.layer == LayerMask.NameToLayer("Ground"))
+		if (box && box.gameObject.layer == LayerMask.NameToLayer(Layers.Ground))
 		{
 			_isGrounded = true;
 			_currentGroundType = box.tag;
@@ -232,7 +232,7 @@ public class PlayerMovement : MonoBehaviour {
 		{
 			_isGrounded = false;
 			// The tag "Air" is what the move callbacks receive while airborne.
-			_currentGroundType = "Air";
+			_currentGroundType = GroundTags.Air;
 		}
 
 		if (_isGrounded && IsJumping && _allowLandCheck)

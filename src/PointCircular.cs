@@ -126,7 +126,7 @@ public class PointCircular : PointLayoutBase
         BansheeGz.BGSpline.Components.BGCcVisualizationLineRenderer lineRenderer = go.AddComponent<BansheeGz.BGSpline.Components.BGCcVisualizationLineRenderer>();
         lineRenderer.LineRenderer.widthMultiplier = 0.18f;
         lineRenderer.LineRenderer.sortingOrder = 10;
-        lineRenderer.LineRenderer.sortingLayerName = "Background";
+        lineRenderer.LineRenderer.sortingLayerName = SortingLayers.Background;
 
         return go;
     }

@@ -30,7 +30,7 @@ public abstract class PointLayoutBase : MonoBehaviour
         lineRenderer.LineRenderer.widthMultiplier = 0.18f;
         // Drawn on the Background layer at order 10, the same as the circular layout's curves.
         lineRenderer.LineRenderer.sortingOrder = 10;
-        lineRenderer.LineRenderer.sortingLayerName = "Background";
+        lineRenderer.LineRenderer.sortingLayerName = SortingLayers.Background;
 
         return go;
     }

@@ -166,7 +166,7 @@ public class PointZigZag : PointLayoutBase {
 		lineRenderer.LineRenderer.widthMultiplier = 0.18f;
 		// Drawn on the background layer at order 10 so curves sit behind the markers.
 		lineRenderer.LineRenderer.sortingOrder = 10;
-		lineRenderer.LineRenderer.sortingLayerName = "Background";
+		lineRenderer.LineRenderer.sortingLayerName = SortingLayers.Background;
 
 		return curveObject;
 	}

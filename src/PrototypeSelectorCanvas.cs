@@ -74,9 +74,9 @@ public class PrototypeSelectorCanvas : MonoBehaviour
         // The prompt file must share the song file's name with "song_" replaced by "prompt_".
         string prebeatsPath = "songs" + Path.DirectorySeparatorChar + _selectedSong.Replace("song_", "prompt_");
 
-        PlayerPrefs.SetString("BeatMapToLoad", beatmapPath);
-        PlayerPrefs.SetString("PreBeatsToLoad", prebeatsPath);
-        PlayerPrefs.SetInt("FromMenu", 1);
+        PlayerPrefs.SetString(Constants.Save_BeatMapToLoad, beatmapPath);
+        PlayerPrefs.SetString(Constants.Save_PreBeatsToLoad, prebeatsPath);
+        PlayerPrefs.SetInt(Constants.Save_CameFromMenu, 1);
 
         UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
     }

@@ -83,7 +83,7 @@ public class RandotsDisplay : DisplayBase
 
         // The reaction canvas is opened here in Awake, so it is ready before BeginGame calls Clear
         // on it.
-        _reactionCanvas = CanvasManager.Instance.Open("KaraokeReactionCanvas", false, false, null).GetComponent<KaraokeReactionCanvas>();
+        _reactionCanvas = CanvasManager.Instance.Open(CanvasNames.KaraokeReactionCanvas, false, false, null).GetComponent<KaraokeReactionCanvas>();
 
         _reactionCanvas.UpdateProgress(0.0f);
         _reactionCanvas.SetShowProfile(false);
@@ -311,7 +311,7 @@ public class RandotsDisplay : DisplayBase
 
                 LineRenderer line = curve.GetComponent<LineRenderer>();
                 line.material = _lineMaterial;
-                line.sortingLayerName = "Background";
+                line.sortingLayerName = SortingLayers.Background;
                 line.sortingOrder = -1;
                 // Lines start hidden and fade in when their note appears in UpdateNotes.
                 line.SetAlpha(0);

@@ -12,7 +12,7 @@ public class SoundPlayer : MonoBehaviour
         {
             if (_instance == null)
             {
-                var obj = Instantiate(Resources.Load<GameObject>("sfx/SoundPlayer"), Vector3.zero, Quaternion.identity);
+                var obj = Instantiate(Resources.Load<GameObject>(PrefabResources.SoundPlayer), Vector3.zero, Quaternion.identity);
                 _instance = obj.GetComponent<SoundPlayer>();
             }
 

@@ -15,7 +15,7 @@ public class SplashScreenScript : MonoBehaviour
     public void LoadMainMenu()
     {
         // Loads the menu scene only after the fade tween finishes.
-        Fader.Instance.FadeToBlack().OnComplete(()=>SceneManager.LoadScene("p_demo_menu"));
+        Fader.Instance.FadeToBlack().OnComplete(()=>SceneManager.LoadScene(Scenes.DemoMenu));
     }
 
     public void PlaySound()

@@ -41,7 +41,7 @@ namespace Example
             instrumentSource.playOnAwake = false;
             var instrument = controllerObject.AddComponent<InstrumentPlayer>();
             var keySounds = new List<InstrumentPlayer.KeySoundPair>();
-            foreach (var key in new[] { "A", "S", "D", "Z", "X", "C", "`" })
+            foreach (var key in new[] { "A", "S", "D", "Z", "X", "C", Constants.WrongSound })
             {
                 keySounds.Add(new InstrumentPlayer.KeySoundPair { Key = key, Sound = Music("note_" + key, 0.4f) });
             }
