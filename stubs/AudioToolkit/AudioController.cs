@@ -42,9 +42,9 @@ public class AudioController : MonoBehaviour
 
     public void PlayAudioSubItem(AudioSubItem subItem, float volume, Vector3 worldPosition)
     {
-        string name = subItem != null && subItem.item != null ? subItem.item.Name : "?";
+        string itemName = subItem != null && subItem.item != null ? subItem.item.Name : "?";
         int index = subItem != null && subItem.item != null ? System.Array.IndexOf(subItem.item.subItems, subItem) : -1;
-        Debug.Log("[Audio] Play " + name + " sub item " + index + " volume " + volume.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Debug.Log("[Audio] Play " + itemName + " sub item " + index + " volume " + volume.ToString(System.Globalization.CultureInfo.InvariantCulture));
     }
 }
 

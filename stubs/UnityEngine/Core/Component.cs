@@ -13,7 +13,7 @@ namespace UnityEngine
         [NotCopied] internal bool _inAwake;       // its OnEnable waits until Awake returns
         [NotCopied] internal MessageSet _messages;
 
-        internal MessageSet MessagesSet => _messages ??= UnityEngine.Messages.For(GetType());
+        internal MessageSet MessagesSet => _messages ??= Messages.For(GetType());
 
         public GameObject gameObject => _gameObject;
         public Transform transform => _gameObject?._transform;

@@ -29,7 +29,7 @@ namespace UnityEngine
         public static GameObject LoadAsset(string file)
         {
             if (_cache.TryGetValue(file, out GameObject cached) && cached != null) return cached;
-            if (!System.IO.File.Exists(file))
+            if (!File.Exists(file))
             {
                 Debug.LogError("Prefab file not found: " + file);
                 return null;
@@ -439,7 +439,7 @@ namespace UnityEngine
         {
             string prefabFile = Path.GetFullPath(Path.Combine(Application.dataPath, path.Replace('/', Path.DirectorySeparatorChar) + ".prefab"));
             Object result;
-            if (System.IO.File.Exists(prefabFile))
+            if (File.Exists(prefabFile))
             {
                 GameObject asset = LoadAsset(prefabFile);
                 result = asset == null ? null : ObjectOn(asset, type);
@@ -471,7 +471,7 @@ namespace UnityEngine
                 _gameLoadTried = true;
                 if (!AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == "Game"))
                 {
-                    try { System.Reflection.Assembly.Load("Game"); } catch (Exception) { }
+                    try { Assembly.Load("Game"); } catch (Exception) { }
                 }
             }
             var found = new List<Type>();

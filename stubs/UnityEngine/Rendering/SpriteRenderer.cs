@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's sprite renderer (UnityEngine.SpriteRenderer): keeps sprite, colour and flips; bounds one unit square times the transform's scale.
+// Stand-in for the Unity engine's sprite renderer (UnityEngine.SpriteRenderer): keeps sprite, colour and flipX; bounds one unit square times the transform's scale.
 namespace UnityEngine
 {
     public sealed class SpriteRenderer : Renderer

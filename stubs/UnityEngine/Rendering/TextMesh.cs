@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's 3D text component (UnityEngine.TextMesh): keeps text and style.
+// Stand-in for the Unity engine's 3D text component (UnityEngine.TextMesh): keeps text and colour.
 namespace UnityEngine
 {
     public sealed class TextMesh : Component

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's legacy UI text (UnityEngine.UI.Text); plain: keeps its string and size.
+// Stand-in for the Unity engine's legacy UI text (UnityEngine.UI.Text); plain: keeps its string.
 namespace UnityEngine.UI
 {
     public class Text : MaskableGraphic
